@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FireworksScript : MonoBehaviour {
+
+	public AudioClip pTinkles;
+	
+	void Start () {
+		// Plays the tinkle once when the firework spawns.
+		GameScript.PlaySoundSimple (pTinkles, transform, false);
+	}
+}
