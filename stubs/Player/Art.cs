@@ -1,0 +1,13 @@
+// Placeholder art for the player's scenes and prefabs: blank single-colour textures named after
+// the fields they fill, and silent clips with a length.
+using UnityEngine;
+
+namespace ButterflyPlayer
+{
+	public static class Art
+	{
+		public static Texture2D Blank(string name) { return Blank(name, 8, 8, Color.white); }
+		public static Texture2D Blank(string name, int width, int height, Color colour) { return Texture2D.Blank(name, width, height, colour); }
+		public static AudioClip Clip(string name, float length) { return new AudioClip { name = name, length = length }; }
+	}
+}

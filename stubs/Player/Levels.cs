@@ -1,0 +1,10 @@
+// The player's level scenes (the rooms' levels and GameOver).
+using UnityEngine;
+
+namespace ButterflyPlayer
+{
+	public static class Levels
+	{
+		public static void Register() { }
+	}
+}

@@ -1,0 +1,25 @@
+// Stand-in of the Unity engine's audio: AudioClip with a length, AudioSource that plays until the
+// clip's length has passed. No sound is made.
+using System;
+
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		public float length = 1;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float pitch = 1, volume = 1, dopplerLevel = 1;
+		public bool loop, playOnAwake = true, mute;
+		internal float pStarted = -1;
+		public bool isPlaying { get; internal set; }
+		public float time { get { return isPlaying ? (Time.time - pStarted) * Math.Abs(pitch) : 0; } }
+		public void Play() { isPlaying = clip != null; pStarted = Time.time; }
+		public void Stop() { isPlaying = false; }
+		public void PlayOneShot(AudioClip c) { }
+		internal static void StepAll() { }
+	}
+}

@@ -1,0 +1,371 @@
+// Stand-in of the Unity engine's player loop. The host (stubs/Player, or a test) steps frames,
+// registers scene builders and resources, sets input and reads what GUI drew. Not engine API.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		internal static List<GameObject> gObjects = new List<GameObject>();
+		static readonly Dictionary<string, Action> gScenes = new Dictionary<string, Action>();
+		static readonly Dictionary<string, Object> gResources = new Dictionary<string, Object>();
+		static readonly List<KeyValuePair<Object, float>> gDestroys = new List<KeyValuePair<Object, float>>();
+		static readonly List<Coroutine> gCoroutines = new List<Coroutine>();
+		static readonly List<Invocation> gInvokes = new List<Invocation>();
+		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> gMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+		static string gPendingLevel;
+
+		class Invocation { public MonoBehaviour pOwner; public string pMethod; public float pAt, pRate; }
+
+		/// <summary>While true, new GameObjects are prefab templates: kept out of the scene, no lifecycle calls.</summary>
+		public static bool BuildingTemplates;
+		/// <summary>Where the game's printed lines ([log], [open], [eval]) go.</summary>
+		public static TextWriter Output = Console.Out;
+
+		public static void RegisterScene(string name, Action builder) { gScenes[name] = builder; }
+		public static void RegisterResource(string path, Object o) { gResources[path] = o; }
+		internal static Object LoadResource(string path) { Object o; return gResources.TryGetValue(path, out o) ? o : null; }
+		internal static void Print(string line) { lock (Output) Output.WriteLine(line); }
+
+		// ---------- input, screen, pause, quit and gizmos, as the host gives them ----------
+
+		public static void SetKey(KeyCode key, bool held) { if (held) Input.gHeld.Add(key); else Input.gHeld.Remove(key); }
+		/// <summary>A character typed this frame (Return is '\n'); GUI sees it as a KeyDown event.</summary>
+		public static void Type(char c) { Input.gTyped = c; }
+		/// <summary>The mouse in GUI coordinates (top-left origin).</summary>
+		public static void SetMouse(float x, float y) { Input.gMouse = new Vector3(x, Screen.height - y, 0); }
+		public static void SetAxis(string axis, float value) { if (float.IsNaN(value)) Input.gAxes.Remove(axis); else Input.gAxes[axis] = value; }
+		public static void SetTouches(params Touch[] touches) { Input.gTouches = touches; }
+		public static KeyCode KeyFromName(string name) { return Input.KeyFromName(name); }
+		/// <summary>What GUI drew in the last frame.</summary>
+		public static List<GuiItem> ScreenItems() { return new List<GuiItem>(GUI.LastFrame); }
+		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
+		public static void Quit() { Broadcast("OnApplicationQuit"); }
+		/// <summary>Draws every gizmo as the editor does, with one object selected; returns the calls.</summary>
+		public static List<string> DrawGizmos(GameObject selected)
+		{
+			Gizmos.gCalls.Clear();
+			Broadcast("OnDrawGizmos");
+			if (selected != null)
+				foreach (Component c in selected.pComponents.ToArray())
+					if (c is MonoBehaviour) Call(c, "OnDrawGizmosSelected");
+			return new List<string>(Gizmos.gCalls);
+		}
+
+		/// <summary>Forgets every object, resource, scene and pending call, and restarts the clock.</summary>
+		public static void Reset()
+		{
+			gObjects.Clear(); gScenes.Clear(); gResources.Clear(); gDestroys.Clear();
+			gCoroutines.Clear(); gInvokes.Clear(); gPendingLevel = null;
+			Time.Reset(); Application.loadedLevelName = ""; Application.pLoadedLevel = -1;
+			Input.Reset(); GUI.Reset();
+		}
+
+		/// <summary>Builds the named scene at once (as the player does for its first scene).</summary>
+		public static void LoadScene(string name)
+		{
+			gPendingLevel = null;
+			foreach (GameObject g in gObjects.ToArray())
+				if (!g.pDestroyed && g.transform.parent == null && !g.pKeep) DestroyNow(g);
+			Application.loadedLevelName = name;
+			Action b;
+			if (gScenes.TryGetValue(name, out b)) b();
+			else Print("[log] Level '" + name + "' couldn't be loaded");
+		}
+		internal static void RequestLevel(string name) { gPendingLevel = name; }
+
+		/// <summary>Runs one frame: Start, FixedUpdate and physics, Update, coroutines and invokes,
+		/// animation, LateUpdate, camera callbacks, OnGUI, end-of-frame coroutines, destroys, level loads.</summary>
+		public static void Step()
+		{
+			Time.Advance();
+			Input.BeginFrame();
+			foreach (MonoBehaviour b in Behaviours()) if (!b.pStarted && b.enabled)
+				{
+					b.pStarted = true;
+					object r = Call(b, "Start");
+					if (r is IEnumerator e) StartCoroutine(b, e);
+				}
+			Broadcast("FixedUpdate");
+			Physics.Step();
+			Broadcast("Update");
+			RunInvokes();
+			RunCoroutines(false);
+			Animation.StepAll();
+			AudioSource.StepAll();
+			Broadcast("LateUpdate");
+			foreach (Camera c in Camera.allCameras) { Send(c.gameObject, "OnPreCull"); Send(c.gameObject, "OnPostRender"); }
+			GUI.BeginFrame();
+			Broadcast("OnGUI");
+			GUI.EndFrame();
+			RunCoroutines(true);
+			Input.EndFrame();
+			FinishFrame();
+		}
+
+		static void FinishFrame()
+		{
+			float now = Time.time;
+			foreach (var d in gDestroys.ToArray())
+				if (d.Value <= now + 1e-4f) { gDestroys.Remove(d); DestroyNow(d.Key); }
+			if (gPendingLevel != null) LoadScene(gPendingLevel);
+			gObjects.RemoveAll(g => g.pDestroyed);
+		}
+
+		/// <summary>Sends an engine message (OnApplicationPause, OnApplicationQuit, ...) to every behaviour.</summary>
+		public static void BroadcastAll(string method, params object[] args) { Broadcast(method, args); }
+
+		static void Broadcast(string method, params object[] args)
+		{
+			foreach (MonoBehaviour b in Behaviours())
+				if (b.enabled && !b.pDestroyed && b.gameObject.activeInHierarchy && (b.pStarted || method.StartsWith("OnApplication") || method.StartsWith("OnDraw")))
+					Call(b, method, args);
+		}
+
+		internal static List<MonoBehaviour> Behaviours()
+		{
+			List<MonoBehaviour> l = new List<MonoBehaviour>();
+			foreach (GameObject g in gObjects.ToArray())
+				if (!g.pDestroyed && g.activeInHierarchy)
+					foreach (Component c in g.pComponents.ToArray())
+						if (c is MonoBehaviour m && !c.pDestroyed) l.Add(m);
+			return l;
+		}
+
+		static MethodInfo Method(Type t, string name)
+		{
+			Dictionary<string, MethodInfo> d;
+			if (!gMethods.TryGetValue(t, out d)) gMethods[t] = d = new Dictionary<string, MethodInfo>();
+			MethodInfo m;
+			if (!d.TryGetValue(name, out m))
+			{
+				for (Type k = t; k != null && m == null; k = k.BaseType)
+					m = k.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.Where(x => x.Name == name).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+				d[name] = m;
+			}
+			return m;
+		}
+
+		/// <summary>Calls a behaviour's method by name, as the engine does; missing methods are skipped.</summary>
+		internal static object Call(Component c, string name, params object[] args)
+		{
+			MethodInfo m = Method(c.GetType(), name);
+			if (m == null) return null;
+			int n = m.GetParameters().Length;
+			object[] a = args.Length >= n ? args.Take(n).ToArray() : null;
+			if (a == null) return null;
+			try { return m.Invoke(c, a); }
+			catch (TargetInvocationException e) { ReportException(e.InnerException); return null; }
+		}
+
+		/// <summary>What happens to an exception out of a script: the engine logs it and goes on.</summary>
+		public static Action<Exception> ReportException = e => Print("[error] " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+
+		internal static void Send(GameObject g, string method, params object[] args)
+		{
+			foreach (Component c in g.pComponents.ToArray())
+				if (c is MonoBehaviour && !c.pDestroyed) Call(c, method, args);
+		}
+
+		internal static void AwakeComponent(Component c)
+		{
+			if (c.pAwoken) return;
+			c.pAwoken = true;
+			if (c is MonoBehaviour) Call(c, "Awake");
+		}
+		internal static void AwakeTree(GameObject g)
+		{
+			if (g.pTemplate || !g.activeInHierarchy) return;
+			foreach (Component c in g.pComponents.ToArray()) AwakeComponent(c);
+			foreach (Transform t in g.transform.pChildren.ToArray()) AwakeTree(t.gameObject);
+		}
+
+		internal static List<Object> FindAll(Type t)
+		{
+			List<Object> l = new List<Object>();
+			foreach (GameObject g in gObjects)
+				if (!g.pDestroyed && g.activeInHierarchy)
+				{
+					if (t.IsInstanceOfType(g)) l.Add(g);
+					foreach (Component c in g.pComponents) if (t.IsInstanceOfType(c) && !c.pDestroyed) l.Add(c);
+				}
+			return l;
+		}
+
+		internal static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
+				if (t != null) return t;
+			}
+			return null;
+		}
+
+		// ---------- Instantiate ----------
+
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+		{
+			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
+			if (source == null) return original.CloneObject();
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+			GameObject copy = CloneTree(source, null, map);
+			foreach (var pair in map)
+				if (pair.Value is Component c) { Remap(c, map); c.OnCloned(); }
+			copy.name = source.name + "(Clone)";
+			if (position.HasValue) copy.transform.position = position.Value;
+			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
+			AwakeTree(copy);
+			return original is GameObject ? copy : map[original];
+		}
+
+		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
+		{
+			GameObject g = new GameObject(source.name, false);
+			map[source] = g;
+			g.tag = source.tag; g.layer = source.layer; g.pActive = source.pActive;
+			foreach (Component c in source.pComponents)
+			{
+				if (c.pDestroyed) continue;
+				Component k = (Component)c.CloneObject();
+				k.pAwoken = k.pStarted = false;
+				k.Attach(g);
+				map[c] = k;
+				g.pComponents.Add(k);
+				if (k is Transform t)
+				{
+					g.SetTransform(t);
+					t.pChildren = new List<Transform>();
+					t.pParent = null;
+					if (parent != null) t.SetParentRaw(parent);
+				}
+			}
+			foreach (Transform child in source.transform.pChildren.ToArray())
+				if (!child.pDestroyed) CloneTree(child.gameObject, g.transform, map);
+			return g;
+		}
+
+		static void Remap(Component c, Dictionary<Object, Object> map)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.Name == "pParent" || f.Name == "pChildren") continue;
+					object v = f.GetValue(c);
+					if (v is Object o && map.TryGetValue(o, out Object n)) f.SetValue(c, n);
+					else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+					{
+						Array copy = (Array)arr.Clone();
+						for (int i = 0; i < copy.Length; i++)
+							if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object ne)) copy.SetValue(ne, i);
+						f.SetValue(c, copy);
+					}
+				}
+		}
+
+		// ---------- Destroy ----------
+
+		internal static void DestroyLater(Object o, float t) { gDestroys.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
+
+		internal static void DestroyNow(Object o)
+		{
+			if (o.pDestroyed) return;
+			if (o is GameObject g)
+			{
+				foreach (Transform c in g.transform.pChildren.ToArray()) DestroyNow(c.gameObject);
+				g.transform.SetParentRaw(null);
+				foreach (Component c in g.pComponents) { c.pDestroyed = true; StopCoroutines(c as MonoBehaviour); CancelInvokes(c as MonoBehaviour, null); }
+				g.pDestroyed = true;
+			}
+			else if (o is Transform tr) DestroyNow(tr.gameObject);
+			else if (o is Component c)
+			{
+				c.pDestroyed = true;
+				c.gameObject.pComponents.Remove(c);
+				StopCoroutines(c as MonoBehaviour); CancelInvokes(c as MonoBehaviour, null);
+			}
+			else o.pDestroyed = true;
+		}
+
+		// ---------- Coroutines and Invoke ----------
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			Coroutine c = new Coroutine { pOwner = owner };
+			c.pStack.Push(routine);
+			gCoroutines.Add(c);
+			Advance(c);
+			return c;
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner)
+		{
+			if (owner == null) return;
+			foreach (Coroutine c in gCoroutines) if (c.pOwner == owner) c.pDone = true;
+		}
+
+		// runs the coroutine until its next yield
+		static void Advance(Coroutine c)
+		{
+			while (c.pStack.Count > 0)
+			{
+				IEnumerator e = c.pStack.Peek();
+				bool more;
+				try { more = e.MoveNext(); }
+				catch (Exception x) { ReportException(x); c.pDone = true; return; }
+				if (!more) { c.pStack.Pop(); continue; }
+				object y = e.Current;
+				if (y is IEnumerator nested) { c.pStack.Push(nested); continue; }
+				c.pWaitFor = y;
+				if (y is WaitForSeconds w) c.pResumeAt = Time.time + w.pSeconds;
+				return;
+			}
+			c.pDone = true;
+		}
+
+		static void RunCoroutines(bool endOfFrame)
+		{
+			foreach (Coroutine c in gCoroutines.ToArray())
+			{
+				if (c.pDone || c.pOwner.pDestroyed) { c.pDone = true; continue; }
+				object w = c.pWaitFor;
+				bool ready;
+				if (w is WaitForEndOfFrame) ready = endOfFrame;
+				else if (endOfFrame) ready = false;
+				else if (w is WaitForSeconds) ready = Time.time >= c.pResumeAt;
+				else if (w is WWW www) ready = www.isDone;
+				else if (w is Coroutine other) ready = other.pDone;
+				else ready = true;
+				if (ready) Advance(c);
+			}
+			gCoroutines.RemoveAll(c => c.pDone);
+		}
+
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
+		{
+			gInvokes.Add(new Invocation { pOwner = owner, pMethod = method, pAt = Time.time + delay, pRate = rate });
+		}
+		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		{
+			if (owner != null) gInvokes.RemoveAll(i => i.pOwner == owner && (method == null || i.pMethod == method));
+		}
+		internal static bool IsInvoking(MonoBehaviour owner, string method) { return gInvokes.Any(i => i.pOwner == owner && i.pMethod == method); }
+
+		static void RunInvokes()
+		{
+			foreach (Invocation i in gInvokes.ToArray())
+			{
+				if (i.pOwner.pDestroyed) { gInvokes.Remove(i); continue; }
+				if (Time.time + 1e-4f < i.pAt) continue;
+				if (i.pRate < 0) gInvokes.Remove(i); else i.pAt += Math.Max(i.pRate, Time.deltaTime);
+				Call(i.pOwner, i.pMethod);
+			}
+		}
+	}
+}

@@ -1,0 +1,146 @@
+// Stand-in of the Unity engine's immediate-mode GUI: each call is recorded for the frame (kind,
+// rect on screen, text or texture name) so the host can print the screen; buttons, sliders and
+// text areas answer the frame's Event.current.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class GUIStyle
+	{
+		public string name = "";
+		public GUIStyle() { }
+		public GUIStyle(string name) { this.name = name; }
+		public static implicit operator GUIStyle(string name) { return new GUIStyle(name); }
+	}
+
+	public class GUIContent
+	{
+		public string text; public Texture image;
+		public GUIContent(string text) { this.text = text; }
+		public GUIContent(Texture image) { this.image = image; }
+	}
+
+	public class GUISkin : Object
+	{
+		public GUIStyle box = new GUIStyle("box"), button = new GUIStyle("button"), label = new GUIStyle("label"), textArea = new GUIStyle("textarea");
+	}
+
+	/// <summary>One thing GUI drew in a frame, with its rect on the screen.</summary>
+	public struct GuiItem
+	{
+		public string kind; public Rect rect; public string text;
+		public override string ToString() { return string.Format("{0} ({1:0},{2:0},{3:0},{4:0}) {5}", kind, rect.x, rect.y, rect.width, rect.height, text); }
+	}
+
+	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+
+	public static class GUI
+	{
+		public static Color color = Color.white;
+		public static Color backgroundColor = Color.white;
+		public static Color contentColor = Color.white;
+		public static bool enabled = true;
+		public static int depth;
+		static GUISkin gSkin;
+		public static GUISkin skin { get { return gSkin ?? (gSkin = new GUISkin { name = "default" }); } set { gSkin = value; } }
+		public delegate void WindowFunction(int id);
+
+		internal static List<GuiItem> gItems = new List<GuiItem>(), gLast = new List<GuiItem>();
+		static readonly Stack<Vector2> gOffsets = new Stack<Vector2>();
+		static Vector2 gOffset;
+		static string gNextName, gFocus;
+
+		internal static void Reset() { gItems.Clear(); gLast.Clear(); gOffsets.Clear(); gOffset = Vector2.zero; gFocus = null; gSkin = null; color = Color.white; }
+
+		internal static void BeginFrame()
+		{
+			gItems = new List<GuiItem>(); gOffsets.Clear(); gOffset = Vector2.zero;
+			Event e = new Event { mousePosition = new Vector2(Input.gMouse.x, Screen.height - Input.gMouse.y) };
+			if (Input.GetKeyDown(KeyCode.Mouse0)) e.type = EventType.MouseDown;
+			else if (Input.GetKeyUp(KeyCode.Mouse0)) e.type = EventType.MouseUp;
+			else if (Input.gTyped != '\0') { e.type = EventType.KeyDown; e.character = Input.gTyped; e.keyCode = Input.KeyFromName(Input.gTyped.ToString()); }
+			else e.type = EventType.Repaint;
+			Event.current = e;
+		}
+		internal static void EndFrame() { gLast = gItems; }
+		internal static List<GuiItem> LastFrame { get { return gLast; } }
+
+		static void Record(string kind, Rect r, string text)
+		{
+			gItems.Add(new GuiItem { kind = kind, rect = new Rect(r.x + gOffset.x, r.y + gOffset.y, r.width, r.height), text = text });
+		}
+		static string Name(Texture t) { return t == null ? "(none)" : "[" + t.name + "]"; }
+		static bool MouseIn(Rect r) { return Event.current != null && r.Contains(Event.current.mousePosition - gOffset); }
+		static bool Clicked(Rect r) { return enabled && Event.current != null && Event.current.type == EventType.MouseUp && MouseIn(r); }
+		static bool Held(Rect r) { return enabled && Input.GetKey(KeyCode.Mouse0) && MouseIn(r); }
+		static void Push(Vector2 by) { gOffsets.Push(gOffset); gOffset += by; }
+		static void Pop() { if (gOffsets.Count > 0) gOffset = gOffsets.Pop(); }
+
+		public static void Label(Rect r, string text) { Record("label", r, text); }
+		public static void Label(Rect r, string text, GUIStyle style) { Record("label", r, text); }
+		public static void Label(Rect r, Texture image) { Record("label", r, Name(image)); }
+		public static void Box(Rect r, string text) { Record("box", r, text); }
+		public static void Box(Rect r, Texture image) { Record("box", r, Name(image)); }
+		public static void DrawTexture(Rect r, Texture image) { Record("texture", r, Name(image)); }
+		public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { Record("texture", r, Name(image)); }
+		public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alpha) { Record("texture", r, Name(image)); }
+
+		public static bool Button(Rect r, string text) { Record("button", r, text); return Clicked(r); }
+		public static bool Button(Rect r, string text, GUIStyle style) { Record("button", r, text); return Clicked(r); }
+		public static bool Button(Rect r, Texture image) { Record("button", r, Name(image)); return Clicked(r); }
+		public static bool Button(Rect r, Texture image, GUIStyle style) { Record("button", r, Name(image)); return Clicked(r); }
+		public static bool Button(Rect r, GUIContent c) { Record("button", r, c.text ?? Name(c.image)); return Clicked(r); }
+		public static bool RepeatButton(Rect r, string text) { Record("repeatbutton", r, text); return Held(r); }
+		public static bool RepeatButton(Rect r, string text, GUIStyle style) { Record("repeatbutton", r, text); return Held(r); }
+		public static bool RepeatButton(Rect r, Texture image) { Record("repeatbutton", r, Name(image)); return Held(r); }
+		public static bool RepeatButton(Rect r, Texture image, GUIStyle style) { Record("repeatbutton", r, Name(image)); return Held(r); }
+
+		public static void SetNextControlName(string name) { gNextName = name; }
+		public static void FocusControl(string name) { gFocus = name; }
+		public static string GetNameOfFocusedControl() { return gFocus ?? ""; }
+
+		public static string TextArea(Rect r, string text)
+		{
+			string name = gNextName; gNextName = null;
+			Event e = Event.current;
+			if (enabled && e != null && e.type == EventType.KeyDown && (gFocus == null || gFocus == name))
+			{
+				if (e.keyCode == KeyCode.Backspace || e.character == '\b') { if (text.Length > 0) text = text.Substring(0, text.Length - 1); }
+				else if (e.character == '\r' || e.character == '\n') text += "\n";
+				else if (e.character != '\0') text += e.character;
+				e.Use();
+			}
+			Record("textarea", r, text);
+			return text;
+		}
+		public static string TextField(Rect r, string text) { return TextArea(r, text).Replace("\n", ""); }
+
+		public static float HorizontalSlider(Rect r, float value, float left, float right)
+		{
+			if (Held(r) && r.width > 0) value = left + (right - left) * Mathf.Clamp01((Event.current.mousePosition.x - gOffset.x - r.x) / r.width);
+			Record("slider", r, value.ToString("0.###"));
+			return value;
+		}
+
+		public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view) { return BeginScrollView(r, scroll, view, false, false); }
+		public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view, bool alwaysH, bool alwaysV)
+		{
+			Record("scrollview", r, "");
+			Push(new Vector2(r.x - scroll.x, r.y - scroll.y));
+			return scroll;
+		}
+		public static void EndScrollView() { Pop(); }
+
+		public static Rect Window(int id, Rect r, WindowFunction func, string title)
+		{
+			Record("window", r, title);
+			Push(new Vector2(r.x, r.y));
+			func(id);
+			Pop();
+			return r;
+		}
+		public static void DragWindow(Rect r) { }
+		public static void DragWindow() { }
+	}
+}
