@@ -28,13 +28,6 @@ namespace UnityEngine
 	public class BoxCollider : Collider { public Vector3 center = Vector3.zero, size = Vector3.one; }
 	public class SphereCollider : Collider { public float radius = 0.5f; }
 	public class MeshCollider : Collider { public Mesh sharedMesh; }
-	public class CharacterController : Collider
-	{
-		public CollisionFlags collisionFlags { get; private set; }
-		public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
-		public CollisionFlags Move(Vector3 motion) { transform.position += motion; collisionFlags = CollisionFlags.None; return collisionFlags; }
-	}
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;

@@ -1,0 +1,44 @@
+// Stand-in of the Unity engine's Camera (perspective projection from the transform) and Light.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{	public enum LightType { Spot, Directional, Point }
+	public class Light : Behaviour
+	{
+		public Color color = Color.white;
+		public float intensity = 1, range = 10;
+		public LightType type = LightType.Directional;
+	}
+
+	public enum DepthTextureMode { None, Depth }
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+		public Color backgroundColor = Color.black;
+		public float depth;
+		public static Camera main { get { GameObject g = GameObject.FindWithTag("MainCamera"); return g != null ? g.GetComponent<Camera>() : null; } }
+		public static Camera[] allCameras
+		{
+			get
+			{
+				List<Camera> l = new List<Camera>();
+				foreach (Object o in EngineHost.FindAll(typeof(Camera))) if (((Camera)o).enabled) l.Add((Camera)o);
+				return l.ToArray();
+			}
+		}
+		float Focal { get { return Screen.height * 0.5f / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
+		/// <summary>Screen pixels with a bottom-left origin; z is the depth in front of the camera.</summary>
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			float z = Math.Abs(l.z) < 1e-6f ? 1e-6f : l.z;
+			return new Vector3(Screen.width * 0.5f + l.x * Focal / z, Screen.height * 0.5f + l.y * Focal / z, l.z);
+		}
+		public Ray ScreenPointToRay(Vector3 s)
+		{
+			Vector3 d = new Vector3(s.x - Screen.width * 0.5f, s.y - Screen.height * 0.5f, Focal);
+			return new Ray(transform.position, transform.rotation * d);
+		}
+	}
+}
