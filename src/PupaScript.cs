@@ -27,7 +27,7 @@ public class PupaScript : GoodyScript {
                 transform.position = hit.point + new Vector3(0, 5, 0); //The starting height
             }
         }
-        renderer.material.SetTexture("_Main", GameScript.gThis.pMyTexture);
+        renderer.material.SetTexture("_MainTex", GameScript.gThis.pMyTexture);
     }
 
     //This stage is over as soon as its countdown is over then the program switches to its next stage

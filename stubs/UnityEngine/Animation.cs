@@ -46,12 +46,47 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string name) { pStates[name] = new AnimationState { name = name, clip = clip, wrapMode = clip.wrapMode }; }
 		public bool isPlaying { get { return pCurrent != null; } }
 		public bool IsPlaying(string name) { return pCurrent != null && pCurrent.name == name; }
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
+		/// <summary>Makes the state current; a state faded out earlier goes on from its time (only
+		/// a state that ran out starts again).</summary>
+		public void CrossFade(string name)
+		{
+			AnimationState s = this[name];
+			if (s == null) return;
+			if (!s.enabled) s.time = 0;
+			s.enabled = true;
+			pCurrent = s;
+		}
+		public void CrossFade(string name, float fadeLength) { CrossFade(name); }
 		public bool Play(string name) { AnimationState s = this[name]; if (s == null) return false; if (pCurrent != s) { s.time = 0; pCurrent = s; } return true; }
 		public bool Play() { return false; }
 		public void Stop() { pCurrent = null; }
 		public IEnumerator GetEnumerator() { return pStates.Values.GetEnumerator(); }
-		internal static void StepAll() { }
+		// how many times the played time, running from t0 to t1, passes clip time x
+		static int Passes(float t0, float t1, float x, float length, WrapMode mode)
+		{
+			if (mode == WrapMode.Loop) return Cycles(t0, t1, x, length);
+			if (mode == WrapMode.PingPong) return Cycles(t0, t1, x, 2 * length) + (x < length ? Cycles(t0, t1, 2 * length - x, 2 * length) : 0);
+			return t0 < x && x <= t1 ? 1 : 0;
+		}
+		static int Cycles(float t0, float t1, float x, float period) { return (int)(Math.Floor((t1 - x) / period) - Math.Floor((t0 - x) / period)); }
+
+		/// <summary>Each frame: the current state's time advances by its speed, the clip's events
+		/// it passes are sent to the object's behaviours, and a Once state stops at its end.</summary>
+		internal static void StepAll()
+		{
+			foreach (Object o in EngineHost.FindAll(typeof(Animation)))
+			{
+				Animation a = (Animation)o;
+				AnimationState s = a.pCurrent;
+				if (!a.enabled || s == null || s.clip == null) continue;
+				float t0 = s.time, length = Math.Max(s.length, 1e-4f);
+				s.time += Time.deltaTime * s.speed;
+				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : a.wrapMode;
+				foreach (AnimationEvent e in s.clip.pEvents.ToArray())
+					for (int n = Passes(t0, s.time, e.time, length, mode); n > 0; n--) EngineHost.Send(a.gameObject, e.functionName);
+				if ((mode == WrapMode.Once || mode == WrapMode.Default) && s.time >= length) { a.pCurrent = null; s.enabled = false; }
+				else if (mode == WrapMode.ClampForever) s.time = Math.Min(s.time, length);
+			}
+		}
 	}
 }

@@ -20,6 +20,14 @@ namespace UnityEngine
 		public void Play() { isPlaying = clip != null; pStarted = Time.time; }
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip c) { }
-		internal static void StepAll() { }
+		/// <summary>Each frame: a source not looping stops once its clip's length has passed.</summary>
+		internal static void StepAll()
+		{
+			foreach (Object o in EngineHost.FindAll(typeof(AudioSource)))
+			{
+				AudioSource a = (AudioSource)o;
+				if (a.isPlaying && !a.loop && (a.clip == null || a.time >= a.clip.length)) a.isPlaying = false;
+			}
+		}
 	}
 }

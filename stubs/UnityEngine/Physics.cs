@@ -22,33 +22,180 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-		public Rigidbody attachedRigidbody { get { return gameObject.GetComponent<Rigidbody>(); } }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public Rigidbody attachedRigidbody
+		{
+			get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
+		}
+		// the box in the transform's local space: a BoxCollider's centre and size, else a unit cube
+		internal virtual Vector3 BoxCenter { get { return Vector3.zero; } }
+		internal virtual Vector3 BoxSize { get { return Vector3.one; } }
+		/// <summary>The world-aligned box around the (possibly turned) collider box.</summary>
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 c = BoxCenter, e = BoxSize * 0.5f, lo = Vector3.zero, hi = Vector3.zero;
+				for (int i = 0; i < 8; i++)
+				{
+					Vector3 w = transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z));
+					lo = i == 0 ? w : Vector3.Min(lo, w); hi = i == 0 ? w : Vector3.Max(hi, w);
+				}
+				Bounds b = new Bounds(); b.center = (lo + hi) * 0.5f; b.extents = (hi - lo) * 0.5f; return b;
+			}
+		}
+		internal bool Live { get { return enabled && !pDestroyed && gameObject.activeInHierarchy; } }
+
+		// the nearest entry of the ray into the box within maxDistance; a ray starting inside misses
+		internal bool Cast(Vector3 origin, Vector3 dir, float maxDistance, out RaycastHit hit)
+		{
+			hit = new RaycastHit();
+			Vector3 o = transform.InverseTransformPoint(origin), d = transform.InverseTransformPoint(origin + dir) - o;
+			Vector3 lo = BoxCenter - BoxSize * 0.5f, hi = BoxCenter + BoxSize * 0.5f;
+			const float eps = 1e-4f;
+			if (o.x > lo.x + eps && o.x < hi.x - eps && o.y > lo.y + eps && o.y < hi.y - eps && o.z > lo.z + eps && o.z < hi.z - eps) return false;
+			float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
+			int axis = 1; float side = 1;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1e-9f) { if (o[i] < lo[i] - eps || o[i] > hi[i] + eps) return false; continue; }
+				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+				if (t1 > t2) { float k = t1; t1 = t2; t2 = k; }
+				if (t1 > tin) { tin = t1; axis = i; side = d[i] > 0 ? -1 : 1; }
+				tout = Math.Min(tout, t2);
+			}
+			if (tin > tout || tin < -eps || tin > maxDistance) return false;
+			tin = Math.Max(tin, 0);
+			Vector3 n = Vector3.zero; n[axis] = side;
+			Vector3 q = o + d * tin, size = BoxSize;
+			float u = (q.x - lo.x) / size.x, v = (q.y - lo.y) / size.y, w = (q.z - lo.z) / size.z;
+			hit.point = origin + dir * tin;
+			hit.normal = (transform.rotation * n).normalized;
+			hit.distance = tin;
+			hit.collider = this;
+			hit.textureCoord = axis == 0 ? new Vector2(w, v) : axis == 1 ? new Vector2(u, w) : new Vector2(u, v);
+			return true;
+		}
 	}
-	public class BoxCollider : Collider { public Vector3 center = Vector3.zero, size = Vector3.one; }
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero, size = Vector3.one;
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize { get { return size; } }
+	}
 	public class SphereCollider : Collider { public float radius = 0.5f; }
 	public class MeshCollider : Collider { public Mesh sharedMesh; }
+
+	/// <summary>A plain body: forces and torques gathered through the step, gravity, drag, then
+	/// the move; it rests on top of the non-trigger boxes it falls into. Its turning inertia is
+	/// taken as its mass.</summary>
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
 		public float mass = 1, drag, angularDrag = 0.05f;
 		public bool useGravity = true, isKinematic, freezeRotation;
+		internal Vector3 pAccel, pDeltaV, pAngAccel;
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(Vector3 f, ForceMode mode) { }
+		public void AddForce(Vector3 f, ForceMode mode)
+		{
+			switch (mode)
+			{
+				case ForceMode.Force: pAccel += f / mass; break;
+				case ForceMode.Acceleration: pAccel += f; break;
+				case ForceMode.Impulse: pDeltaV += f / mass; break;
+				default: pDeltaV += f; break;
+			}
+		}
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
 		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
-		public void AddTorque(Vector3 t) { }
+		public void AddTorque(Vector3 t) { pAngAccel += t / mass; }
 		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
+
+		internal void Integrate(float dt)
+		{
+			if (!isKinematic)
+			{
+				velocity += (pAccel + (useGravity ? Physics.gravity : Vector3.zero)) * dt + pDeltaV;
+				velocity *= Mathf.Clamp01(1 - drag * dt);
+				angularVelocity = freezeRotation ? Vector3.zero : (angularVelocity + pAngAccel * dt) * Mathf.Clamp01(1 - angularDrag * dt);
+				transform.position += velocity * dt;
+				float w = angularVelocity.magnitude;
+				if (w > 1e-6f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
+			}
+			pAccel = pDeltaV = pAngAccel = Vector3.zero;
+		}
+
+		// the body's own box, or its position as a point
+		internal Bounds Box
+		{
+			get { Collider c = GetComponent<Collider>(); return c != null && c.Live ? c.bounds : new Bounds(transform.position, Vector3.zero); }
+		}
+
+		internal void Rest(List<Collider> colliders)
+		{
+			if (isKinematic || velocity.y > 0) return;
+			foreach (Collider c in colliders)
+			{
+				if (c.isTrigger || c.attachedRigidbody != null) continue;
+				Bounds b = Box, g = c.bounds;
+				if (b.min.x <= g.max.x && b.max.x >= g.min.x && b.min.z <= g.max.z && b.max.z >= g.min.z && b.min.y < g.max.y && b.max.y > g.min.y)
+				{
+					transform.position += new Vector3(0, g.max.y - b.min.y, 0);
+					velocity = new Vector3(velocity.x, 0, velocity.z);
+				}
+			}
+		}
 	}
 
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-		internal static void Step() { }
+		static readonly HashSet<KeyValuePair<Rigidbody, Collider>> gInside = new HashSet<KeyValuePair<Rigidbody, Collider>>();
+
+		internal static List<Collider> Colliders()
+		{
+			List<Collider> l = new List<Collider>();
+			foreach (Object o in EngineHost.FindAll(typeof(Collider))) if (((Collider)o).enabled) l.Add((Collider)o);
+			return l;
+		}
+
+		/// <summary>One physics step after FixedUpdate: bodies move and rest, then trigger
+		/// overlaps that began or ended send OnTriggerEnter/OnTriggerExit to the body's object.</summary>
+		internal static void Step()
+		{
+			List<Collider> colliders = Colliders();
+			List<Rigidbody> bodies = new List<Rigidbody>();
+			foreach (Object o in EngineHost.FindAll(typeof(Rigidbody))) bodies.Add((Rigidbody)o);
+			foreach (Rigidbody r in bodies) { r.Integrate(Time.fixedDeltaTime); r.Rest(colliders); }
+			gInside.RemoveWhere(p => !p.Key.gameObject.activeInHierarchy || p.Key.pDestroyed || !p.Value.Live);
+			foreach (Rigidbody r in bodies)
+				foreach (Collider c in colliders)
+				{
+					if (!c.isTrigger || c.attachedRigidbody == r) continue;
+					Bounds b = r.Box, g = c.bounds;
+					bool overlap = b.min.x <= g.max.x && b.max.x >= g.min.x && b.min.y <= g.max.y && b.max.y >= g.min.y && b.min.z <= g.max.z && b.max.z >= g.min.z;
+					var pair = new KeyValuePair<Rigidbody, Collider>(r, c);
+					if (overlap && gInside.Add(pair)) EngineHost.Send(r.gameObject, "OnTriggerEnter", c);
+					else if (!overlap && gInside.Remove(pair)) EngineHost.Send(r.gameObject, "OnTriggerExit", c);
+				}
+		}
+
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, float.PositiveInfinity); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
+		/// <summary>The nearest box the ray enters within the distance, triggers included; a box
+		/// the ray starts in is passed over.</summary>
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance)
+		{
+			hit = new RaycastHit();
+			Vector3 dir = direction.normalized;
+			bool found = false;
+			foreach (Collider c in Colliders())
+			{
+				RaycastHit h;
+				if (c.Cast(origin, dir, distance, out h) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
+			}
+			return found;
+		}
 		public static Collider[] OverlapSphere(Vector3 center, float radius) { return new Collider[0]; }
 	}
 }
