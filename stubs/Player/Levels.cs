@@ -97,7 +97,7 @@ namespace ButterflyPlayer
 			vHud.pTexUpvote = Art.Blank("upvote");
 			vHud.pLoveTex = Art.Blank("love");
 			vHud.pJoyTex = Art.Blank("joystick");
-			vHud.pOmbionce = new[] { Art.Clip("birdsong", 20), Art.Clip("breeze", 15) };
+			vHud.pOmbionce = new[] { Art.Clip("birdsong", 4), Art.Clip("breeze", 3) };
 
 			foreach (GameObject vObj in gBuilt) vObj.SetActive(true);
 			Object.Instantiate(Resources.Load("Prefabs/PickUpPrefab"), gPickUp, Quaternion.Euler(90, 0, 0));

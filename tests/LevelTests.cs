@@ -1,0 +1,322 @@
+// Jobs of the levels (5-11, 14-18) through the game's scripts in the player's own level scenes
+// and prefabs, and the rules they rest on.
+using System.Collections;
+using System.IO;
+using System.Linq;
+using ButterflyPlayer;
+using ExitGames.Client.Photon;
+using UnityEngine;
+using Xunit;
+
+public class LevelTests
+{
+	/// <summary>Starts the game and enters the level as a room join does (gLevel, "Start game"),
+	/// with a peer not connected to any server.</summary>
+	static StringWriter Enter()
+	{
+		StringWriter output = TestHost.Fresh();
+		EngineHost.LoadScene("splash");
+		if (GameObject.Find("GameScripts") == null)
+		{
+			GameObject g = new GameObject("GameScripts");
+			g.AddComponent<GameScript>(); g.AddComponent<MUSScript>(); g.AddComponent<PHPScript>();
+		}
+		TestHost.Frames(2);
+		MUSScript.SetupMUS();
+		GameScript.gName = "Bob";
+		GameScript.gLevel = "Golden Pond";
+		GameScript.gState = "Start game";
+		TestHost.Frames(3);
+		return output;
+	}
+
+	/// <summary>Puts the player's creature at rest at a place, facing +z.</summary>
+	static Transform Place(Vector3 at)
+	{
+		Transform t = GoodyScript.gThis.transform;
+		t.position = at; t.rotation = Quaternion.identity;
+		if (t.GetComponent<Rigidbody>() != null) t.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		return t;
+	}
+
+	/// <summary>An event from another actor as the peer delivers it.</summary>
+	static void Event(byte code, int sender, Hashtable data)
+	{
+		EventData e = new EventData { Code = code };
+		e[(byte)254] = sender;
+		e[(byte)245] = data;
+		MUSScript.gMUS.OnEvent(e);
+	}
+
+	/// <summary>A position update (WHERE) from another player, as GoodMUS sends it.</summary>
+	static void Where(int sender, string name, Vector3 pos, string type = "butterfly")
+	{
+		Hashtable h = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), pos, "pos"), Quaternion.identity, "rot");
+		h.Add("name", name); h.Add("age", "100"); h.Add("upv", "0"); h.Add("anim", "idle"); h.Add("type", type);
+		Event(19, sender, h);
+	}
+
+	static GuiItem Drawn(string kind, string text, float minY = 0)
+	{
+		return EngineHost.ScreenItems().First(i => i.kind == kind && i.text.Contains(text) && i.rect.y >= minY);
+	}
+
+	static void Press(KeyCode key)
+	{
+		EngineHost.SetKey(key, true); EngineHost.Step(); EngineHost.SetKey(key, false); EngineHost.Step();
+	}
+
+	[Fact]
+	public void RemotePlayerJoinsGlidesChangesFormTeleportsAndExits()
+	{
+		Enter();
+		Where(2, "Alice", new Vector3(330, 5, 100));
+		TestHost.Frames(1);
+		Assert.Equal("Alice has joined ", GoodyScript.gFeedback[0]);
+		Assert.IsType<BaddyButterflyScript>(BaddyScript.FindBaddy(2));
+		Where(2, "Alice", new Vector3(340, 5, 100));
+		TestHost.Frames(2);
+		float x = BaddyScript.FindBaddy(2).transform.position.x;
+		Assert.InRange(x, 330.5f, 339.5f);
+		Where(2, "Alice", new Vector3(340, 5, 100), "caterpillar");
+		TestHost.Frames(1);
+		Assert.IsType<BaddyCaterpillarScript>(BaddyScript.FindBaddy(2));
+		Hashtable tele = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(10, 5, 20), "p"), Quaternion.identity, "r");
+		Event(28, 2, tele);
+		Assert.Equal(new Vector3(10, 5, 20), BaddyScript.FindBaddy(2).transform.position);
+		Event(254, 2, new Hashtable());
+		TestHost.Frames(1);
+		Assert.Equal("Alice exits", GoodyScript.gFeedback[0]);
+		Assert.Null(BaddyScript.FindBaddy(2));
+		Assert.Null(GameObject.Find("BaddyCaterpillarPrefab(Clone)"));
+	}
+
+	[Fact]
+	public void ChatOpensWithTAndSendsTypedLineOnReturn()
+	{
+		Enter();
+		Press(KeyCode.T);
+		Assert.True(GoodyScript.gTalkTog);
+		foreach (char c in "hi all\n") { EngineHost.Type(c); EngineHost.Step(); }
+		Assert.False(GoodyScript.gTalkTog);
+		Assert.Equal("Bob> hi all", GoodyScript.gFeedback[0]);
+		Event(17, 2, new Hashtable { { "talk", "Alice> hello" }, { "team", "1;1;1" } });
+		Assert.Equal("Alice> hello", GoodyScript.gFeedback[0]);
+	}
+
+	[Fact]
+	public void UpvoteButtonNearARemoteButterflyAndUpvotesReceived()
+	{
+		Enter();
+		Place(new Vector3(320, 0.3f, 100));
+		Where(2, "Alice", new Vector3(320, 2, 115));
+		TestHost.Frames(150);
+		Rect r = Drawn("button", "upvote", 100).rect;
+		EngineHost.SetMouse(r.x + 5, r.y + 5);
+		Press(KeyCode.Mouse0);
+		Assert.Equal("You upvoted Alice", GoodyScript.gFeedback[0]);
+		Assert.InRange(BaddyScript.FindBaddy(2).pUpvoteTimer, 59, 60);
+		TestHost.Frames(1);
+		Assert.DoesNotContain(EngineHost.ScreenItems(), i => i.kind == "button" && i.text.Contains("upvote") && i.rect.y > 100);
+		Event(26, 2, new Hashtable { { "id", GameScript.gID } });
+		Assert.Equal(1, GoodyScript.gUpvotes);
+		Assert.Equal("Alice just upvoted you :)", GoodyScript.gFeedback[0]);
+		r = Drawn("repeatbutton", "upvote").rect;
+		EngineHost.SetMouse(r.x + 5, r.y + 5);
+		EngineHost.SetKey(KeyCode.Mouse0, true); TestHost.Frames(2);
+		Assert.Contains(EngineHost.ScreenItems(), i => i.text == "Most Upvotes");
+	}
+
+	[Fact]
+	public void LoveFromARemoteButterflyMixesWingsAndMakesACaterpillar()
+	{
+		Enter();
+		Where(2, "Alice", new Vector3(320, 2, 115));
+		BaddyScript alice = BaddyScript.FindBaddy(2);
+		for (int i = 0; i < 200 && alice.renderer.material.mainTexture.name != "remote wings"; i++) TestHost.Frames(1);
+		Event(30, 2, new Hashtable { { "id", GameScript.gID }, { "bb", "" } });
+		Color mixed = GameScript.gThis.pMyFinaltexture.GetPixel(5, 5);
+		Color[] modes = { new Color(0.5f, 0.5f, 1, 1), new Color(1, 1, 2, 2), new Color(1, 1, 0, 0), new Color(0, 0, 1, 1) };
+		Assert.Contains(mixed, modes);
+		Assert.Equal("You have made a catepillar with Alice", GoodyScript.gFeedback[0]);
+		TestHost.Frames(2);
+		Assert.Equal("caterpillar", GameScript.gModus);
+		Assert.NotNull(GameObject.Find("CaterpillarPrefab(Clone)"));
+		Assert.Null(GameObject.Find("GoodyButterfly"));
+	}
+
+	[Fact]
+	public void PickUpPopsNearThePlayerAndComesBackAfterSixSeconds()
+	{
+		Enter();
+		PickUpScript pick = (PickUpScript)PickUpScript.gPickUps[0];
+		Assert.Equal(Levels.gPickUp.x, pick.transform.position.x, 3);
+		Assert.Equal(4, pick.transform.position.y, 3);
+		Place(pick.transform.position + new Vector3(0, -3.7f, -5));
+		TestHost.Frames(1);
+		Place(new Vector3(100, 0.3f, 100));
+		TestHost.Frames(150);
+		Assert.False(pick.pIcon.renderer.enabled);
+		TestHost.Frames(160);
+		Assert.True(pick.pIcon.renderer.enabled);
+		Assert.Equal(Levels.gPickUp.x, pick.transform.position.x, 3);
+	}
+
+	[Fact]
+	public void HeldWFliesTheButterflyForwardUntilItLandsAndWalks()
+	{
+		Enter();
+		Transform t = Place(new Vector3(320, 40, 100));
+		EngineHost.SetKey(KeyCode.W, true);
+		TestHost.Frames(50);
+		Assert.True(GoodyScript.gButterfly.pFlying);
+		Assert.True(t.position.z > 110);
+		for (int i = 0; i < 500 && GoodyScript.gButterfly.pFlying; i++) TestHost.Frames(1);
+		Assert.False(GoodyScript.gButterfly.pFlying);
+		float z = t.position.z;
+		TestHost.Frames(50);
+		Assert.False(GoodyScript.gButterfly.pFlying);
+		Assert.True(t.position.z > z + 10);
+		Assert.Equal(0.3f, t.position.y, 1);
+		Assert.InRange((Camera.main.transform.position - t.position).magnitude, 10, 40);
+		Place(new Vector3(320, 0.3f, 639.9f));
+		TestHost.Frames(2);
+		Assert.InRange(t.position.z, 0, 1);
+	}
+
+	[Fact]
+	public void ButterflyInAFlowersNectarDrinksAndTheHudBarGrows()
+	{
+		Enter();
+		Place(Levels.gFlowers[0] + new Vector3(0, 1.3f, 0));
+		TestHost.Frames(100);
+		ButterflyScript b = GoodyScript.gButterfly;
+		Assert.NotNull(b.pFlowerScript);
+		Assert.InRange(b.pNectar, 9, 10.1f);
+		Assert.True(b.audio.isPlaying);
+		Assert.True(b.audio.pitch > 0.7f);
+		Assert.True(EngineHost.ScreenItems().Single(i => i.rect.x == 65 && i.rect.y == 28).rect.width > 10);
+	}
+
+	[Fact]
+	public void CaterpillarCrawlsChompsTheLeafAndTurnsIntoAButterflyWhenFull()
+	{
+		Enter();
+		Place(Levels.gFlowers[0] + new Vector3(0, 0.3f, -3.5f));
+		GoodyScript.ChangeModus("caterpillar");
+		TestHost.Frames(3);
+		CatepillarScript c = GoodyScript.gCaterpillar;
+		Assert.Equal("caterpillar", GameScript.gModus);
+		EngineHost.SetKey(KeyCode.W, true);
+		TestHost.Frames(40);
+		Assert.True(c.pLeaf > 0.5f);
+		Assert.NotNull(GameObject.Find("MunchHolePrefab(Clone)"));
+		Transform[] parts = c.GetComponentsInChildren<Transform>();
+		Assert.True(parts.Last().position.z < c.transform.position.z - 1);
+		c.pLeaf = c.pMaxLeaf;
+		TestHost.Frames(20);
+		Assert.Equal("butterfly", GameScript.gModus);
+	}
+
+	[Fact]
+	public void PupaWearsThePlayersWingsAndTurnsIntoAButterflyAfterTwentySeconds()
+	{
+		Enter();
+		GoodyScript.ChangeModus("pupa");
+		TestHost.Frames(2);
+		Assert.Equal("pupa", GameScript.gModus);
+		Assert.Same(GameScript.gThis.pMyTexture, GoodyScript.gThis.renderer.material.mainTexture);
+		TestHost.Frames(990);
+		Assert.Equal("pupa", GameScript.gModus);
+		TestHost.Frames(20);
+		Assert.Equal("butterfly", GameScript.gModus);
+	}
+
+	[Fact]
+	public void UnderWaterControlsStopAndAfterSixSecondsThePlayerRespawns()
+	{
+		Enter();
+		GoodyScript.gUpvotes = 3;
+		Place(new Vector3(100, -29.7f, 540));
+		EngineHost.SetKey(KeyCode.W, true);
+		TestHost.Frames(2);
+		Assert.True(SeaScript.gGoodyUnderWater);
+		Assert.False(GoodyScript.gFwds);
+		TestHost.Frames(290);
+		Assert.Equal(3, GoodyScript.gUpvotes);
+		TestHost.Frames(15);
+		Assert.Equal(0, GoodyScript.gUpvotes);
+		Assert.Equal(20.3f, GoodyScript.gThis.transform.position.y, 0);
+		Assert.False(SeaScript.gGoodyUnderWater);
+	}
+
+	[Fact]
+	public void EscapeLeavesTheLevelForTheTitles()
+	{
+		Enter();
+		Press(KeyCode.Escape);
+		Assert.Equal("titles", Application.loadedLevelName);
+		Assert.True(GoodyScript.gThis == null);
+	}
+
+	[Fact]
+	public void HudLoopsAmbientClipsAndTagsRemotePlayersInView()
+	{
+		Enter();
+		AudioSource ambient = GameObject.Find("GUI").audio;
+		Assert.True(ambient.isPlaying);
+		TestHost.Frames((int)(ambient.clip.length / 0.02f) + 2);
+		Assert.True(ambient.isPlaying);
+		Assert.InRange(ambient.time, 0, 0.1f);
+		Place(new Vector3(320, 0.3f, 100));
+		Where(2, "Alice", new Vector3(320, 2, 130));
+		Where(3, "Carol", new Vector3(320, 2, 20));
+		TestHost.Frames(150);
+		Assert.Contains(EngineHost.ScreenItems(), i => i.kind == "label" && i.text == "Alice");
+		Assert.DoesNotContain(EngineHost.ScreenItems(), i => i.kind == "label" && i.text == "Carol");
+	}
+
+	[Fact]
+	public void FeedbackKeepsEightLinesTheOldestFading()
+	{
+		Enter();
+		for (int i = 1; i <= 9; i++) GoodyScript.Feedback("line " + i, Color.white, -1);
+		Assert.Equal(8, GoodyScript.gFeedback.Length);
+		Assert.Equal("line 9", GoodyScript.gFeedback[0]);
+		Assert.Equal("line 2", GoodyScript.gFeedback[7]);
+		Assert.Equal(new[] { 1, 1, 1, 1, 1, 0.8f, 0.4f, 0.2f }, GoodyScript.gFeedbackColor.Select(c => c.a));
+	}
+
+	[Fact]
+	public void TileWrapsAPositionPastAnEdgeOnce()
+	{
+		Enter();
+		Assert.Equal(new Vector3(10, 0, 630), GameTile.Tile(new Vector3(650, 0, -10)));
+		Assert.Equal(new Vector3(660, 0, 5), GameTile.Tile(new Vector3(1300, 0, 5)));
+		Assert.Equal(new Vector3(640, 0, 0), GameTile.Tile(new Vector3(640, 0, 0)));
+	}
+
+	[Fact]
+	public void ButterflyWalksWithinFiveUnitsOfASurfaceAndFliesBeyond()
+	{
+		Enter();
+		ButterflyScript b = GoodyScript.gButterfly;
+		Place(new Vector3(320, 4.5f, 100));
+		TestHost.Frames(1);
+		Assert.False(b.pFlying);
+		Place(new Vector3(320, 5.5f, 100));
+		TestHost.Frames(1);
+		Assert.True(b.pFlying);
+	}
+
+	[Fact]
+	public void RemotePlayerSilentPastFiveSecondsIsRemoved()
+	{
+		Enter();
+		Where(2, "Alice", new Vector3(330, 5, 100));
+		TestHost.Frames(240);
+		Assert.NotNull(BaddyScript.FindBaddy(2));
+		TestHost.Frames(20);
+		Assert.Null(BaddyScript.FindBaddy(2));
+	}
+}
