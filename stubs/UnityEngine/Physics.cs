@@ -150,6 +150,7 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static readonly HashSet<KeyValuePair<Rigidbody, Collider>> gInside = new HashSet<KeyValuePair<Rigidbody, Collider>>();
+		static GameObject gMouseDownOn;
 
 		internal static List<Collider> Colliders()
 		{
@@ -177,6 +178,22 @@ namespace UnityEngine
 					if (overlap && gInside.Add(pair)) EngineHost.Send(r.gameObject, "OnTriggerEnter", c);
 					else if (!overlap && gInside.Remove(pair)) EngineHost.Send(r.gameObject, "OnTriggerExit", c);
 				}
+			Mouse();
+		}
+
+		// the object under the mouse when Mouse0 went down (its body's, if it has one) gets
+		// OnMouseUp when the button is released
+		static void Mouse()
+		{
+			RaycastHit hit;
+			if (Input.GetMouseButtonDown(0))
+				gMouseDownOn = Camera.main != null && Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit)
+					? (hit.rigidbody != null ? hit.rigidbody.gameObject : hit.collider.gameObject) : null;
+			if (Input.GetMouseButtonUp(0) && gMouseDownOn != null)
+			{
+				if (gMouseDownOn.activeInHierarchy) EngineHost.Send(gMouseDownOn, "OnMouseUp");
+				gMouseDownOn = null;
+			}
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity); }
