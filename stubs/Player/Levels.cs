@@ -87,11 +87,9 @@ namespace ButterflyPlayer
 			vGui.AddComponent<AudioSource>();
 			GUIScript vHud = vGui.AddComponent<GUIScript>();
 			vHud.pTexBar = Art.Blank("bar");
-			vHud.pTexBarRainbow = Art.Blank("bar rainbow");
 			vHud.pTexBarBk = Art.Blank("bar back");
 			vHud.pTexNectar = Art.Blank("nectar");
 			vHud.pTexLeaf = Art.Blank("leaf");
-			vHud.pTexWater = Art.Blank("water");
 			vHud.pTickTex = Art.Blank("tick");
 			vHud.pCrossTex = Art.Blank("cross");
 			vHud.pTexUpvote = Art.Blank("upvote");

@@ -131,14 +131,17 @@ namespace ButterflyPlayer
 			return vObj;
 		}
 
+		/// <summary>The picture a remote creature wears when its own cannot be fetched.</summary>
+		static Texture2D RemoteWings()
+		{
+			return Art.Blank("remote wings", gWingSize, gWingSize, Color.blue);
+		}
+
 		static GameObject BaddyButterfly()
 		{
 			GameObject vObj = Wings("BaddyButterflyPrefab", Color.white);
 			Animations(vObj);
-			BaddyButterflyScript vBaddy = vObj.AddComponent<BaddyButterflyScript>();
-			vBaddy.pAudioJump = Art.Clip("jump", 0.5f);
-			vBaddy.pAudioUberUp = Art.Clip("uber up", 0.5f);
-			vBaddy.pTexture = Art.Blank("remote wings", gWingSize, gWingSize, Color.blue);
+			vObj.AddComponent<BaddyButterflyScript>().pTexture = RemoteWings();
 			return vObj;
 		}
 
@@ -148,9 +151,7 @@ namespace ButterflyPlayer
 			vObj.AddComponent<AudioSource>();
 			BaddyCaterpillarScript vBaddy = vObj.AddComponent<BaddyCaterpillarScript>();
 			vBaddy.pChompSounds = Chomps();
-			vBaddy.pAudioJump = Art.Clip("jump", 0.5f);
-			vBaddy.pAudioUberUp = Art.Clip("uber up", 0.5f);
-			vBaddy.pTexture = Art.Blank("remote wings", gWingSize, gWingSize, Color.blue);
+			vBaddy.pTexture = RemoteWings();
 			return vObj;
 		}
 
@@ -158,16 +159,14 @@ namespace ButterflyPlayer
 		{
 			GameObject vObj = Shape("BaddyPupaPrefab", "butterfly", Color.white);
 			Animations(vObj);
-			vObj.AddComponent<BaddyPupaScript>().pTexture = Art.Blank("remote wings", gWingSize, gWingSize, Color.blue);
+			vObj.AddComponent<BaddyPupaScript>().pTexture = RemoteWings();
 			return vObj;
 		}
 
 		static GameObject PickUp()
 		{
 			GameObject vObj = new GameObject("PickUpPrefab");
-			PickUpScript vPick = vObj.AddComponent<PickUpScript>();
-			vPick.pAudioPickup = Art.Clip("pickup", 0.8f);
-			vPick.pAudioUberthon = Art.Clip("uberthon", 2);
+			vObj.AddComponent<PickUpScript>().pAudioPickup = Art.Clip("pickup", 0.8f);
 			vObj.transform.localScale = new Vector3(3, 3, 3);
 			Shape("icon", "icon", Color.yellow).transform.parent = vObj.transform;
 			return vObj;
