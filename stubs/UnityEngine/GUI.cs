@@ -30,7 +30,7 @@ namespace UnityEngine
 	public struct GuiItem
 	{
 		public string kind; public Rect rect; public string text;
-		public override string ToString() { return string.Format("{0} ({1:0},{2:0},{3:0},{4:0}) {5}", kind, rect.x, rect.y, rect.width, rect.height, text); }
+		public override string ToString() { return string.Format("{0} ({1:0},{2:0},{3:0},{4:0}) {5}", kind, rect.x, rect.y, rect.width, rect.height, text == null ? null : text.Replace("\n", "\\n")); }
 	}
 
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
@@ -51,7 +51,7 @@ namespace UnityEngine
 		static Vector2 gOffset;
 		static string gNextName, gFocus;
 
-		internal static void Reset() { gItems.Clear(); gLast.Clear(); gOffsets.Clear(); gOffset = Vector2.zero; gFocus = null; gSkin = null; color = Color.white; }
+		internal static void Reset() { gItems.Clear(); gLast.Clear(); gOffsets.Clear(); gOffset = Vector2.zero; gFocus = null; gSkin = null; color = Color.white; enabled = true; }
 
 		internal static void BeginFrame()
 		{
@@ -60,6 +60,7 @@ namespace UnityEngine
 			if (Input.GetKeyDown(KeyCode.Mouse0)) e.type = EventType.MouseDown;
 			else if (Input.GetKeyUp(KeyCode.Mouse0)) e.type = EventType.MouseUp;
 			else if (Input.gTyped != '\0') { e.type = EventType.KeyDown; e.character = Input.gTyped; e.keyCode = Input.KeyFromName(Input.gTyped.ToString()); }
+			else if (Input.GetKeyDown(KeyCode.Backspace)) { e.type = EventType.KeyDown; e.keyCode = KeyCode.Backspace; }
 			else e.type = EventType.Repaint;
 			Event.current = e;
 		}
@@ -71,11 +72,13 @@ namespace UnityEngine
 			gItems.Add(new GuiItem { kind = kind, rect = new Rect(r.x + gOffset.x, r.y + gOffset.y, r.width, r.height), text = text });
 		}
 		static string Name(Texture t) { return t == null ? "(none)" : "[" + t.name + "]"; }
-		static bool MouseIn(Rect r) { return Event.current != null && r.Contains(Event.current.mousePosition - gOffset); }
+		static bool MouseIn(Rect r) { return Event.current != null && r.Contains(Event.current.mousePosition); }
 		static bool Clicked(Rect r) { return enabled && Event.current != null && Event.current.type == EventType.MouseUp && MouseIn(r); }
 		static bool Held(Rect r) { return enabled && Input.GetKey(KeyCode.Mouse0) && MouseIn(r); }
-		static void Push(Vector2 by) { gOffsets.Push(gOffset); gOffset += by; }
-		static void Pop() { if (gOffsets.Count > 0) gOffset = gOffsets.Pop(); }
+		// a group (scroll view, window) moves the origin of rects and of the event's mouse position
+		static void Push(Vector2 by) { gOffsets.Push(gOffset); Move(by); }
+		static void Pop() { if (gOffsets.Count > 0) Move(gOffsets.Pop() - gOffset); }
+		static void Move(Vector2 by) { gOffset += by; if (Event.current != null) Event.current.mousePosition -= by; }
 
 		public static void Label(Rect r, string text) { Record("label", r, text); }
 		public static void Label(Rect r, string text, GUIStyle style) { Record("label", r, text); }
@@ -118,7 +121,7 @@ namespace UnityEngine
 
 		public static float HorizontalSlider(Rect r, float value, float left, float right)
 		{
-			if (Held(r) && r.width > 0) value = left + (right - left) * Mathf.Clamp01((Event.current.mousePosition.x - gOffset.x - r.x) / r.width);
+			if (Held(r) && r.width > 0) value = left + (right - left) * Mathf.Clamp01((Event.current.mousePosition.x - r.x) / r.width);
 			Record("slider", r, value.ToString("0.###"));
 			return value;
 		}

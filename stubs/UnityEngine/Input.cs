@@ -31,12 +31,13 @@ namespace UnityEngine
 		static HashSet<KeyCode> gPrevious = new HashSet<KeyCode>();
 		internal static Dictionary<string, float> gAxes = new Dictionary<string, float>();
 		internal static char gTyped;
-		internal static Vector3 gMouse;
+		internal static Vector3 gMouse, gMouseLast, gMouseDelta;
 		internal static Touch[] gTouches = new Touch[0];
 
-		internal static void Reset() { gHeld.Clear(); gDown.Clear(); gUp.Clear(); gPrevious.Clear(); gAxes.Clear(); gTyped = '\0'; gTouches = new Touch[0]; }
+		internal static void Reset() { gHeld.Clear(); gDown.Clear(); gUp.Clear(); gPrevious.Clear(); gAxes.Clear(); gTyped = '\0'; gTouches = new Touch[0]; gMouse = gMouseLast = gMouseDelta = Vector3.zero; }
 		internal static void BeginFrame()
 		{
+			gMouseDelta = gMouse - gMouseLast; gMouseLast = gMouse;
 			gDown = new HashSet<KeyCode>(gHeld); gDown.ExceptWith(gPrevious);
 			gUp = new HashSet<KeyCode>(gPrevious); gUp.ExceptWith(gHeld);
 		}
@@ -56,11 +57,14 @@ namespace UnityEngine
 				case "tab": return KeyCode.Tab;
 				case "left shift": return KeyCode.LeftShift;
 				case "right shift": return KeyCode.RightShift;
+				case " ": return KeyCode.Space;
+				case "\n": case "\r": return KeyCode.Return;
+				case "\b": return KeyCode.Backspace;
 			}
 			if (name.Length == 1 && char.IsLetter(name[0])) return (KeyCode)char.ToLowerInvariant(name[0]);
 			if (name.Length == 1 && char.IsDigit(name[0])) return (KeyCode)name[0];
 			KeyCode k;
-			return Enum.TryParse(name, true, out k) ? k : KeyCode.None;
+			return Enum.TryParse(name, true, out k) && Enum.IsDefined(k) && !char.IsDigit(name[0]) ? k : KeyCode.None;
 		}
 
 		public static bool GetKey(KeyCode k) { return gHeld.Contains(k); }
@@ -78,6 +82,9 @@ namespace UnityEngine
 			if (gAxes.TryGetValue(axis, out v)) return v;
 			if (axis == "Horizontal") return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0);
 			if (axis == "Vertical") return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1 : 0);
+			// the mouse axes are its movement since the last frame, a tenth per pixel
+			if (axis == "Mouse X") return gMouseDelta.x * 0.1f;
+			if (axis == "Mouse Y") return gMouseDelta.y * 0.1f;
 			return 0;
 		}
 		public static float GetAxis(string axis) { return GetAxisRaw(axis); }
