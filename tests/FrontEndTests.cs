@@ -1,0 +1,102 @@
+// Jobs of the front end: the title menu (1), the name entry up to the connect (2), the intro
+// butterfly (23), and HUDFPS with GUISpeedTestScript (42), through the player's own scenes.
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class FrontEndTests : IDisposable
+{
+	// Screen and quality are engine-wide; put them back for the tests that follow
+	public void Dispose() { Screen.SetResolution(1024, 768, false); QualitySettings.SetQualityLevel(3); }
+
+	/// <summary>Starts as the player does: the splash scene, which goes on to the titles.</summary>
+	static void Start() { EngineHost.LoadScene("splash"); TestHost.Frames(3); }
+
+	/// <summary>Clicks a menu button and waits until the menu it leads to is laid out.</summary>
+	static void Pick(string text) { TestHost.Click(text); TestHost.Frames(2); }
+
+	/// <summary>Presses a key for a frame, typing its character, then releases it for a frame.</summary>
+	static void Press(KeyCode key, char typed)
+	{
+		EngineHost.SetKey(key, true); EngineHost.Type(typed); EngineHost.Step();
+		EngineHost.SetKey(key, false); EngineHost.Step();
+	}
+
+	static void Type(string text) { foreach (char c in text) Press(EngineHost.KeyFromName(c.ToString()), c); }
+
+	static string Field() { return EngineHost.ScreenItems().Single(i => i.kind == "textarea").text; }
+
+	[Fact]
+	public void TitleMenuLeadsToHelpOptionsAndTheMakersPage()
+	{
+		var output = TestHost.Fresh();
+		Start();
+		TestHost.Click("MELVATRO"); TestHost.Click("MELVATRO");
+		Assert.Equal(2, Regex.Matches(output.ToString(), @"\[open\] http://www\.melvatro\.example/").Count);
+		Pick("INSTRUCTIONS");
+		TestHost.Item("ARROW KEYS to FLY/WALK");
+		Pick("BACK"); Pick("OPTIONS"); Pick("RESOLUTION"); Pick("800x600");
+		Assert.Equal(800, Screen.width); Assert.Equal(600, Screen.height);
+		Pick("QUALITY"); Pick("1 Star");
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Pick("BACK");
+		Assert.Equal("Splash", GameScript.gState);
+		TestHost.Item("INSTRUCTIONS");
+	}
+
+	[Fact]
+	public void NameEntryFiltersChecksSavesAndPreloadsTheName()
+	{
+		TestHost.Fresh();
+		Start();
+		Pick("PLAY");
+		Type("B"); Pick("PLAY");
+		Assert.Equal("Choose name", GameScript.gState);
+		Type("ob!7");
+		Assert.Equal("Bob7", Field());
+		Type("sexsexsexsex");
+		Assert.Equal("Bob7sexsexsexse", Field());
+		TestHost.Click("PLAY"); TestHost.Frames(1);
+		Assert.Equal("rudeness is banned", Field());
+		Assert.Equal("Choose name", GameScript.gState);
+		for (int n = 0; n < 15; n++) Press(KeyCode.Backspace, '\0');
+		Type("Bob7\n");
+		Assert.Equal("Waiting", GameScript.gState);
+		Assert.Equal("Bob7", PlayerPrefs.GetString("ButterflyName"));
+
+		EngineHost.Quit();
+		string prefs = PlayerPrefs.path;
+		TestHost.Fresh();
+		PlayerPrefs.path = prefs;
+		Start();
+		Pick("PLAY");
+		Assert.Equal("Bob7", Field());
+	}
+
+	[Fact]
+	public void IntroButterflyGetsItsOwnIdleSpeed()
+	{
+		TestHost.Fresh();
+		Start();
+		float speed = GameObject.Find("IntroButterfly").animation["idle"].speed;
+		Assert.InRange(speed, 0.1f, 2f);
+		Assert.NotEqual(1f, speed);
+	}
+
+	[Fact]
+	public void FpsTextAndSpeedTestCountersShow()
+	{
+		TestHost.Fresh();
+		HUDFPS.format = null;
+		Start();
+		new GameObject("SpeedTest").AddComponent<GUISpeedTestScript>();
+		TestHost.Frames(30);
+		Assert.Equal("50.00 FPS", HUDFPS.format);
+		var texts = EngineHost.ScreenItems().Select(i => i.text).ToList();
+		Assert.Contains("Update:30", texts);
+		Assert.Contains("GUI:30", texts);
+		Assert.Contains("FixedUpdate:30", texts);
+	}
+}
