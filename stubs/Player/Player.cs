@@ -74,11 +74,10 @@ namespace ButterflyPlayer
 					foreach (GuiItem vItem in EngineHost.ScreenItems()) Console.WriteLine(vItem);
 					break;
 				case "scene":
-					foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+					foreach (GameObject vObject in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
 					{
-						GameObject g = (GameObject)o;
-						Vector3 p = g.transform.position;
-						Console.WriteLine("{0} [{1}] ({2:0.##}, {3:0.##}, {4:0.##})", g.name, g.tag, p.x, p.y, p.z);
+						Vector3 vPos = vObject.transform.position;
+						Console.WriteLine("{0} [{1}] ({2:0.##}, {3:0.##}, {4:0.##})", vObject.name, vObject.tag, vPos.x, vPos.y, vPos.z);
 					}
 					break;
 				case "pause": EngineHost.Pause(true); break;
@@ -88,9 +87,9 @@ namespace ButterflyPlayer
 
 		static KeyCode Key(string nName)
 		{
-			KeyCode k = EngineHost.KeyFromName(nName);
-			if (k == KeyCode.None) throw new FormatException();
-			return k;
+			KeyCode vKey = EngineHost.KeyFromName(nName);
+			if (vKey == KeyCode.None) throw new FormatException();
+			return vKey;
 		}
 
 		static void SetKey(string nName, bool nHeld) { EngineHost.SetKey(Key(nName), nHeld); }
@@ -99,9 +98,9 @@ namespace ButterflyPlayer
 		static char Typed(string nName)
 		{
 			if (nName.Length == 1 && char.IsLetterOrDigit(nName[0])) return nName[0];
-			KeyCode k = Key(nName);
-			if (k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 || k == KeyCode.Space) return (char)k;
-			return k == KeyCode.Return ? '\n' : '\0';
+			KeyCode vKey = Key(nName);
+			if (vKey >= KeyCode.A && vKey <= KeyCode.Z || vKey >= KeyCode.Alpha0 && vKey <= KeyCode.Alpha9 || vKey == KeyCode.Space) return (char)vKey;
+			return vKey == KeyCode.Return ? '\n' : '\0';
 		}
 
 		/// <summary>Holds the key for one frame (typing the character), then releases it for one.</summary>
