@@ -11,7 +11,7 @@ using Hashtable = System.Collections.Hashtable;
 public class MUSScript : MonoBehaviour, IPhotonPeerListener
 {
     // Photon
-    public const string pServer = "203.0.113.10:5055";
+    public static string pServer = "127.0.0.1:5055";
     const int pMaxPlayers = 20;
     const int pMaxRooms = 40;
     public const string LobbyForGame = "Butterfly_lobby";
@@ -731,7 +731,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
     {
         SetupMUS();
 
-        Peer.Connect("203.0.113.11:5055", "LiteLobby");
+        Peer.Connect(pServer, "LiteLobby");
 
         STATE_CURRENT = "connecting";
     }

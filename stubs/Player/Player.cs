@@ -13,6 +13,7 @@ namespace ButterflyPlayer
 			Titles.Register();
 			Prefabs.Register();
 			Levels.Register();
+			MUSScript.pServer = photon;
 		}
 
 		public static int Main(string[] args)
