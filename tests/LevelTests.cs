@@ -16,11 +16,6 @@ public class LevelTests
 	{
 		StringWriter output = TestHost.Fresh();
 		EngineHost.LoadScene("splash");
-		if (GameObject.Find("GameScripts") == null)
-		{
-			GameObject g = new GameObject("GameScripts");
-			g.AddComponent<GameScript>(); g.AddComponent<MUSScript>(); g.AddComponent<PHPScript>();
-		}
 		TestHost.Frames(2);
 		MUSScript.SetupMUS();
 		GameScript.gName = "Bob";
