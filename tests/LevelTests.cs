@@ -1,9 +1,14 @@
 // Jobs of the levels (5-11, 14-18) through the game's scripts in the player's own level scenes
 // and prefabs, and the rules they rest on.
+using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using ButterflyPlayer;
+using ButterflyServers;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
@@ -61,42 +66,108 @@ public class LevelTests
 		EngineHost.SetKey(key, true); EngineHost.Step(); EngineHost.SetKey(key, false); EngineHost.Step();
 	}
 
-	[Fact]
-	public void RemotePlayerJoinsGlidesChangesFormTeleportsAndExits()
+	/// <summary>Another player outside the game: a raw peer in the same room, keeping what reaches it.</summary>
+	class Remote : IPhotonPeerListener
 	{
-		Enter();
-		Where(2, "Alice", new Vector3(330, 5, 100));
-		TestHost.Frames(1);
-		Assert.Equal("Alice has joined ", GoodyScript.gFeedback[0]);
-		Assert.IsType<BaddyButterflyScript>(BaddyScript.FindBaddy(2));
-		Where(2, "Alice", new Vector3(340, 5, 100));
+		public LiteLobbyPeer pPeer;
+		public int pNumber;
+		public List<EventData> pEvents = new List<EventData>();
+		public Remote() { pPeer = new LiteLobbyPeer(this); }
+		public void DebugReturn(DebugLevel level, string message) { }
+		public void OnOperationResponse(OperationResponse r) { if (r.OperationCode == 255) pNumber = (int)r[254]; }
+		public void OnStatusChanged(StatusCode s) { }
+		public void OnEvent(EventData e) { pEvents.Add(e); }
+	}
+
+	/// <summary>Runs frames and the remote peer until the condition holds (3 s at most).</summary>
+	static void Until(Remote remote, Func<bool> condition)
+	{
+		for (int i = 0; i < 600 && !condition(); i++) { EngineHost.Step(); remote.pPeer.Service(); Thread.Sleep(5); }
+		Assert.True(condition());
+	}
+
+	static Hashtable Pose(Vector3 pos, string type)
+	{
+		Hashtable h = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), pos, "pos"), Quaternion.identity, "rot");
+		h.Add("name", "Alice"); h.Add("age", "100"); h.Add("upv", "0"); h.Add("anim", "idle"); h.Add("type", type);
+		return h;
+	}
+
+	/// <summary>Starts a server on a free port; the game joins a room through MUSScript as the
+	/// room list does, then the remote peer joins the same room and hears the game's position.</summary>
+	static PhotonServer InRoomWith(Remote alice)
+	{
+		PhotonServer server = new PhotonServer();
+		server.Start(0);
+		TestHost.Fresh("127.0.0.1:" + server.Port);
+		// the send interval counts from an earlier test's clock
+		typeof(MUSScript).GetField("lastSend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
+		EngineHost.LoadScene("splash");
 		TestHost.Frames(2);
-		float x = BaddyScript.FindBaddy(2).transform.position.x;
-		Assert.InRange(x, 330.5f, 339.5f);
-		Where(2, "Alice", new Vector3(340, 5, 100), "caterpillar");
-		TestHost.Frames(1);
-		Assert.IsType<BaddyCaterpillarScript>(BaddyScript.FindBaddy(2));
-		Hashtable tele = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(10, 5, 20), "p"), Quaternion.identity, "r");
-		Event(28, 2, tele);
-		Assert.Equal(new Vector3(10, 5, 20), BaddyScript.FindBaddy(2).transform.position);
-		Event(254, 2, new Hashtable());
-		TestHost.Frames(1);
-		Assert.Equal("Alice exits", GoodyScript.gFeedback[0]);
-		Assert.Null(BaddyScript.FindBaddy(2));
-		Assert.Null(GameObject.Find("BaddyCaterpillarPrefab(Clone)"));
+		GameScript.gName = "Bob";
+		MUSScript.ConnectToServer();
+		Until(alice, () => GameScript.gState == "Choose Room");
+		MUSScript.JoinRoom(1);
+		Until(alice, () => GameScript.gState == "Play");
+		alice.pPeer.Connect("127.0.0.1:" + server.Port, "LiteLobby");
+		Until(alice, () => alice.pPeer.OpJoin(MUSScript.LobbyForGame));
+		Until(alice, () => alice.pNumber > 0);
+		alice.pNumber = 0;
+		alice.pPeer.OpJoinFromLobby(MUSScript.gRoomName, MUSScript.LobbyForGame, null, false);
+		Until(alice, () => alice.pNumber > 0);
+		Until(alice, () => alice.pEvents.Any(e => e.Code == 19 && (string)((Hashtable)e[245])["name"] == "Bob"));
+		return server;
+	}
+
+	static void Close(PhotonServer server, Remote alice)
+	{
+		MUSScript.DisconnectFromServer();
+		alice.pPeer.Disconnect();
+		server.Stop();
 	}
 
 	[Fact]
-	public void ChatOpensWithTAndSendsTypedLineOnReturn()
+	public void RemotePlayerJoinsGlidesChangesFormTeleportsAndExits()
 	{
-		Enter();
-		Press(KeyCode.T);
-		Assert.True(GoodyScript.gTalkTog);
-		foreach (char c in "hi all\n") { EngineHost.Type(c); EngineHost.Step(); }
-		Assert.False(GoodyScript.gTalkTog);
-		Assert.Equal("Bob> hi all", GoodyScript.gFeedback[0]);
-		Event(17, 2, new Hashtable { { "talk", "Alice> hello" }, { "team", "1;1;1" } });
-		Assert.Equal("Alice> hello", GoodyScript.gFeedback[0]);
+		Remote alice = new Remote();
+		PhotonServer server = InRoomWith(alice);
+		try
+		{
+			alice.pPeer.OpRaiseEvent(19, Pose(new Vector3(330, 5, 100), "butterfly"), false);
+			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) != null);
+			Assert.Equal("Alice has joined ", GoodyScript.gFeedback[0]);
+			Transform shown = BaddyScript.FindBaddy(alice.pNumber).transform;
+			alice.pPeer.OpRaiseEvent(19, Pose(new Vector3(340, 5, 100), "butterfly"), false);
+			Until(alice, () => shown.position.x > 330.5f);
+			Assert.True(shown.position.x < 339.5f);
+			alice.pPeer.OpRaiseEvent(19, Pose(new Vector3(340, 5, 100), "caterpillar"), false);
+			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) is BaddyCaterpillarScript);
+			alice.pPeer.OpRaiseEvent(28, MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(10, 5, 20), "p"), Quaternion.identity, "r"), false);
+			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber).transform.position == new Vector3(10, 5, 20));
+			alice.pPeer.OpLeave();
+			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) == null);
+			Assert.Equal("Alice exits", GoodyScript.gFeedback[0]);
+		}
+		finally { Close(server, alice); }
+	}
+
+	[Fact]
+	public void ChatOpensWithTAndSendsTypedLineOnReturnToBothLogs()
+	{
+		Remote alice = new Remote();
+		PhotonServer server = InRoomWith(alice);
+		try
+		{
+			Press(KeyCode.T);
+			Assert.True(GoodyScript.gTalkTog);
+			foreach (char c in "hi all\n") { EngineHost.Type(c); EngineHost.Step(); }
+			Assert.False(GoodyScript.gTalkTog);
+			Assert.Equal("Bob> hi all", GoodyScript.gFeedback[0]);
+			Until(alice, () => alice.pEvents.Any(e => e.Code == 17 && (string)((Hashtable)e[245])["talk"] == "Bob> hi all"));
+			alice.pPeer.OpRaiseEvent(17, new Hashtable { { "talk", "Alice> hello" }, { "team", "1;1;1" } }, false);
+			Until(alice, () => GoodyScript.gFeedback[0] == "Alice> hello");
+		}
+		finally { Close(server, alice); }
 	}
 
 	[Fact]
