@@ -101,10 +101,11 @@ namespace ButterflyPlayer
 			vPaint.pPhotoRectTexture = Art.Blank("photo frame");
 			vPaint.pPhotoButton = Art.Blank("photo");
 
-			// the painting surface: shown only while painting, under the camera looking down
+			// the painting surface over the body: shown only while painting, under the camera looking down
 			GameObject vMesh = new GameObject("bodymesh");
 			vMesh.tag = "Subject";
 			vMesh.transform.parent = vObj.transform;
+			vMesh.transform.localPosition = new Vector3(0, 0.35f, 0);
 			Box(vMesh, new Vector3(4, 0.1f, 4));
 			vMesh.SetActive(false);
 			return vObj;
