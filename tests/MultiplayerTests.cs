@@ -1,0 +1,215 @@
+// Jobs 3 (rooms) and 4 (connection states) through FrontMenuScript and MUSScript against the Photon
+// server stand-in on a free loopback port, and the rules MUSScript.OnEvent rests on.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using ButterflyServers;
+using ExitGames.Client.Photon;
+using UnityEngine;
+using Xunit;
+using Hashtable = System.Collections.Hashtable;
+
+public class MultiplayerTests : IDisposable
+{
+	/// <summary>A second player outside the game: a raw peer that records what reaches it.</summary>
+	class Other : IPhotonPeerListener
+	{
+		public LiteLobbyPeer pPeer;
+		public List<EventData> pEvents = new List<EventData>();
+		public int pNumber;
+		public Other() { pPeer = new LiteLobbyPeer(this); }
+		public void DebugReturn(DebugLevel level, string message) { }
+		public void OnOperationResponse(OperationResponse r) { if (r.OperationCode == 255) pNumber = (int)r[254]; }
+		public void OnStatusChanged(StatusCode s) { }
+		public void OnEvent(EventData e) { pEvents.Add(e); }
+	}
+
+	readonly PhotonServer pServer = new PhotonServer();
+	readonly StringWriter pOut;
+	readonly Other pOther = new Other();
+
+	public MultiplayerTests()
+	{
+		pServer.Start(0);
+		pOut = TestHost.Fresh("127.0.0.1:" + pServer.Port);
+		// The send interval counts from the last send of an earlier test's clock.
+		typeof(MUSScript).GetField("lastSend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
+	}
+
+	public void Dispose()
+	{
+		MUSScript.DisconnectFromServer();
+		pOther.pPeer.Disconnect();
+		pServer.Stop();
+	}
+
+	/// <summary>Runs frames (and the other peer) until the condition holds, for at most 3 s.</summary>
+	void Until(Func<bool> nCondition)
+	{
+		for (int i = 0; i < 600 && !nCondition(); i++)
+		{
+			EngineHost.Step();
+			pOther.pPeer.Service();
+			Thread.Sleep(5);
+		}
+		Assert.True(nCondition());
+	}
+
+	void OtherJoins(string nRoom)
+	{
+		pOther.pPeer.Connect("127.0.0.1:" + pServer.Port, "LiteLobby");
+		Until(() => pOther.pPeer.OpJoin(MUSScript.LobbyForGame));
+		Until(() => pOther.pNumber > 0);
+		if (nRoom == null) return;
+		pOther.pNumber = 0;
+		pOther.pPeer.OpJoinFromLobby(nRoom, MUSScript.LobbyForGame, null, false);
+		Until(() => pOther.pNumber > 0);
+	}
+
+	/// <summary>From the titles' splash menu: PLAY, the name typed, PLAY, until the room list shows.</summary>
+	void EnterName()
+	{
+		EngineHost.LoadScene("splash");
+		TestHost.Frames(3);
+		TestHost.Click("PLAY");
+		foreach (char c in "Tester") { EngineHost.Type(c); EngineHost.Step(); }
+		TestHost.Click("PLAY");
+		Until(() => GameScript.gState == "Choose Room");
+	}
+
+	static string[] Rooms() { return EngineHost.ScreenItems().Where(i => i.text != null && i.text.Contains("_____")).Select(i => i.text).Distinct().ToArray(); }
+
+	[Fact]
+	public void Job3_RoomsListCountsPageBackAndJoin()
+	{
+		OtherJoins("Golden Pond1");
+		EnterName();
+		Until(() => Rooms().Contains("Golden Pond1_____1/20"));
+		Assert.Equal(new[] { "Old Sycamore1_____0/20", "Golden Pond1_____1/20", "Jardin de Nuit1_____0/20", "Old Sycamore2_____0/20", "Golden Pond2_____0/20", "Jardin de Nuit2_____0/20" }, Rooms());
+		TestHost.Click("down");
+		TestHost.Frames(2);
+		Assert.Equal("Golden Pond1_____1/20", Rooms()[0]);
+		Assert.Equal("Old Sycamore3_____0/20", Rooms()[5]);
+		TestHost.Click("up");
+		TestHost.Frames(2);
+		Assert.Equal("Old Sycamore1_____0/20", Rooms()[0]);
+		TestHost.Click("BACK");
+		Assert.Equal("Choose name", GameScript.gState);
+
+		TestHost.Click("PLAY");
+		Until(() => Rooms().Length == 6);
+		TestHost.Click("Golden Pond1_____1/20");
+		Until(() => GameScript.gState == "Make Goody" || GameScript.gState == "Play");
+		Assert.Equal("Golden Pond", Application.loadedLevelName);
+		Assert.Equal(pOther.pNumber + 1, GameScript.gID);
+	}
+
+	[Fact]
+	public void Job4_ConnectionStatesLogsLeaveAndDisconnect()
+	{
+		OtherJoins(null);
+		EnterName();
+		Assert.Contains("[log] connected successfully to 127.0.0.1:" + pServer.Port, pOut.ToString());
+		TestHost.Click("Jardin de Nuit1");
+		Until(() => pOther.pEvents.Any(e => e.Code == 251 && (int)((Hashtable)e[245])["Jardin de Nuit1"] == 1));
+		pOther.pPeer.OpJoinFromLobby("Jardin de Nuit1", MUSScript.LobbyForGame, null, false);
+		Until(() => GameScript.gState == "Play" || GameScript.gState == "Make Goody");
+		int vMe = GameScript.gID;
+
+		MUSScript.LeaveRoom();
+		Until(() => pOut.ToString().Contains("[log] connection closed"));
+		Until(() => pOther.pEvents.Any(e => e.Code == 254 && (int)e[254] == vMe));
+
+		// A server that is gone: the connect fails, and one that goes closes the connection.
+		MUSScript.ConnectToServer();
+		Until(() => pOut.ToString().Split("connected successfully").Length == 3);
+		pServer.Stop();
+		Until(() => pOut.ToString().Split("[log] connection closed").Length == 3);
+		MUSScript.ConnectToServer();
+		Until(() => pOut.ToString().Contains("[log] Connection failed.\nIs the server online? Firewall open?"));
+	}
+
+	/// <summary>The splash scene (titles follow), then the game started in a level with its own butterfly.</summary>
+	static void InLevel()
+	{
+		EngineHost.LoadScene("splash");
+		TestHost.Frames(3);
+		GameScript.gLevel = "Golden Pond";
+		GameScript.gState = "Start game";
+		TestHost.Frames(3);
+		Assert.NotNull(GoodyScript.gThis);
+	}
+
+	static void Event(byte nCode, int nSender, Hashtable nData)
+	{
+		EventData vEvent = new EventData { Code = nCode };
+		vEvent[254] = nSender;
+		vEvent[245] = nData;
+		MUSScript.gMUS.OnEvent(vEvent);
+	}
+
+	static Hashtable Where(string nName)
+	{
+		Hashtable vData = new Hashtable { { "id", 99 }, { "name", nName }, { "age", "5" }, { "upv", "0" }, { "anim", "fly" }, { "type", "butterfly" } };
+		vData = MUSScript.VecToHash(vData, new Vector3(1, 2, 3), "pos");
+		return MUSScript.QuatToHash(vData, Quaternion.identity, "rot");
+	}
+
+	[Fact]
+	public void WhereFromUnknownSender_MakesRemotePlayerOutsideTitlesOnly()
+	{
+		EngineHost.LoadScene("splash");
+		TestHost.Frames(3);
+		Assert.Equal("titles", Application.loadedLevelName);
+		Event(19, 7, Where("Ann"));
+		Assert.Null(BaddyScript.FindBaddy(7));
+
+		InLevel();
+		Event(19, 7, Where("Ann"));
+		Assert.Equal("Ann", BaddyScript.FindBaddy(7).pName);
+		Assert.Null(BaddyScript.FindBaddy(99));
+	}
+
+	[Fact]
+	public void MalformedTeleportOrTalkColour_IsIgnored()
+	{
+		InLevel();
+		Event(19, 7, Where("Ann"));
+		Transform vAnn = BaddyScript.FindBaddy(7).transform;
+		Hashtable vTele = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(4, 5, 6), "p"), Quaternion.identity, "r");
+		vTele["py"] = "five";
+		Event(28, 7, vTele);
+		Assert.Equal(new Vector3(1, 2, 3), vAnn.position);
+		vTele["py"] = "5";
+		Event(28, 7, vTele);
+		Assert.Equal(new Vector3(4, 5, 6), vAnn.position);
+
+		Event(17, 7, new Hashtable { { "talk", "Ann> hi" }, { "team", "1;0.5" } });
+		Assert.DoesNotContain("Ann> hi", GoodyScript.gFeedback);
+		Event(17, 7, new Hashtable { { "talk", "Ann> hi" }, { "team", "1;0.5;0" } });
+		Assert.Equal("Ann> hi", GoodyScript.gFeedback[0]);
+	}
+
+	[Fact]
+	public void Upvote_ToMeCountsAndToAnotherOnlyTells()
+	{
+		InLevel();
+		Event(19, 7, Where("Ann"));
+		Event(19, 8, Where("Bob"));
+		GameScript.SetID(1);
+		int vUpvotes = GoodyScript.gUpvotes;
+
+		Event(26, 7, new Hashtable { { "id", GameScript.gID } });
+		Assert.Equal(vUpvotes + 1, GoodyScript.gUpvotes);
+		Assert.Equal("Ann just upvoted you :)", GoodyScript.gFeedback[0]);
+
+		Event(26, 7, new Hashtable { { "id", 8 } });
+		Event(26, 7, new Hashtable { { "id", "" + GameScript.gID } });
+		Assert.Equal(vUpvotes + 1, GoodyScript.gUpvotes);
+		Assert.Equal("Ann upvoted by Bob", GoodyScript.gFeedback[0]);
+	}
+}
