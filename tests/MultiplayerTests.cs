@@ -90,16 +90,16 @@ public class MultiplayerTests : IDisposable
 		EnterName();
 		Until(() => Rooms().Contains("Golden Pond1_____1/20"));
 		Assert.Equal(new[] { "Old Sycamore1_____0/20", "Golden Pond1_____1/20", "Jardin de Nuit1_____0/20", "Old Sycamore2_____0/20", "Golden Pond2_____0/20", "Jardin de Nuit2_____0/20" }, Rooms());
-		TestHost.Click("down");
+		TestHost.Click("pDownTex");
 		TestHost.Frames(2);
 		Assert.Equal("Golden Pond1_____1/20", Rooms()[0]);
 		Assert.Equal("Old Sycamore3_____0/20", Rooms()[5]);
-		TestHost.Click("up");
+		TestHost.Click("pUpTex");
 		TestHost.Frames(2);
 		Assert.Equal("Old Sycamore1_____0/20", Rooms()[0]);
 		TestHost.Click("BACK");
 		Assert.Equal("Choose name", GameScript.gState);
-
+		TestHost.Frames(2);
 		TestHost.Click("PLAY");
 		Until(() => Rooms().Length == 6);
 		TestHost.Click("Golden Pond1_____1/20");
