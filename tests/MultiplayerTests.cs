@@ -103,7 +103,7 @@ public class MultiplayerTests : IDisposable
 		TestHost.Click("PLAY");
 		Until(() => Rooms().Length == 6);
 		TestHost.Click("Golden Pond1_____1/20");
-		Until(() => GameScript.gState == "Make Goody" || GameScript.gState == "Play");
+		Until(() => GameScript.gState == "Play");
 		Assert.Equal("Golden Pond", Application.loadedLevelName);
 		Assert.Equal(pOther.pNumber + 1, GameScript.gID);
 	}
@@ -117,7 +117,7 @@ public class MultiplayerTests : IDisposable
 		TestHost.Click("Jardin de Nuit1");
 		Until(() => pOther.pEvents.Any(e => e.Code == 251 && (int)((Hashtable)e[245])["Jardin de Nuit1"] == 1));
 		pOther.pPeer.OpJoinFromLobby("Jardin de Nuit1", MUSScript.LobbyForGame, null, false);
-		Until(() => GameScript.gState == "Play" || GameScript.gState == "Make Goody");
+		Until(() => GameScript.gState == "Play");
 		int vMe = GameScript.gID;
 
 		MUSScript.LeaveRoom();
