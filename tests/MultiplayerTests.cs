@@ -1,7 +1,6 @@
 // Jobs 3 (rooms) and 4 (connection states) through FrontMenuScript and MUSScript against the Photon
 // server stand-in on a free loopback port, and the rules MUSScript.OnEvent rests on.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
