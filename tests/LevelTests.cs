@@ -1,17 +1,15 @@
 // Jobs of the levels (5-11, 14-18) through the game's scripts in the player's own level scenes
 // and prefabs, and the rules they rest on.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using ButterflyPlayer;
 using ButterflyServers;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
+using Hashtable = System.Collections.Hashtable;
 
 public class LevelTests
 {
@@ -82,7 +80,7 @@ public class LevelTests
 	/// <summary>Runs frames and the remote peer until the condition holds (3 s at most).</summary>
 	static void Until(Remote remote, Func<bool> condition)
 	{
-		for (int i = 0; i < 600 && !condition(); i++) { EngineHost.Step(); remote.pPeer.Service(); Thread.Sleep(5); }
+		for (int i = 0; i < 600 && !condition(); i++) { EngineHost.Step(); remote.pPeer.Service(); System.Threading.Thread.Sleep(5); }
 		Assert.True(condition());
 	}
 
@@ -101,7 +99,7 @@ public class LevelTests
 		server.Start(0);
 		TestHost.Fresh("127.0.0.1:" + server.Port);
 		// the send interval counts from an earlier test's clock
-		typeof(MUSScript).GetField("lastSend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
+		typeof(MUSScript).GetField("lastSend", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
 		EngineHost.LoadScene("splash");
 		TestHost.Frames(2);
 		GameScript.gName = "Bob";
