@@ -57,7 +57,7 @@ namespace UnityEngine
 			pCurrent = s;
 		}
 		public void CrossFade(string name, float fadeLength) { CrossFade(name); }
-		public bool Play(string name) { AnimationState s = this[name]; if (s == null) return false; if (pCurrent != s) { s.time = 0; pCurrent = s; } return true; }
+		public bool Play(string name) { AnimationState s = this[name]; if (s == null) return false; if (pCurrent != s) { s.time = 0; pCurrent = s; } s.enabled = true; return true; }
 		public bool Play() { return false; }
 		public void Stop() { pCurrent = null; }
 		public IEnumerator GetEnumerator() { return pStates.Values.GetEnumerator(); }
