@@ -182,8 +182,9 @@ public class LevelTests
 		Assert.InRange(BaddyScript.FindBaddy(2).pUpvoteTimer, 59, 60);
 		TestHost.Frames(1);
 		Assert.DoesNotContain(EngineHost.ScreenItems(), i => i.kind == "button" && i.text.Contains("upvote") && i.rect.y > 100);
+		int upvotes = GoodyScript.gUpvotes;
 		Event(26, 2, new Hashtable { { "id", GameScript.gID } });
-		Assert.Equal(1, GoodyScript.gUpvotes);
+		Assert.Equal(upvotes + 1, GoodyScript.gUpvotes);
 		Assert.Equal("Alice just upvoted you :)", GoodyScript.gFeedback[0]);
 		r = Drawn("repeatbutton", "upvote").rect;
 		EngineHost.SetMouse(r.x + 5, r.y + 5);
