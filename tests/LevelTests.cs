@@ -2,7 +2,6 @@
 // and prefabs, and the rules they rest on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using ButterflyPlayer;
 using ButterflyServers;
@@ -15,9 +14,9 @@ public class LevelTests
 {
 	/// <summary>Starts the game and enters the level as a room join does (gLevel, "Start game"),
 	/// with a peer not connected to any server.</summary>
-	static StringWriter Enter()
+	static void Enter()
 	{
-		StringWriter output = TestHost.Fresh();
+		TestHost.Fresh();
 		EngineHost.LoadScene("splash");
 		TestHost.Frames(2);
 		MUSScript.SetupMUS();
@@ -25,7 +24,6 @@ public class LevelTests
 		GameScript.gLevel = "Golden Pond";
 		GameScript.gState = "Start game";
 		TestHost.Frames(3);
-		return output;
 	}
 
 	/// <summary>Puts the player's creature at rest at a place, facing +z.</summary>
@@ -47,11 +45,16 @@ public class LevelTests
 	}
 
 	/// <summary>A position update (WHERE) from another player, as GoodMUS sends it.</summary>
-	static void Where(int sender, string name, Vector3 pos, string type = "butterfly")
+	static void Where(int sender, string name, Vector3 pos)
+	{
+		Event(19, sender, Pose(name, pos, "butterfly"));
+	}
+
+	static Hashtable Pose(string name, Vector3 pos, string type)
 	{
 		Hashtable h = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), pos, "pos"), Quaternion.identity, "rot");
 		h.Add("name", name); h.Add("age", "100"); h.Add("upv", "0"); h.Add("anim", "idle"); h.Add("type", type);
-		Event(19, sender, h);
+		return h;
 	}
 
 	static GuiItem Drawn(string kind, string text, float minY = 0)
@@ -82,13 +85,6 @@ public class LevelTests
 	{
 		for (int i = 0; i < 600 && !condition(); i++) { EngineHost.Step(); remote.pPeer.Service(); System.Threading.Thread.Sleep(5); }
 		Assert.True(condition());
-	}
-
-	static Hashtable Pose(Vector3 pos, string type)
-	{
-		Hashtable h = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), pos, "pos"), Quaternion.identity, "rot");
-		h.Add("name", "Alice"); h.Add("age", "100"); h.Add("upv", "0"); h.Add("anim", "idle"); h.Add("type", type);
-		return h;
 	}
 
 	/// <summary>Starts a server on a free port; the game joins a room through MUSScript as the
@@ -131,14 +127,14 @@ public class LevelTests
 		PhotonServer server = InRoomWith(alice);
 		try
 		{
-			alice.pPeer.OpRaiseEvent(19, Pose(new Vector3(330, 5, 100), "butterfly"), false);
+			alice.pPeer.OpRaiseEvent(19, Pose("Alice", new Vector3(330, 5, 100), "butterfly"), false);
 			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) != null);
 			Assert.Equal("Alice has joined ", GoodyScript.gFeedback[0]);
 			Transform shown = BaddyScript.FindBaddy(alice.pNumber).transform;
-			alice.pPeer.OpRaiseEvent(19, Pose(new Vector3(340, 5, 100), "butterfly"), false);
+			alice.pPeer.OpRaiseEvent(19, Pose("Alice", new Vector3(340, 5, 100), "butterfly"), false);
 			Until(alice, () => shown.position.x > 330.5f);
 			Assert.True(shown.position.x < 339.5f);
-			alice.pPeer.OpRaiseEvent(19, Pose(new Vector3(340, 5, 100), "caterpillar"), false);
+			alice.pPeer.OpRaiseEvent(19, Pose("Alice", new Vector3(340, 5, 100), "caterpillar"), false);
 			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) is BaddyCaterpillarScript);
 			alice.pPeer.OpRaiseEvent(28, MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(10, 5, 20), "p"), Quaternion.identity, "r"), false);
 			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber).transform.position == new Vector3(10, 5, 20));
