@@ -10,8 +10,6 @@ namespace UnityEngine
 		static void Record(string what) { gCalls.Add(what + " " + color); }
 		public static void DrawLine(Vector3 a, Vector3 b) { Record("line " + a + " " + b); }
 		public static void DrawWireSphere(Vector3 c, float r) { Record("wiresphere " + c + " " + r); }
-		public static void DrawSphere(Vector3 c, float r) { Record("sphere " + c + " " + r); }
 		public static void DrawWireCube(Vector3 c, Vector3 s) { Record("wirecube " + c + " " + s); }
-		public static void DrawCube(Vector3 c, Vector3 s) { Record("cube " + c + " " + s); }
 	}
 }

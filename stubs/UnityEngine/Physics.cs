@@ -49,6 +49,17 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, float.PositiveInfinity); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
-		public static Collider[] OverlapSphere(Vector3 center, float radius) { return new Collider[0]; }
+		/// <summary>Every enabled collider whose box comes within the radius of the centre.</summary>
+		public static Collider[] OverlapSphere(Vector3 center, float radius)
+		{
+			List<Collider> l = new List<Collider>();
+			foreach (Object o in EngineHost.FindAll(typeof(Collider)))
+			{
+				Collider c = (Collider)o;
+				Bounds b = c.bounds;
+				if (c.enabled && (Vector3.Max(b.min, Vector3.Min(b.max, center)) - center).sqrMagnitude <= radius * radius) l.Add(c);
+			}
+			return l.ToArray();
+		}
 	}
 }

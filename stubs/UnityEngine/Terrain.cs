@@ -18,7 +18,7 @@ namespace UnityEngine
 	public class DetailPrototype
 	{
 		public GameObject prototype; public Texture2D prototypeTexture;
-		public float minWidth = 1, maxWidth = 2, minHeight = 1, maxHeight = 2, noiseSpread = 0.1f, bendFactor;
+		public float minWidth = 1, maxWidth = 2, minHeight = 1, maxHeight = 2, bendFactor;
 		public Color healthyColor = Color.white, dryColor = Color.white;
 		public DetailRenderMode renderMode; public bool usePrototypeMesh;
 	}
@@ -36,14 +36,6 @@ namespace UnityEngine
 		public TreePrototype[] treePrototypes = new TreePrototype[0];
 		public TreeInstance[] treeInstances = new TreeInstance[0];
 
-		internal override Object CloneObject()
-		{
-			TerrainData d = (TerrainData)base.CloneObject();
-			d.pHeights = (float[,])pHeights.Clone(); d.pAlphas = (float[,,])pAlphas.Clone();
-			d.pDetails = pDetails.ConvertAll(a => (int[,])a.Clone()); d.treeInstances = (TreeInstance[])treeInstances.Clone();
-			return d;
-		}
-
 		public int heightmapResolution { get { return pHeights.GetLength(0); } set { pHeights = new float[value, value]; } }
 		public int heightmapWidth { get { return pHeights.GetLength(1); } }
 		public int heightmapHeight { get { return pHeights.GetLength(0); } }
@@ -59,7 +51,6 @@ namespace UnityEngine
 				for (int i = 0; i < heights.GetLength(1); i++)
 					if (y + j < heightmapHeight && x + i < heightmapWidth) pHeights[y + j, x + i] = Mathf.Clamp01(heights[j, i]);
 		}
-		public float GetHeight(int x, int y) { return pHeights[y, x] * size.y; }
 
 		public int alphamapResolution { get { return pAlphas.GetLength(0); } set { pAlphas = new float[value, value, alphamapLayers]; } }
 		public int alphamapWidth { get { return pAlphas.GetLength(1); } }
@@ -86,7 +77,6 @@ namespace UnityEngine
 
 		public int detailWidth { get { return pDetailRes; } }
 		public int detailHeight { get { return pDetailRes; } }
-		public int detailResolution { get { return pDetailRes; } }
 		public void SetDetailResolution(int res, int perPatch) { pDetailRes = res; pDetails = new List<int[,]>(); foreach (var p in pDetailPrototypes) pDetails.Add(new int[res, res]); }
 		public DetailPrototype[] detailPrototypes
 		{
@@ -105,29 +95,19 @@ namespace UnityEngine
 				for (int i = 0; i < details.GetLength(1); i++)
 					if (y + j < pDetailRes && x + i < pDetailRes) pDetails[layer][y + j, x + i] = details[j, i];
 		}
-		public void RefreshPrototypes() { }
 	}
 
 	public class Terrain : Behaviour
 	{
 		public TerrainData terrainData;
-		public float treeBillboardDistance = 50, treeDistance = 2000, detailObjectDistance = 80;
+		public float treeBillboardDistance = 50;
 		public static Terrain activeTerrain { get { return Object.FindObjectOfType(typeof(Terrain)) as Terrain; } }
-		public void Flush() { }
 		public void AddTreeInstance(TreeInstance t)
 		{
 			TreeInstance[] a = terrainData.treeInstances;
 			Array.Resize(ref a, a.Length + 1);
 			a[a.Length - 1] = t;
 			terrainData.treeInstances = a;
-		}
-		public float SampleHeight(Vector3 p)
-		{
-			if (terrainData == null) return 0;
-			Vector3 l = p - transform.position;
-			int x = Mathf.Clamp(Mathf.RoundToInt(l.x / terrainData.size.x * (terrainData.heightmapWidth - 1)), 0, terrainData.heightmapWidth - 1);
-			int z = Mathf.Clamp(Mathf.RoundToInt(l.z / terrainData.size.z * (terrainData.heightmapHeight - 1)), 0, terrainData.heightmapHeight - 1);
-			return terrainData.GetHeight(x, z);
 		}
 	}
 }
