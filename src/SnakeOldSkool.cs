@@ -41,18 +41,16 @@ public class SnakeOldSkool : MonoBehaviour {
         // Skips ticking only when the game is paused and the tick interval is not positive.
         if (Time.timeScale == 0 && updateEvery <= 0)
             return;
-        // Catches up missed ticks, then moves once more every frame regardless.
+        // Catches up missed ticks; the snake moves only on ticks.
         while (Time.time > nextTick) {
             UpdateSnake();
             nextTick += updateEvery;
         }
-        UpdateSnake();
     }
 
     void UpdateSnake () {
-		// Step length scales with frame time, so the head advances at one unit per second of frame
-		// time.
-		Vector3 newHeadPosition = snake[0].position + move * 1 * Time.deltaTime;
+		// The head advances one unit a tick.
+		Vector3 newHeadPosition = snake[0].position + move * 1;
         snake.Insert(0, new SnakePart(newHeadPosition, move)); //position is where the head will be next, direction is where it is now
         // Without food the tail is dropped so length stays constant; eating keeps it, growing by
         // one.
