@@ -1,0 +1,249 @@
+// Jobs of the terrain tools a host attaches (issue 7): tree swapping near the player (31, 32),
+// per-tree colliders and objects (33, 34), runtime editing (35), terrain from textures (36) and
+// tiling (37, 38), with the tiling rules.
+using System.Linq;
+using ButterflyPlayer;
+using UnityEngine;
+using Xunit;
+
+public class HostedTerrainTests
+{
+	/// <summary>A 1280-unit terrain whose middle is the 640-unit game tile, so trees below 0.25 or
+	/// above 0.75 of it lie outside the tile.</summary>
+	static Terrain Land(params TreeInstance[] trees)
+	{
+		GameTile.gTileRect = new Rect(0, 0, 640, 640);
+		GameObject g = new GameObject("Terrain");
+		g.transform.position = new Vector3(-320, 0, -320);
+		Terrain t = g.AddComponent<Terrain>();
+		t.terrainData = new TerrainData { size = new Vector3(1280, 100, 1280), treeInstances = trees };
+		return t;
+	}
+
+	/// <summary>A tree at a world place of the terrain above (y 0).</summary>
+	static TreeInstance Tree(float x, float z, int prototype = 0)
+	{
+		return new TreeInstance { position = new Vector3((x + 320) / 1280, 0, (z + 320) / 1280), widthScale = 2, heightScale = 3, prototypeIndex = prototype, lightmapColor = Color.red };
+	}
+
+	static GameObject Prefab(string name)
+	{
+		EngineHost.BuildingTemplates = true;
+		GameObject g = new GameObject(name);
+		g.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
+		EngineHost.BuildingTemplates = false;
+		return g;
+	}
+
+	static Vector3[] Models(string name)
+	{
+		return Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.name == name + "(Clone)").Select(t => t.position).ToArray();
+	}
+
+	static Vector3 World(TreeInstance t) { return Vector3.Scale(t.position, new Vector3(1280, 100, 1280)) + new Vector3(-320, 0, -320); }
+
+	// ---------- tree swapping ----------
+
+	[Fact]
+	public void MagicTerrainSwapsSolidTreesNearThePlayerForModels()
+	{
+		TestHost.Fresh();
+		Terrain land = Land(Tree(100, 100), Tree(400, 400), Tree(-200, 100));
+		land.treeBillboardDistance = 100;
+		land.gameObject.AddComponent<MagicTerrain>().pReplacements = new[] { Prefab("Oak") };
+		GameObject player = new GameObject("Goody");
+		player.transform.position = new Vector3(110, 0, 100);
+		GoodyScript.gTrans = player.transform;
+		TestHost.Frames(5);
+		Assert.Equal(new[] { new Vector3(100, 0, 100) }, Models("Oak"));
+		Assert.Equal(new[] { new Vector3(400, 0, 400), new Vector3(-200, 0, 100) }, land.terrainData.treeInstances.Select(World));
+		player.transform.position = new Vector3(390, 0, 410);
+		TestHost.Frames(3);
+		Assert.Equal(new[] { new Vector3(400, 0, 400) }, Models("Oak"));
+		Assert.Equal(new[] { new Vector3(100, 0, 100), new Vector3(-200, 0, 100) }, land.terrainData.treeInstances.Select(World));
+		EngineHost.Quit();
+		Assert.Equal(3, land.terrainData.treeInstances.Length);
+	}
+
+	[Fact]
+	public void MagicTerrainCellsSwapTheTreesOfThePlayersCell()
+	{
+		TestHost.Fresh();
+		Terrain land = Land(Tree(100, 100), Tree(105, 105), Tree(400, 400), Tree(-200, 100));
+		land.gameObject.AddComponent<MagicTerrainCells>().pReplacements = new[] { Prefab("Oak") };
+		GameObject player = new GameObject("Goody");
+		player.transform.position = new Vector3(110, 0, 110);
+		GoodyScript.gTrans = player.transform;
+		TestHost.Frames(5);
+		Assert.Equal(new[] { new Vector3(100, 0, 100), new Vector3(105, 0, 105) }, Models("Oak"));
+		Assert.All(Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>(), r => Assert.Equal(Color.red, r.material.color));
+		Assert.Equal(new[] { new Vector3(400, 0, 400), new Vector3(-200, 0, 100) }, land.terrainData.treeInstances.Select(World));
+		player.transform.position = new Vector3(400, 0, 400);
+		TestHost.Frames(3);
+		Assert.Equal(new[] { new Vector3(400, 0, 400) }, Models("Oak"));
+		Assert.Equal(3, land.terrainData.treeInstances.Length);
+		EngineHost.Quit();
+		Assert.Equal(4, land.terrainData.treeInstances.Length);
+	}
+
+	// ---------- per-tree colliders and objects ----------
+
+	[Fact]
+	public void TerrainAddCollidersGivesEachSolidTreeItsPrototypesMesh()
+	{
+		TestHost.Fresh();
+		Terrain land = Land(Tree(100, 200, 1), Tree(-200, 100, 0));
+		land.terrainData.treePrototypes = new[] { new TreePrototype(), new TreePrototype(), new TreePrototype() };
+		TerrainAddColliders adder = land.gameObject.AddComponent<TerrainAddColliders>();
+		Mesh trunk = new Mesh(), bush = new Mesh();
+		adder.pMeshes = new[] { bush, trunk };
+		EngineHost.DrawGizmos(land.gameObject);
+		Assert.Equal(new[] { bush, trunk, null }, adder.pMeshes);
+		EngineHost.Step();
+		Transform t = Assert.Single(land.transform.Cast<Transform>());
+		Assert.Equal(new Vector3(100, 0, 200), t.position);
+		Assert.Equal(new Vector3(2, 3, 2), t.localScale);
+		Assert.Same(trunk, t.GetComponent<MeshCollider>().sharedMesh);
+	}
+
+	[Fact]
+	public void TerrainAddGOSPlacesEachSolidTreesPrefab()
+	{
+		TestHost.Fresh();
+		Terrain land = Land(Tree(100, 200, 1), Tree(-200, 100, 0), Tree(300, 50, 0));
+		land.gameObject.AddComponent<TerrainAddGOS>().pGOS = new[] { Prefab("Bush"), Prefab("Oak") };
+		EngineHost.Step();
+		Assert.Equal(new[] { new Vector3(100, 0, 200) }, Models("Oak"));
+		Assert.Equal(new[] { new Vector3(300, 0, 50) }, Models("Bush"));
+		Assert.All(land.transform.Cast<Transform>(), t => Assert.Equal(new Vector3(2, 3, 2), t.localScale));
+		Assert.Equal(2, land.transform.childCount);
+	}
+
+	// ---------- terrain from textures ----------
+
+	[Fact]
+	public void TerrainFromTexBuildsHeightsSplatsTreesAndDetailsWhenTicked()
+	{
+		TestHost.Fresh();
+		Terrain land = Land();
+		TerrainFromTex b = land.gameObject.AddComponent<TerrainFromTex>();
+		b.pHeightMap = Art.Blank("height", 4, 4, Color.black);
+		b.pHeightMap.SetPixel(1, 2, new Color(0.5f, 0, 0));
+		b.pSplatMap = Art.Blank("splat", 4, 4, Color.black);
+		b.pSplatMap.SetPixel(0, 0, new Color(0.2f, 0.3f, 0.1f));
+		b.pSplatTextures = new[] { Art.Blank("grass"), Art.Blank("rock"), Art.Blank("sand"), Art.Blank("soil") };
+		b.pTreeFabs = new[] { Prefab("Oak") };
+		b.pDetailTextures = new[] { Art.Blank("fern"), Art.Blank("tuft") };
+		b.pDetailObjects = new[] { Prefab("Fern") };
+		Texture2D fernMask = Art.Blank("fernmask", 8, 8, Color.clear), tuftMask = Art.Blank("tuftmask", 8, 8, Color.clear);
+		fernMask.SetPixel(3, 5, Color.white);
+		b.pDetailAlphas = new[] { fernMask, tuftMask };
+		b.BuildTerrain = true;
+		EngineHost.DrawGizmos(null);
+		Assert.Equal(33, land.terrainData.heightmapWidth);
+		EngineHost.DrawGizmos(land.gameObject);
+		TerrainData d = land.terrainData;
+		Assert.False(b.BuildTerrain);
+		Assert.Equal(new Vector3(640, 100, 640), d.size);
+		float[,] h = d.GetHeights(0, 0, 5, 5);
+		Assert.Equal(new[] { 5, 0.5f, 0f }, new[] { d.heightmapWidth, h[1, 2], h[2, 1] });
+		float[,,] a = d.GetAlphamaps(4, 4, 1, 1);
+		Assert.Equal(new[] { 0.2f, 0.3f, 0.1f, 0.4f }, Enumerable.Range(0, 4).Select(l => (float)System.Math.Round(a[0, 0, l], 3)));
+		Assert.Equal("Oak", Assert.Single(d.treePrototypes).prefab.name);
+		Assert.True(d.detailPrototypes[0].usePrototypeMesh && d.detailPrototypes[0].renderMode == DetailRenderMode.VertexLit);
+		Assert.Equal(DetailRenderMode.GrassBillboard, d.detailPrototypes[1].renderMode);
+		int[,] ferns = d.GetDetailLayer(0, 0, 8, 8, 0);
+		Assert.Equal(new[] { 8, 1, 1 }, new[] { d.detailWidth, ferns.Cast<int>().Sum(), ferns[3, 5] });
+	}
+
+	// ---------- tiling ----------
+
+	/// <summary>A terrain with heights, one splat layer and one detail layer all numbered by place,
+	/// so every copied sample can be traced back.</summary>
+	static Terrain Numbered(params TreeInstance[] trees)
+	{
+		Terrain land = Land(trees);
+		TerrainData d = land.terrainData;
+		d.heightmapResolution = 9;
+		d.alphamapResolution = 8;
+		d.detailPrototypes = new[] { new DetailPrototype() };
+		d.SetDetailResolution(8, 8);
+		float[,] h = new float[9, 9]; float[,,] a = new float[8, 8, 1]; int[,] n = new int[8, 8];
+		for (int j = 0; j < 9; j++)
+			for (int i = 0; i < 9; i++)
+			{
+				h[j, i] = (j * 9 + i + 1) / 100f;
+				if (i < 8 && j < 8) { a[j, i, 0] = (j * 8 + i) / 100f; n[j, i] = j * 8 + i; }
+			}
+		d.SetHeights(0, 0, h); d.SetAlphamaps(0, 0, a); d.SetDetailLayer(0, 0, 0, n);
+		return land;
+	}
+
+	static TreeInstance At(float x, float z) { return new TreeInstance { position = new Vector3(x, 0, z) }; }
+	static string Places(Terrain t) { return string.Join(" ", t.terrainData.treeInstances.Select(i => i.position)); }
+
+	[Fact]
+	public void TerrainTileAllCopiesTheLowerLeftQuarterOfEveryMapWhenTicked()
+	{
+		TestHost.Fresh();
+		Terrain land = Numbered();
+		TerrainData d = land.terrainData;
+		float[,] h = d.GetHeights(0, 0, 9, 9);
+		land.gameObject.AddComponent<TerrainTileAll>().TileLand = true;
+		EngineHost.DrawGizmos(null);
+		float[,] nh = d.GetHeights(0, 0, 9, 9); float[,,] na = d.GetAlphamaps(0, 0, 8, 8); int[,] nd = d.GetDetailLayer(0, 0, 8, 8, 0);
+		for (int j = 0; j < 8; j++)
+			for (int i = 0; i < 8; i++)
+			{
+				Assert.Equal(h[j % 4, i % 4], nh[j, i]);
+				Assert.Equal((j % 4 * 8 + i % 4) / 100f, na[j, i, 0]);
+				Assert.Equal(j % 4 * 8 + i % 4, nd[j, i]);
+			}
+		Assert.Equal(h[8, 8], nh[8, 8]);
+	}
+
+	[Fact]
+	public void TerrainTileAllKeepsOnlyLowerLeftTreesFourTimes()
+	{
+		TestHost.Fresh();
+		Terrain land = Land(At(0.1f, 0.2f), At(0.7f, 0.2f), At(0.2f, 0.6f), At(0.8f, 0.9f));
+		land.gameObject.AddComponent<TerrainTileAll>().TileTrees = true;
+		EngineHost.DrawGizmos(null);
+		Assert.Equal("(0.1, 0.0, 0.2) (0.6, 0.0, 0.2) (0.6, 0.0, 0.7) (0.1, 0.0, 0.7)", Places(land));
+	}
+
+	/// <summary>Where the tiler takes index i (of cells two samples wide) from: the middle cell two
+	/// steps away.</summary>
+	static int Middle(int i) { int c = i / 2; return (c == 0 ? 2 : c == 3 ? 1 : c) * 2 + i % 2; }
+
+	[Fact]
+	public void TerrainTilerRepeatsTheMiddleOfEveryMapWhenTicked()
+	{
+		TestHost.Fresh();
+		Terrain land = Numbered(At(0.3f, 0.4f), At(0.1f, 0.1f), At(0.6f, 0.7f), At(0.5f, 0.3f));
+		TerrainTiler tiler = land.gameObject.AddComponent<TerrainTiler>();
+		tiler.TileLand = true;
+		TestHost.Frames(2);
+		Assert.True(tiler.TileLand);
+		EngineHost.DrawGizmos(null);
+		TerrainData d = land.terrainData;
+		Assert.Equal(Middle(0) * 9 + Middle(3) + 1, Mathf.RoundToInt(d.GetHeights(3, 0, 1, 1)[0, 0] * 100));
+		Assert.Equal(Middle(7) * 8 + Middle(0), Mathf.RoundToInt(d.GetAlphamaps(0, 7, 1, 1)[0, 0, 0] * 100));
+		Assert.Equal(Middle(1) * 8 + Middle(6), d.GetDetailLayer(6, 1, 1, 1, 0)[0, 0]);
+		Assert.Equal("(0.3, 0.0, 0.4) (0.8, 0.0, 0.4) (0.3, 0.0, 0.9) (0.8, 0.0, 0.9) (0.6, 0.0, 0.7) (0.1, 0.0, 0.7) (0.6, 0.0, 0.2) (0.1, 0.0, 0.2)", Places(land));
+	}
+
+	[Fact]
+	public void TerrainTilerCopiesTheMiddleCellsTwoStepsAway()
+	{
+		TestHost.Fresh();
+		Terrain land = Numbered();
+		float[,] h = land.terrainData.GetHeights(0, 0, 9, 9);
+		land.gameObject.AddComponent<TerrainTiler>().TileHeightMap = true;
+		EngineHost.DrawGizmos(null);
+		float[,] nh = land.terrainData.GetHeights(0, 0, 9, 9);
+		for (int j = 0; j < 9; j++)
+			for (int i = 0; i < 9; i++)
+				Assert.Equal(j < 8 && i < 8 ? h[Middle(j), Middle(i)] : h[j, i], nh[j, i]);
+	}
+}
