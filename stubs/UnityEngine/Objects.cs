@@ -40,7 +40,14 @@ namespace UnityEngine
 			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
 			if (g != null) g.transform.root.gameObject.pKeep = true;
 		}
-		public static Object[] FindObjectsOfType(Type t) { return EngineHost.FindAll(t).ToArray(); }
+		public static Object[] FindObjectsOfType(Type t)
+		{
+			// an array of the asked type, as callers cast it to one (WayPoint.ResetWayPoints)
+			List<Object> l = EngineHost.FindAll(t);
+			Object[] a = (Object[])Array.CreateInstance(t, l.Count);
+			l.CopyTo(a);
+			return a;
+		}
 		public static Object FindObjectOfType(Type t) { List<Object> l = EngineHost.FindAll(t); return l.Count > 0 ? l[0] : null; }
 	}
 
