@@ -239,9 +239,8 @@ using UnityEngine;
 			List<TreeInstance> lNewTrees = new List<TreeInstance>();
 			for (int i=0;i<pTerrainData.treeInstances.Length;i++)
 			{
-                // Tree positions are normalised 0..1 but this compares them against world-space
-                // offsets, so the 9.0 (3 units squared) radius is mixing units.
-                Vector3 lDist = pTerrainData.treeInstances[i].position - (pHitPoint - Terrain.activeTerrain.transform.position);
+                // Compared across the ground in world units: trees within 3 units (9.0 squared) go.
+                Vector3 lDist = Vector3.Scale(pTerrainData.treeInstances[i].position - GetNormalizedPos(), new Vector3(pTerrainData.size.x, 0, pTerrainData.size.z));
 				if (lDist.sqrMagnitude> 9.0f)
 				{
 					lNewTrees.Add(pTerrainData.treeInstances[i]);
@@ -400,13 +399,13 @@ using UnityEngine;
 	
 	/// <summary>
 	/// Paints the selected splat layer around every tree; tree positions are normalised 0..1, so
-	/// pHitPoint lands near the terrain origin rather than at the trees.
+	/// they are scaled by the terrain size to the hit point Paint expects.
 	/// </summary>
 	void AutoFill()
 	{
 		for (int i=0;i<pTerrainData.treeInstances.Length;i++)
 		{
-			pHitPoint = pTerrainData.treeInstances[i].position;
+			pHitPoint = Vector3.Scale(pTerrainData.treeInstances[i].position, pTerrainData.size);
 			Paint();
 		}
 	}

@@ -119,6 +119,93 @@ public class HostedTerrainTests
 		Assert.Equal(2, land.transform.childCount);
 	}
 
+	// ---------- runtime editing ----------
+
+	/// <summary>A 100-unit terrain at the origin on a box collider, two splat layers (the first
+	/// painted all over), two detail layers, one tree prototype and a tree at (25, 75); the camera
+	/// looks straight down on its middle from 500 up, so the GUI's buttons point off the terrain.</summary>
+	static TerrainData Editable()
+	{
+		TestHost.Fresh();
+		TerrainEditRuntime.gPainting = false;
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.transform.position = new Vector3(50, 500, 50);
+		cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+		GameObject g = new GameObject("Terrain");
+		TerrainData d = new TerrainData { size = new Vector3(100, 50, 100) };
+		d.splatPrototypes = new[] { new SplatPrototype { texture = Art.Blank("grass") }, new SplatPrototype { texture = Art.Blank("rock") } };
+		float[,,] a = new float[16, 16, 2];
+		for (int j = 0; j < 16; j++) for (int i = 0; i < 16; i++) a[j, i, 0] = 1;
+		d.SetAlphamaps(0, 0, a);
+		d.detailPrototypes = new[] { new DetailPrototype { prototypeTexture = Art.Blank("fern") }, new DetailPrototype { prototypeTexture = Art.Blank("tuft") } };
+		GameObject oak = Prefab("Oak");
+		oak.renderer.sharedMaterial.mainTexture = Art.Blank("oakbark");
+		d.treePrototypes = new[] { new TreePrototype { prefab = oak } };
+		d.treeInstances = new[] { new TreeInstance { position = new Vector3(0.25f, 0, 0.75f) } };
+		g.AddComponent<Terrain>().terrainData = d;
+		BoxCollider box = g.AddComponent<BoxCollider>();
+		box.center = new Vector3(50, -0.5f, 50);
+		box.size = new Vector3(100, 1, 100);
+		g.AddComponent<TerrainEditRuntime>().pBrushes = new[] { Art.Blank("brush", 10, 10, Color.white) };
+		EngineHost.Step();
+		return d;
+	}
+
+	/// <summary>Holds Mouse0 at the given GUI place (the middle of the screen if none) for a frame,
+	/// with the given key held too.</summary>
+	static void Press(KeyCode with = KeyCode.None, float x = -1, float y = -1)
+	{
+		EngineHost.SetMouse(x < 0 ? Screen.width / 2 : x, y < 0 ? Screen.height / 2 : y);
+		EngineHost.SetKey(with, true); EngineHost.SetKey(KeyCode.Mouse0, true); EngineHost.Step();
+		EngineHost.SetKey(with, false); EngineHost.SetKey(KeyCode.Mouse0, false); EngineHost.Step();
+	}
+
+	[Fact]
+	public void TerrainEditorRaisesAndPaintsUnderTheMouseAndRestoresOnQuit()
+	{
+		TerrainData d = Editable();
+		Assert.Contains("SPACE BAR", TestHost.Item("SPACE").text);
+		EngineHost.SetKey(KeyCode.Space, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Space, false); EngineHost.Step();
+		Assert.Contains("Mode: height", TestHost.Item("Mode").text);
+		Press();
+		Assert.Equal(0.003f, d.GetHeights(16, 16, 1, 1)[0, 0], 4);
+		Press(KeyCode.LeftShift);
+		Assert.Equal(0f, d.GetHeights(16, 16, 1, 1)[0, 0], 4);
+		Press();
+		TestHost.Click("Paint");
+		Press(KeyCode.None, 130, 110); // the second layer's button
+		Press();
+		float[,,] a = d.GetAlphamaps(8, 8, 1, 1);
+		Assert.Equal(new[] { 0.7f, 0.3f }, new[] { a[0, 0, 0], a[0, 0, 1] });
+		EngineHost.Quit();
+		Assert.Equal(0f, d.GetHeights(16, 16, 1, 1)[0, 0]);
+		Assert.Equal(new[] { 1f, 0f }, new[] { d.GetAlphamaps(8, 8, 1, 1)[0, 0, 0], d.GetAlphamaps(8, 8, 1, 1)[0, 0, 1] });
+	}
+
+	[Fact]
+	public void TerrainEditorPlacesAndRemovesTreesAndDetailsAndFillsAroundTrees()
+	{
+		TerrainData d = Editable();
+		EngineHost.SetKey(KeyCode.Space, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Space, false);
+		TestHost.Click("Trees");
+		Press(KeyCode.None, 50, 110); // the first prototype's button
+		Press();
+		Assert.Equal("(0.2, 0.0, 0.8) (0.5, 0.0, 0.5)", string.Join(" ", d.treeInstances.Select(t => t.position)));
+		Press(KeyCode.LeftShift);
+		Assert.Single(d.treeInstances);
+		TestHost.Click("Details");
+		Press(KeyCode.None, 90, 110); // the second detail layer's button
+		Press();
+		Assert.Equal(1, d.GetDetailLayer(8, 8, 1, 1, 1)[0, 0]);
+		Press(KeyCode.LeftShift);
+		Assert.Equal(0, d.GetDetailLayer(8, 8, 1, 1, 1)[0, 0]);
+		TestHost.Click("AutoFill");
+		float[,,] a = d.GetAlphamaps(4, 12, 1, 1);
+		Assert.Equal(new[] { 0.7f, 0.3f }, new[] { a[0, 0, 0], a[0, 0, 1] });
+	}
+
 	// ---------- terrain from textures ----------
 
 	[Fact]
