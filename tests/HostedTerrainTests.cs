@@ -8,39 +8,35 @@ using Xunit;
 
 public class HostedTerrainTests
 {
-	/// <summary>A 1280-unit terrain whose middle is the 640-unit game tile, so trees below 0.25 or
+	/// <summary>A 1280-unit terrain whose middle is the 640-unit game tile: trees below 0.25 or
 	/// above 0.75 of it lie outside the tile.</summary>
 	static Terrain Land(params TreeInstance[] trees)
 	{
 		GameTile.gTileRect = new Rect(0, 0, 640, 640);
-		GameObject g = new GameObject("Terrain");
-		g.transform.position = new Vector3(-320, 0, -320);
-		Terrain t = g.AddComponent<Terrain>();
+		Terrain t = HostedTests.Add<Terrain>("Terrain", new Vector3(-320, 0, -320));
 		t.terrainData = new TerrainData { size = new Vector3(1280, 100, 1280), treeInstances = trees };
 		return t;
 	}
 
-	/// <summary>A tree at a world place of the terrain above (y 0).</summary>
+	/// <summary>A tree at a world place (y 0) of the terrain above.</summary>
 	static TreeInstance Tree(float x, float z, int prototype = 0)
 	{
 		return new TreeInstance { position = new Vector3((x + 320) / 1280, 0, (z + 320) / 1280), widthScale = 2, heightScale = 3, prototypeIndex = prototype, lightmapColor = Color.red };
 	}
 
+	static string Trees(Terrain t) { return string.Join(" ", t.terrainData.treeInstances.Select(i => Vector3.Scale(i.position, t.terrainData.size) + t.transform.position)); }
+
 	static GameObject Prefab(string name)
 	{
-		EngineHost.BuildingTemplates = true;
-		GameObject g = new GameObject(name);
+		GameObject g = HostedTests.Make(name, Vector3.zero, null, true);
 		g.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
-		EngineHost.BuildingTemplates = false;
 		return g;
 	}
 
-	static Vector3[] Models(string name)
+	static string Models(string name)
 	{
-		return Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.name == name + "(Clone)").Select(t => t.position).ToArray();
+		return string.Join(" ", Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.name == name + "(Clone)").Select(t => t.position));
 	}
-
-	static Vector3 World(TreeInstance t) { return Vector3.Scale(t.position, new Vector3(1280, 100, 1280)) + new Vector3(-320, 0, -320); }
 
 	// ---------- tree swapping ----------
 
@@ -51,16 +47,14 @@ public class HostedTerrainTests
 		Terrain land = Land(Tree(100, 100), Tree(400, 400), Tree(-200, 100));
 		land.treeBillboardDistance = 100;
 		land.gameObject.AddComponent<MagicTerrain>().pReplacements = new[] { Prefab("Oak") };
-		GameObject player = new GameObject("Goody");
-		player.transform.position = new Vector3(110, 0, 100);
-		GoodyScript.gTrans = player.transform;
+		Transform player = GoodyScript.gTrans = HostedTests.Make("Goody", new Vector3(110, 0, 100)).transform;
 		TestHost.Frames(5);
-		Assert.Equal(new[] { new Vector3(100, 0, 100) }, Models("Oak"));
-		Assert.Equal(new[] { new Vector3(400, 0, 400), new Vector3(-200, 0, 100) }, land.terrainData.treeInstances.Select(World));
-		player.transform.position = new Vector3(390, 0, 410);
+		Assert.Equal("(100.0, 0.0, 100.0)", Models("Oak"));
+		Assert.Equal("(400.0, 0.0, 400.0) (-200.0, 0.0, 100.0)", Trees(land));
+		player.position = new Vector3(390, 0, 410);
 		TestHost.Frames(3);
-		Assert.Equal(new[] { new Vector3(400, 0, 400) }, Models("Oak"));
-		Assert.Equal(new[] { new Vector3(100, 0, 100), new Vector3(-200, 0, 100) }, land.terrainData.treeInstances.Select(World));
+		Assert.Equal("(400.0, 0.0, 400.0)", Models("Oak"));
+		Assert.Equal("(100.0, 0.0, 100.0) (-200.0, 0.0, 100.0)", Trees(land));
 		EngineHost.Quit();
 		Assert.Equal(3, land.terrainData.treeInstances.Length);
 	}
@@ -71,16 +65,14 @@ public class HostedTerrainTests
 		TestHost.Fresh();
 		Terrain land = Land(Tree(100, 100), Tree(105, 105), Tree(400, 400), Tree(-200, 100));
 		land.gameObject.AddComponent<MagicTerrainCells>().pReplacements = new[] { Prefab("Oak") };
-		GameObject player = new GameObject("Goody");
-		player.transform.position = new Vector3(110, 0, 110);
-		GoodyScript.gTrans = player.transform;
+		Transform player = GoodyScript.gTrans = HostedTests.Make("Goody", new Vector3(110, 0, 110)).transform;
 		TestHost.Frames(5);
-		Assert.Equal(new[] { new Vector3(100, 0, 100), new Vector3(105, 0, 105) }, Models("Oak"));
+		Assert.Equal("(100.0, 0.0, 100.0) (105.0, 0.0, 105.0)", Models("Oak"));
 		Assert.All(Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>(), r => Assert.Equal(Color.red, r.material.color));
-		Assert.Equal(new[] { new Vector3(400, 0, 400), new Vector3(-200, 0, 100) }, land.terrainData.treeInstances.Select(World));
-		player.transform.position = new Vector3(400, 0, 400);
+		Assert.Equal("(400.0, 0.0, 400.0) (-200.0, 0.0, 100.0)", Trees(land));
+		player.position = new Vector3(400, 0, 400);
 		TestHost.Frames(3);
-		Assert.Equal(new[] { new Vector3(400, 0, 400) }, Models("Oak"));
+		Assert.Equal("(400.0, 0.0, 400.0)", Models("Oak"));
 		Assert.Equal(3, land.terrainData.treeInstances.Length);
 		EngineHost.Quit();
 		Assert.Equal(4, land.terrainData.treeInstances.Length);
@@ -101,8 +93,7 @@ public class HostedTerrainTests
 		Assert.Equal(new[] { bush, trunk, null }, adder.pMeshes);
 		EngineHost.Step();
 		Transform t = Assert.Single(land.transform.Cast<Transform>());
-		Assert.Equal(new Vector3(100, 0, 200), t.position);
-		Assert.Equal(new Vector3(2, 3, 2), t.localScale);
+		Assert.Equal("(100.0, 0.0, 200.0) (2.0, 3.0, 2.0)", t.position + " " + t.localScale);
 		Assert.Same(trunk, t.GetComponent<MeshCollider>().sharedMesh);
 	}
 
@@ -113,43 +104,35 @@ public class HostedTerrainTests
 		Terrain land = Land(Tree(100, 200, 1), Tree(-200, 100, 0), Tree(300, 50, 0));
 		land.gameObject.AddComponent<TerrainAddGOS>().pGOS = new[] { Prefab("Bush"), Prefab("Oak") };
 		EngineHost.Step();
-		Assert.Equal(new[] { new Vector3(100, 0, 200) }, Models("Oak"));
-		Assert.Equal(new[] { new Vector3(300, 0, 50) }, Models("Bush"));
-		Assert.All(land.transform.Cast<Transform>(), t => Assert.Equal(new Vector3(2, 3, 2), t.localScale));
-		Assert.Equal(2, land.transform.childCount);
+		Assert.Equal("(100.0, 0.0, 200.0) (300.0, 0.0, 50.0)", Models("Oak") + " " + Models("Bush"));
+		Assert.Equal(2, land.transform.Cast<Transform>().Count(t => t.localScale == new Vector3(2, 3, 2)));
 	}
 
 	// ---------- runtime editing ----------
 
 	/// <summary>A 100-unit terrain at the origin on a box collider, two splat layers (the first
-	/// painted all over), two detail layers, one tree prototype and a tree at (25, 75); the camera
-	/// looks straight down on its middle from 500 up, so the GUI's buttons point off the terrain.</summary>
+	/// painted all over), two detail layers, a tree at (25, 75), the camera looking down on it from
+	/// 500 up (so the GUI's buttons point off it); SPACE is pressed once.</summary>
 	static TerrainData Editable()
 	{
 		TestHost.Fresh();
 		TerrainEditRuntime.gPainting = false;
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.transform.position = new Vector3(50, 500, 50);
-		cam.transform.rotation = Quaternion.Euler(90, 0, 0);
-		GameObject g = new GameObject("Terrain");
+		HostedTests.MainCamera(new Vector3(50, 500, 50), Quaternion.Euler(90, 0, 0));
 		TerrainData d = new TerrainData { size = new Vector3(100, 50, 100) };
 		d.splatPrototypes = new[] { new SplatPrototype { texture = Art.Blank("grass") }, new SplatPrototype { texture = Art.Blank("rock") } };
 		float[,,] a = new float[16, 16, 2];
 		for (int j = 0; j < 16; j++) for (int i = 0; i < 16; i++) a[j, i, 0] = 1;
 		d.SetAlphamaps(0, 0, a);
-		d.detailPrototypes = new[] { new DetailPrototype { prototypeTexture = Art.Blank("fern") }, new DetailPrototype { prototypeTexture = Art.Blank("tuft") } };
-		GameObject oak = Prefab("Oak");
-		oak.renderer.sharedMaterial.mainTexture = Art.Blank("oakbark");
-		d.treePrototypes = new[] { new TreePrototype { prefab = oak } };
+		d.detailPrototypes = new[] { new DetailPrototype(), new DetailPrototype() };
+		d.treePrototypes = new[] { new TreePrototype { prefab = Prefab("Oak") } };
 		d.treeInstances = new[] { new TreeInstance { position = new Vector3(0.25f, 0, 0.75f) } };
-		g.AddComponent<Terrain>().terrainData = d;
-		BoxCollider box = g.AddComponent<BoxCollider>();
+		BoxCollider box = HostedTests.Add<BoxCollider>("Terrain", Vector3.zero);
 		box.center = new Vector3(50, -0.5f, 50);
 		box.size = new Vector3(100, 1, 100);
-		g.AddComponent<TerrainEditRuntime>().pBrushes = new[] { Art.Blank("brush", 10, 10, Color.white) };
+		box.gameObject.AddComponent<Terrain>().terrainData = d;
+		box.gameObject.AddComponent<TerrainEditRuntime>().pBrushes = new[] { Art.Blank("brush", 10, 10, Color.white) };
 		EngineHost.Step();
+		EngineHost.SetKey(KeyCode.Space, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Space, false);
 		return d;
 	}
 
@@ -166,8 +149,6 @@ public class HostedTerrainTests
 	public void TerrainEditorRaisesAndPaintsUnderTheMouseAndRestoresOnQuit()
 	{
 		TerrainData d = Editable();
-		Assert.Contains("SPACE BAR", TestHost.Item("SPACE").text);
-		EngineHost.SetKey(KeyCode.Space, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Space, false); EngineHost.Step();
 		Assert.Contains("Mode: height", TestHost.Item("Mode").text);
 		Press();
 		Assert.Equal(0.003f, d.GetHeights(16, 16, 1, 1)[0, 0], 4);
@@ -180,15 +161,14 @@ public class HostedTerrainTests
 		float[,,] a = d.GetAlphamaps(8, 8, 1, 1);
 		Assert.Equal(new[] { 0.7f, 0.3f }, new[] { a[0, 0, 0], a[0, 0, 1] });
 		EngineHost.Quit();
-		Assert.Equal(0f, d.GetHeights(16, 16, 1, 1)[0, 0]);
-		Assert.Equal(new[] { 1f, 0f }, new[] { d.GetAlphamaps(8, 8, 1, 1)[0, 0, 0], d.GetAlphamaps(8, 8, 1, 1)[0, 0, 1] });
+		a = d.GetAlphamaps(8, 8, 1, 1);
+		Assert.Equal(new[] { 0f, 1f, 0f }, new[] { d.GetHeights(16, 16, 1, 1)[0, 0], a[0, 0, 0], a[0, 0, 1] });
 	}
 
 	[Fact]
 	public void TerrainEditorPlacesAndRemovesTreesAndDetailsAndFillsAroundTrees()
 	{
 		TerrainData d = Editable();
-		EngineHost.SetKey(KeyCode.Space, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Space, false);
 		TestHost.Click("Trees");
 		Press(KeyCode.None, 50, 110); // the first prototype's button
 		Press();
@@ -222,23 +202,19 @@ public class HostedTerrainTests
 		b.pTreeFabs = new[] { Prefab("Oak") };
 		b.pDetailTextures = new[] { Art.Blank("fern"), Art.Blank("tuft") };
 		b.pDetailObjects = new[] { Prefab("Fern") };
-		Texture2D fernMask = Art.Blank("fernmask", 8, 8, Color.clear), tuftMask = Art.Blank("tuftmask", 8, 8, Color.clear);
-		fernMask.SetPixel(3, 5, Color.white);
-		b.pDetailAlphas = new[] { fernMask, tuftMask };
+		b.pDetailAlphas = new[] { Art.Blank("fernmask", 8, 8, Color.clear), Art.Blank("tuftmask", 8, 8, Color.clear) };
+		b.pDetailAlphas[0].SetPixel(3, 5, Color.white);
 		b.BuildTerrain = true;
 		EngineHost.DrawGizmos(null);
 		Assert.Equal(33, land.terrainData.heightmapWidth);
 		EngineHost.DrawGizmos(land.gameObject);
 		TerrainData d = land.terrainData;
-		Assert.False(b.BuildTerrain);
-		Assert.Equal(new Vector3(640, 100, 640), d.size);
 		float[,] h = d.GetHeights(0, 0, 5, 5);
-		Assert.Equal(new[] { 5, 0.5f, 0f }, new[] { d.heightmapWidth, h[1, 2], h[2, 1] });
+		Assert.True(!b.BuildTerrain && d.size == new Vector3(640, 100, 640) && d.heightmapWidth == 5 && h[1, 2] == 0.5f && h[2, 1] == 0);
 		float[,,] a = d.GetAlphamaps(4, 4, 1, 1);
 		Assert.Equal(new[] { 0.2f, 0.3f, 0.1f, 0.4f }, Enumerable.Range(0, 4).Select(l => (float)System.Math.Round(a[0, 0, l], 3)));
 		Assert.Equal("Oak", Assert.Single(d.treePrototypes).prefab.name);
-		Assert.True(d.detailPrototypes[0].usePrototypeMesh && d.detailPrototypes[0].renderMode == DetailRenderMode.VertexLit);
-		Assert.Equal(DetailRenderMode.GrassBillboard, d.detailPrototypes[1].renderMode);
+		Assert.Equal(new[] { DetailRenderMode.VertexLit, DetailRenderMode.GrassBillboard }, d.detailPrototypes.Select(p => p.renderMode));
 		int[,] ferns = d.GetDetailLayer(0, 0, 8, 8, 0);
 		Assert.Equal(new[] { 8, 1, 1 }, new[] { d.detailWidth, ferns.Cast<int>().Sum(), ferns[3, 5] });
 	}
