@@ -13,6 +13,7 @@ namespace ButterflyPlayer
 			Titles.Register();
 			Prefabs.Register();
 			Levels.Register();
+			WWW.proxy = web;
 		}
 
 		public static int Main(string[] args)

@@ -8,6 +8,10 @@ namespace ButterflyServers
 	{
 		public static int Main(string[] args)
 		{
+			WebBackend vWeb = new WebBackend();
+			vWeb.Start(8080);
+			Console.WriteLine("web backend on 127.0.0.1:" + vWeb.Port);
+			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
 			return 0;
 		}
 	}
