@@ -1,0 +1,184 @@
+// Jobs of the painted wings against the web backend stand-in started here: painting and saving
+// through Paint3D (12), the photo (13), a remote butterfly without a stored picture (5), and the
+// rules painting rests on (edge dabs, flood fill, undo, palette).
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using ButterflyServers;
+using ExitGames.Client.Photon;
+using UnityEngine;
+using Xunit;
+using Hashtable = System.Collections.Hashtable;
+
+public class PaintTests : IDisposable
+{
+	readonly PhotonServer pPhoton = new PhotonServer();
+	readonly WebBackend pWeb = new WebBackend();
+
+	public PaintTests() { pPhoton.Start(0); pWeb.Start(0); }
+	public void Dispose() { MUSScript.DisconnectFromServer(); pPhoton.Stop(); pWeb.Stop(); }
+
+	/// <summary>Runs frames until the condition holds (answers come over the network), at most 5 s.</summary>
+	static void Until(Func<bool> condition)
+	{
+		Stopwatch vClock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(vClock.ElapsedMilliseconds < 5000, "timed out");
+			EngineHost.Step();
+			Thread.Sleep(1);
+		}
+	}
+
+	StringWriter Fresh() { return TestHost.Fresh("127.0.0.1:" + pPhoton.Port, "127.0.0.1:" + pWeb.Port); }
+
+	/// <summary>As a player: PLAY, the name, Return, the first room, until the butterfly stands.</summary>
+	StringWriter Join(string name)
+	{
+		StringWriter vOut = Fresh();
+		EngineHost.LoadScene("splash"); TestHost.Frames(3);
+		TestHost.Click("PLAY"); TestHost.Frames(2);
+		foreach (char c in name + "\n")
+		{
+			KeyCode k = EngineHost.KeyFromName(c == '\n' ? "Return" : c.ToString());
+			EngineHost.SetKey(k, true); EngineHost.Type(c); EngineHost.Step();
+			EngineHost.SetKey(k, false); EngineHost.Step();
+		}
+		Until(() => EngineHost.ScreenItems().Any(i => i.text != null && i.text.StartsWith("Old Sycamore1")));
+		TestHost.Click("Old Sycamore1");
+		Until(() => EngineHost.ScreenItems().Any(i => i.text == "[paint]"));
+		return vOut;
+	}
+
+	/// <summary>The game started straight into a level, without a server.</summary>
+	static Paint3D InLevel()
+	{
+		EngineHost.LoadScene("splash"); TestHost.Frames(3);
+		GameScript.gLevel = "Old Sycamore";
+		GameScript.gState = "Start game";
+		TestHost.Frames(4);
+		return Paint3D.gThis;
+	}
+
+	static Texture2D Wings() { return (Texture2D)GameObject.Find("GoodyButterfly").renderer.material.mainTexture; }
+	static int Red(Texture2D t) { return t.GetPixels().Count(c => c == Color.red); }
+	static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args); }
+	static void Set(object o, string field, object value) { o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value); }
+
+	/// <summary>Holds Mouse0 for a few frames over the painting surface, 1.5 right of the body.</summary>
+	static void Dab()
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find("GoodyButterfly").transform.position + new Vector3(1.5f, 0, 0));
+		EngineHost.SetMouse(p.x, Screen.height - p.y);
+		EngineHost.SetKey(KeyCode.Mouse0, true); TestHost.Frames(3);
+		EngineHost.SetKey(KeyCode.Mouse0, false); TestHost.Frames(2);
+	}
+
+	[Fact]
+	public void Job12_PaintCloseSaveAndTheStoredWingsLoadAtTheNextStart()
+	{
+		StringWriter vOut = Join("Bob");
+		ButterflyScript vBody = GameObject.Find("GoodyButterfly").GetComponent<ButterflyScript>();
+		TestHost.Click("[paint]"); TestHost.Frames(100);
+		Dab();
+		Assert.Equal(81, Red(Wings()));
+		TestHost.Click("[close]"); TestHost.Frames(1);
+		Assert.Equal(0, Red(Wings()));
+
+		TestHost.Click("[paint]"); TestHost.Frames(100);
+		TestHost.Click("[paint]");
+		Dab();
+		vBody.pNectar = 50;
+		TestHost.Click("[save]");
+		Until(() => vOut.ToString().Contains("[log] Image Saved tha noo: "));
+		Assert.Equal(0, vBody.pNectar);
+		Assert.Equal("Bob paints Butterfly", GoodyScript.gFeedback[0]);
+		WWW vStored = new WWW("http://www.butterfly-game.example/butterfly/upload/Bob.png");
+		Until(() => vStored.isDone);
+		Assert.Equal(81, Red(vStored.texture));
+
+		MUSScript.DisconnectFromServer();
+		vOut = Join("Bob");
+		Until(() => vOut.ToString().Contains("[log] image loaded :)"));
+		Assert.Equal(81, Red(Wings()));
+	}
+
+	[Fact]
+	public void Job13_PhotoOpensAPngDataUrl()
+	{
+		StringWriter vOut = Join("Bob");
+		TestHost.Click("[photo]");
+		Assert.Contains("[eval] var url = 'data:image/png;base64,iVBORw0KGgo", vOut.ToString());
+		Assert.Contains("[eval] window.open(url);", vOut.ToString());
+	}
+
+	[Fact]
+	public void Job5_RemoteButterflyWithoutStoredPictureKeepsItsDefault()
+	{
+		StringWriter vOut = Fresh();
+		InLevel();
+		Hashtable vWhere = new Hashtable { { "id", 7 }, { "name", "Al" }, { "age", "5" }, { "upv", "0" }, { "anim", "idle" }, { "type", "butterfly" } };
+		vWhere = MUSScript.QuatToHash(MUSScript.VecToHash(vWhere, new Vector3(300, 1, 300), "pos"), Quaternion.identity, "rot");
+		EventData vEvent = new EventData { Code = 19 };
+		vEvent[254] = 7; vEvent[245] = vWhere;
+		MUSScript.gMUS.OnEvent(vEvent);
+		Until(() => vOut.ToString().Contains("[log] baddy image load failedAl"));
+		BaddyButterflyScript vAl = (BaddyButterflyScript)BaddyScript.FindBaddy(7);
+		Assert.Same(vAl.pTexture, vAl.renderer.material.mainTexture);
+	}
+
+	[Fact]
+	public void DabsNearTheEdgeAreDroppedAndFloodFillStopsAtOtherColours()
+	{
+		Fresh();
+		Paint3D vPaint = InLevel();
+		Texture2D vWings = Wings();
+		Call(vPaint, "Paint", 4, 64);
+		Call(vPaint, "Paint", 64, 123);
+		Assert.Equal(0, Red(vWings));
+		Call(vPaint, "Paint", 64, 64);
+		Assert.Equal(81, Red(vWings));
+
+		for (int y = 0; y < vWings.height; y++) vWings.SetPixel(100, y, Color.black);
+		Call(vPaint, "FloodFill", vWings, 10, 10, Color.blue);
+		Assert.Equal(Color.blue, vWings.GetPixel(99, 127));
+		Assert.Equal(Color.red, vWings.GetPixel(64, 64));
+		Assert.Equal(Color.black, vWings.GetPixel(100, 5));
+		Assert.Equal(Color.white, vWings.GetPixel(101, 5));
+	}
+
+	[Fact]
+	public void UndoKeepsFiveSteps()
+	{
+		Fresh();
+		Paint3D vPaint = InLevel();
+		Color[] vSteps = { Color.red, Color.green, Color.blue, Color.yellow, Color.cyan, Color.magenta };
+		foreach (Color c in vSteps)
+		{
+			Set(vPaint, "pColorPicked", c);
+			Call(vPaint, "FillAll");
+			Call(vPaint, "SaveUndo");
+		}
+		// the first undo gives back slot 0, which holds the picture as it is
+		for (int i = 5; i >= 0; i--)
+		{
+			Call(vPaint, "UndoPic");
+			Assert.Equal(vSteps[Math.Max(i, 1)], Wings().GetPixel(3, 3));
+		}
+	}
+
+	[Fact]
+	public void PaletteSizeFollowsNectar()
+	{
+		Fresh();
+		Paint3D vPaint = InLevel();
+		Assert.Equal(1, vPaint.pPalette.width);
+		vPaint.SetPalette(63);
+		Assert.Equal(13, vPaint.pPalette.width);
+		vPaint.SetPalette(127);
+		Assert.Equal(128, vPaint.pPalette.width);
+	}
+}
