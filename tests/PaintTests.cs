@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using ButterflyServers;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -29,7 +28,7 @@ public class PaintTests : IDisposable
 		{
 			Assert.True(vClock.ElapsedMilliseconds < 5000, "timed out");
 			EngineHost.Step();
-			Thread.Sleep(1);
+			System.Threading.Thread.Sleep(1);
 		}
 	}
 
