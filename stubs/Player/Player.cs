@@ -22,6 +22,7 @@ namespace ButterflyPlayer
 			Prefabs.Register();
 			Levels.Register();
 			MUSScript.pServer = photon;
+			WWW.proxy = web;
 		}
 
 		public static int Main(string[] args)

@@ -213,6 +213,16 @@ namespace UnityEngine
 			}
 			return found;
 		}
-		public static Collider[] OverlapSphere(Vector3 center, float radius) { return new Collider[0]; }
+		/// <summary>Every enabled collider whose box comes within the radius of the centre.</summary>
+		public static Collider[] OverlapSphere(Vector3 center, float radius)
+		{
+			List<Collider> l = new List<Collider>();
+			foreach (Collider c in Colliders())
+			{
+				Bounds b = c.bounds;
+				if ((Vector3.Max(b.min, Vector3.Min(b.max, center)) - center).sqrMagnitude <= radius * radius) l.Add(c);
+			}
+			return l.ToArray();
+		}
 	}
 }
