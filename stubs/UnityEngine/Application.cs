@@ -10,12 +10,10 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		internal static int pLoadedLevel = -1;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
 		public static string absoluteURL = "";
 		public static bool runInBackground;
-		public static bool isEditor;
 		/// <summary>Set by the host when Quit is called.</summary>
 		public static bool quitRequested;
 		public static void LoadLevel(string name) { EngineHost.RequestLevel(name); }
@@ -31,12 +29,9 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return 0.02f; } }
-		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1;
-		public static float realtimeSinceStartup { get { return (float)gClock.Elapsed.TotalSeconds; } }
-		static readonly System.Diagnostics.Stopwatch gClock = System.Diagnostics.Stopwatch.StartNew();
 		internal static void Advance() { frameCount++; time += deltaTime; }
 		internal static void Reset() { frameCount = 0; time = 0; timeScale = 1; }
 	}
@@ -44,10 +39,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Print("[log] " + message); }
-		public static void LogWarning(object message) { EngineHost.Print("[log] " + message); }
-		public static void LogError(object message) { EngineHost.Print("[log] " + message); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
 	}
 
 	public static class PlayerPrefs
@@ -73,46 +64,35 @@ namespace UnityEngine
 			File.WriteAllLines(path, lines);
 		}
 		public static bool HasKey(string key) { return Read().ContainsKey(key); }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string def) { string v; return Read().TryGetValue(key, out v) ? v : def; }
+		public static string GetString(string key) { string v; return Read().TryGetValue(key, out v) ? v : ""; }
 		public static void SetString(string key, string value) { var d = Read(); d[key] = value; Write(d); }
-		public static int GetInt(string key, int def = 0) { int v; return int.TryParse(GetString(key, ""), out v) ? v : def; }
-		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-		public static void DeleteAll() { Write(new Dictionary<string, string>()); }
-		public static void Save() { }
 	}
 
 	public static class Resources
 	{
 		public static Object Load(string path) { return EngineHost.LoadResource(path); }
-		public static Object Load(string path, Type t) { Object o = EngineHost.LoadResource(path); return t.IsInstanceOfType(o) ? o : null; }
 	}
 
 	public static class Screen
 	{
 		public static int width { get; private set; } = 1024;
 		public static int height { get; private set; } = 768;
-		public static bool fullScreen;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 	}
 
 	public static class QualitySettings
 	{
 		static int gLevel = 3;
-		public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-		public static void SetQualityLevel(int index) { gLevel = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
+		static readonly string[] gNames = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { gLevel = Mathf.Clamp(index, 0, gNames.Length - 1); }
 		public static int GetQualityLevel() { return gLevel; }
 	}
-
-	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 
 	public static class RenderSettings
 	{
 		public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
 		public static bool fog;
-		public static Color fogColor = Color.gray;
+		public static Color fogColor = new Color(0.5f, 0.5f, 0.5f);
 		public static float fogDensity = 0.01f;
-		public static FogMode fogMode = FogMode.ExponentialSquared;
 	}
 }

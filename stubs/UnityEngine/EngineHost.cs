@@ -62,7 +62,7 @@ namespace UnityEngine
 		{
 			gObjects.Clear(); gScenes.Clear(); gResources.Clear(); gDestroys.Clear();
 			gCoroutines.Clear(); gInvokes.Clear(); gPendingLevel = null;
-			Time.Reset(); Application.loadedLevelName = ""; Application.pLoadedLevel = -1;
+			Time.Reset(); Application.loadedLevelName = "";
 			Input.Reset(); GUI.Reset();
 		}
 
@@ -198,16 +198,6 @@ namespace UnityEngine
 			return l;
 		}
 
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-				if (t != null) return t;
-			}
-			return null;
-		}
-
 		// ---------- Instantiate ----------
 
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
@@ -323,7 +313,6 @@ namespace UnityEngine
 				object y = e.Current;
 				if (y is IEnumerator nested) { c.pStack.Push(nested); continue; }
 				c.pWaitFor = y;
-				if (y is WaitForSeconds w) c.pResumeAt = Time.time + w.pSeconds;
 				return;
 			}
 			c.pDone = true;
@@ -338,7 +327,6 @@ namespace UnityEngine
 				bool ready;
 				if (w is WaitForEndOfFrame) ready = endOfFrame;
 				else if (endOfFrame) ready = false;
-				else if (w is WaitForSeconds) ready = Time.time >= c.pResumeAt;
 				else if (w is WWW www) ready = www.isDone;
 				else if (w is Coroutine other) ready = other.pDone;
 				else ready = true;
@@ -355,7 +343,6 @@ namespace UnityEngine
 		{
 			if (owner != null) gInvokes.RemoveAll(i => i.pOwner == owner && (method == null || i.pMethod == method));
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method) { return gInvokes.Any(i => i.pOwner == owner && i.pMethod == method); }
 
 		static void RunInvokes()
 		{
@@ -363,7 +350,7 @@ namespace UnityEngine
 			{
 				if (i.pOwner.pDestroyed) { gInvokes.Remove(i); continue; }
 				if (Time.time + 1e-4f < i.pAt) continue;
-				if (i.pRate < 0) gInvokes.Remove(i); else i.pAt += Math.Max(i.pRate, Time.deltaTime);
+				i.pAt += Math.Max(i.pRate, Time.deltaTime);
 				Call(i.pOwner, i.pMethod);
 			}
 		}

@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool pKeep;
 		public string name { get; set; }
 
-		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = IsNull(a), bn = IsNull(b);
@@ -24,7 +23,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && pDestroyed); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.pDestroyed; }
-		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		// a copy of a non-scene object (a material, a texture); scene objects clone their hierarchy
@@ -34,7 +32,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, position, rotation); }
 		public static void Destroy(Object o) { Destroy(o, 0); }
 		public static void Destroy(Object o, float t) { if (!IsNull(o)) EngineHost.DestroyLater(o, t); }
-		public static void DestroyImmediate(Object o) { if (!IsNull(o)) EngineHost.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
@@ -72,7 +69,6 @@ namespace UnityEngine
 		internal void SetTransform(Transform t) { pTransform = t; }
 
 		public Transform transform { get { return pTransform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return pActive; } }
 		public bool activeInHierarchy { get { return pActive && (pTransform.parent == null || pTransform.parent.gameObject.activeInHierarchy); } }
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
@@ -82,7 +78,6 @@ namespace UnityEngine
 			pActive = value;
 			if (value) EngineHost.AwakeTree(this);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type t)
 		{
@@ -93,7 +88,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(EngineHost.FindType(className)); }
 
 		public Component GetComponent(Type t)
 		{
@@ -106,16 +100,7 @@ namespace UnityEngine
 			foreach (Component c in pComponents) if (c.GetType().Name == className && !c.pDestroyed) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type t)
-		{
-			List<Component> l = new List<Component>();
-			foreach (Component c in pComponents) if (t.IsInstanceOfType(c) && !c.pDestroyed) l.Add(c);
-			return l.ToArray();
-		}
-		public T[] GetComponentsInChildren<T>() where T : Component { return pTransform.GetComponentsInChildren<T>(); }
-		public Component GetComponentInChildren(Type t) { return pTransform.GetComponentInChildren(t); }
-		public void SendMessage(string method, object value) { EngineHost.Send(this, method, value); }
-		public void SendMessage(string method) { EngineHost.Send(this, method); }
+		public T[] GetComponentsInChildren<T>() where T : Component { return pTransform.ComponentsInChildren<T>(); }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -148,13 +133,6 @@ namespace UnityEngine
 				if (!g.pDestroyed && g.tag == tag && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject g in EngineHost.gObjects)
-				if (!g.pDestroyed && g.tag == tag && g.activeInHierarchy) l.Add(g);
-			return l.ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -169,15 +147,9 @@ namespace UnityEngine
 		public Transform transform { get { return pGameObject.transform; } }
 		public new string name { get { return pGameObject.name; } set { pGameObject.name = value; } }
 		public string tag { get { return pGameObject.tag; } set { pGameObject.tag = value; } }
-		public bool CompareTag(string t) { return pGameObject.tag == t; }
 		public Component GetComponent(Type t) { return pGameObject.GetComponent(t); }
 		public T GetComponent<T>() where T : class { return pGameObject.GetComponent<T>(); }
 		public Component GetComponent(string className) { return pGameObject.GetComponent(className); }
-		public Component[] GetComponents(Type t) { return pGameObject.GetComponents(t); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return transform.GetComponentsInChildren<T>(); }
-		public Component GetComponentInChildren(Type t) { return transform.GetComponentInChildren(t); }
-		public void SendMessage(string method, object value) { EngineHost.Send(pGameObject, method, value); }
-		public void SendMessage(string method) { EngineHost.Send(pGameObject, method); }
 
 		public Renderer renderer { get { return pGameObject.renderer; } }
 		public Rigidbody rigidbody { get { return pGameObject.rigidbody; } }
@@ -193,40 +165,26 @@ namespace UnityEngine
 		public bool enabled = true;
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal float pSeconds;
-		public WaitForSeconds(float seconds) { pSeconds = seconds; }
-	}
-	public sealed class Coroutine : YieldInstruction
+	public sealed class WaitForEndOfFrame { }
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour pOwner;
 		internal Stack<IEnumerator> pStack = new Stack<IEnumerator>();
 		internal object pWaitFor;
-		internal float pResumeAt;
 		internal bool pDone;
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)EngineHost.Call(this, method)); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
-		public void Invoke(string method, float delay) { EngineHost.AddInvoke(this, method, delay, -1); }
 		public void InvokeRepeating(string method, float delay, float rate) { EngineHost.AddInvoke(this, method, delay, rate); }
-		public void CancelInvoke() { EngineHost.CancelInvokes(this, null); }
-		public void CancelInvoke(string method) { EngineHost.CancelInvokes(this, method); }
-		public bool IsInvoking(string method) { return EngineHost.IsInvoking(this, method); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform pParent;
 		internal List<Transform> pChildren = new List<Transform>();
-		public Vector3 localPosition = Vector3.zero;
+		internal Vector3 localPosition = Vector3.zero;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
@@ -252,11 +210,8 @@ namespace UnityEngine
 			pParent = p;
 			if (p != null) p.pChildren.Add(this);
 		}
-		public Transform root { get { Transform t = this; while (t.pParent != null) t = t.pParent; return t; } }
-		public int childCount { get { return pChildren.Count; } }
-		public Transform GetChild(int i) { return pChildren[i]; }
+		internal Transform root { get { Transform t = this; while (t.pParent != null) t = t.pParent; return t; } }
 		public IEnumerator GetEnumerator() { return new List<Transform>(pChildren).GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in new List<Transform>(pChildren)) c.parent = null; }
 
 		public Vector3 lossyScale { get { return pParent == null ? localScale : Vector3.Scale(pParent.lossyScale, localScale); } }
 		public Vector3 position
@@ -269,37 +224,25 @@ namespace UnityEngine
 			get { return pParent == null ? localRotation : pParent.rotation * localRotation; }
 			set { localRotation = pParent == null ? value : Quaternion.Inverse(pParent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
-		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
 			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 d) { position += rotation * d; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 d, Space space) { if (space == Space.World) position += d; else Translate(d); }
-		public void Translate(Vector3 d, Transform relativeTo) { position += relativeTo != null ? relativeTo.rotation * d : d; }
-		public void Rotate(Vector3 e) { localRotation = localRotation * Quaternion.Euler(e); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
+		public void Translate(Vector3 d, Space space) { position += space == Space.World ? d : rotation * d; }
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(Vector3 e, Space space)
 		{
-			if (space == Space.World) rotation = Quaternion.Euler(e) * rotation; else Rotate(e);
-		}
-		public void Rotate(float x, float y, float z, Space space) { Rotate(new Vector3(x, y, z), space); }
-		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
-		public void Rotate(Vector3 axis, float angle, Space space)
-		{
-			if (space == Space.World) rotation = Quaternion.AngleAxis(angle, axis) * rotation; else Rotate(axis, angle);
+			if (space == Space.World) rotation = Quaternion.Euler(e) * rotation; else localRotation = localRotation * Quaternion.Euler(e);
 		}
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
@@ -313,8 +256,6 @@ namespace UnityEngine
 			Vector3 d = target - position;
 			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 
 		public Transform Find(string path)
 		{
@@ -329,10 +270,9 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string path) { return Find(path); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.pParent) if (t == p) return true; return false; }
 
 		internal void Walk(List<Transform> into) { into.Add(this); foreach (Transform c in pChildren) c.Walk(into); }
-		public new T[] GetComponentsInChildren<T>() where T : Component
+		internal T[] ComponentsInChildren<T>() where T : Component
 		{
 			List<Transform> all = new List<Transform>(); Walk(all);
 			List<T> l = new List<T>();
@@ -341,28 +281,12 @@ namespace UnityEngine
 					foreach (Component c in t.gameObject.pComponents) if (c is T tc && !c.pDestroyed) l.Add(tc);
 			return l.ToArray();
 		}
-		public new Component GetComponentInChildren(Type type)
-		{
-			List<Transform> all = new List<Transform>(); Walk(all);
-			foreach (Transform t in all)
-				if (t.gameObject.activeInHierarchy)
-				{
-					Component c = t.gameObject.GetComponent(type);
-					if (c != null) return c;
-				}
-			return null;
-		}
 	}
 
 	public enum Space { World, Self }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }
