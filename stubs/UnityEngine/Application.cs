@@ -32,7 +32,7 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1;
-		internal static void Advance() { frameCount++; time += deltaTime; }
+		internal static void Advance() { frameCount++; time = frameCount * deltaTime; }
 		internal static void Reset() { frameCount = 0; time = 0; timeScale = 1; }
 	}
 

@@ -19,6 +19,7 @@ namespace UnityEngine
 		static readonly List<Invocation> gInvokes = new List<Invocation>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> gMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static string gPendingLevel;
+		static bool gLoading;
 
 		class Invocation { public MonoBehaviour pOwner; public string pMethod; public float pAt, pRate; }
 
@@ -74,8 +75,12 @@ namespace UnityEngine
 				if (!g.pDestroyed && g.transform.parent == null && !g.pKeep) DestroyNow(g);
 			Application.loadedLevelName = name;
 			Action b;
-			if (gScenes.TryGetValue(name, out b)) b();
-			else Print("[log] Level '" + name + "' couldn't be loaded");
+			if (!gScenes.TryGetValue(name, out b)) { Print("[log] Level '" + name + "' couldn't be loaded"); return; }
+			// as a scene loads, its objects wake once all of them are built and set
+			gLoading = true;
+			try { b(); }
+			finally { gLoading = false; }
+			foreach (GameObject g in gObjects.ToArray()) if (!g.pDestroyed && g.transform.parent == null) AwakeTree(g);
 		}
 		internal static void RequestLevel(string name) { gPendingLevel = name; }
 
@@ -175,7 +180,7 @@ namespace UnityEngine
 
 		internal static void AwakeComponent(Component c)
 		{
-			if (c.pAwoken) return;
+			if (c.pAwoken || gLoading) return;
 			c.pAwoken = true;
 			if (c is MonoBehaviour) Call(c, "Awake");
 		}
@@ -217,7 +222,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
 		{
-			GameObject g = new GameObject(source.name, false);
+			GameObject g = new GameObject(source.name, BuildingTemplates);
 			map[source] = g;
 			g.tag = source.tag; g.layer = source.layer; g.pActive = source.pActive;
 			foreach (Component c in source.pComponents)
@@ -249,11 +254,13 @@ namespace UnityEngine
 					if (f.Name == "pParent" || f.Name == "pChildren") continue;
 					object v = f.GetValue(c);
 					if (v is Object o && map.TryGetValue(o, out Object n)) f.SetValue(c, n);
-					else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+					else if (v is Array arr)
 					{
+						// the copy gets its own array, as the engine copies a script's arrays
 						Array copy = (Array)arr.Clone();
-						for (int i = 0; i < copy.Length; i++)
-							if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object ne)) copy.SetValue(ne, i);
+						if (typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+							for (int i = 0; i < copy.Length; i++)
+								if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object ne)) copy.SetValue(ne, i);
 						f.SetValue(c, copy);
 					}
 				}
@@ -313,6 +320,7 @@ namespace UnityEngine
 				object y = e.Current;
 				if (y is IEnumerator nested) { c.pStack.Push(nested); continue; }
 				c.pWaitFor = y;
+				c.pFrame = Time.frameCount;
 				return;
 			}
 			c.pDone = true;
@@ -329,7 +337,7 @@ namespace UnityEngine
 				else if (endOfFrame) ready = false;
 				else if (w is WWW www) ready = www.isDone;
 				else if (w is Coroutine other) ready = other.pDone;
-				else ready = true;
+				else ready = c.pFrame < Time.frameCount;
 				if (ready) Advance(c);
 			}
 			gCoroutines.RemoveAll(c => c.pDone);

@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		internal bool pDestroyed;
 		internal bool pKeep;
-		public string name { get; set; }
+		public virtual string name { get; set; }
 
 		public static bool operator ==(Object a, Object b)
 		{
@@ -37,7 +37,14 @@ namespace UnityEngine
 			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
 			if (g != null) g.transform.root.gameObject.pKeep = true;
 		}
-		public static Object[] FindObjectsOfType(Type t) { return EngineHost.FindAll(t).ToArray(); }
+		public static Object[] FindObjectsOfType(Type t)
+		{
+			// an array of the asked type, so the caller may cast it to that type's array
+			List<Object> l = EngineHost.FindAll(t);
+			Object[] a = (Object[])Array.CreateInstance(t, l.Count);
+			l.CopyTo(a);
+			return a;
+		}
 		public static Object FindObjectOfType(Type t) { List<Object> l = EngineHost.FindAll(t); return l.Count > 0 ? l[0] : null; }
 	}
 
@@ -145,7 +152,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return pGameObject; } }
 		public Transform transform { get { return pGameObject.transform; } }
-		public new string name { get { return pGameObject.name; } set { pGameObject.name = value; } }
+		public override string name { get { return pGameObject.name; } set { pGameObject.name = value; } }
 		public string tag { get { return pGameObject.tag; } set { pGameObject.tag = value; } }
 		public Component GetComponent(Type t) { return pGameObject.GetComponent(t); }
 		public T GetComponent<T>() where T : class { return pGameObject.GetComponent<T>(); }
@@ -172,6 +179,7 @@ namespace UnityEngine
 		internal Stack<IEnumerator> pStack = new Stack<IEnumerator>();
 		internal object pWaitFor;
 		internal bool pDone;
+		internal int pFrame;
 	}
 
 	public class MonoBehaviour : Behaviour
