@@ -29,6 +29,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return 0.02f; } }
+		internal static float fixedDeltaTime { get { return 0.02f; } }
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1;
