@@ -112,6 +112,7 @@ public class WayPoint : MonoBehaviour {
 			pCalculate = false;
 			if(pScanForConns){
 				pScanForConns = false;
+				ScanForConnections();
 			}
 			ResetWayPoints();
 		}
