@@ -26,16 +26,22 @@ public class CoreTests
 		Assert.Equal(5.0, System.Math.Atan2(f.x, f.z) * 180 / System.Math.PI, 2);
 	}
 
+	/// <summary>The player's start: the splash scene, which goes on to the titles.</summary>
+	static void Splash() { EngineHost.LoadScene("splash"); TestHost.Frames(2); }
+
 	[Fact]
 	public void MunchHoleIsGoneAfterTwentySeconds()
 	{
 		TestHost.Fresh();
-		GameObject hole = Attach<HoleMunchScript>("hole", Vector3.zero).gameObject;
+		Splash();
+		// as the caterpillar munches: a hole from the prefab GameScript loaded
+		GameObject hole = (GameObject)Object.Instantiate(GameScript.gMunchHole, new Vector3(0, 1, 0), Quaternion.identity);
 		TestHost.Frames(995);
 		Assert.True(hole != null);
 		TestHost.Frames(10);
 		Assert.True(hole == null);
-		Assert.Null(GameObject.Find("hole"));
+		Assert.Null(GameObject.Find("MunchHolePrefab(Clone)"));
+		Assert.True(GameScript.gMunchHole != null); // the prefab itself never ran
 	}
 
 	[Fact]
@@ -108,12 +114,28 @@ public class CoreTests
 	}
 
 	[Fact]
+	public void SplashGoesOnToTitlesKeepingTheGameScripts()
+	{
+		TestHost.Fresh();
+		EngineHost.LoadScene("splash");
+		GameObject scripts = GameObject.Find("GameScripts");
+		Assert.Same(scripts.GetComponent<GameScript>(), GameScript.gThis);
+		Assert.Equal("", GameScript.gState);
+		TestHost.Frames(1);
+		Assert.Equal("titles", Application.loadedLevelName);
+		Assert.Same(scripts, GameObject.Find("GameScripts"));
+		Assert.Single(Object.FindObjectsOfType(typeof(FrontMenuScript)));
+	}
+
+	[Fact]
 	public void GameScriptSoundFollowsThenGoesAndLeaveGameLoadsGameOver()
 	{
 		TestHost.Fresh();
+		Splash();
 		Transform owner = new GameObject("owner").transform;
 		owner.position = new Vector3(1, 2, 3);
-		GameScript.PlaySound(new AudioClip { name = "Upvote", length = 1 }, owner, true);
+		Assert.Equal(1f, GameScript.gAudioUpvote.length);
+		GameScript.PlaySound(GameScript.gAudioUpvote, owner, true);
 		GameObject sound = GameObject.Find("tempsound");
 		Assert.Same(owner, sound.transform.parent);
 		Assert.InRange(sound.audio.pitch, 0.99f, 1.91f);
@@ -128,6 +150,7 @@ public class CoreTests
 		Assert.Equal("GameOver", GameScript.gState);
 		TestHost.Frames(1);
 		Assert.Equal("GameOver", Application.loadedLevelName);
+		Assert.NotNull(GameObject.Find("GameScripts"));
 	}
 
 	[Fact]
