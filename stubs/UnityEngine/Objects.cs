@@ -39,7 +39,7 @@ namespace UnityEngine
 		}
 		public static Object[] FindObjectsOfType(Type t)
 		{
-			// an array of the asked type, so the caller may cast it to that type's array
+			// an array of the asked type, as callers cast it to one (WayPoint.ResetWayPoints)
 			List<Object> l = EngineHost.FindAll(t);
 			Object[] a = (Object[])Array.CreateInstance(t, l.Count);
 			l.CopyTo(a);
