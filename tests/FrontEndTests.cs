@@ -9,7 +9,7 @@ using Xunit;
 public class FrontEndTests : IDisposable
 {
 	// Screen and quality are engine-wide; put them back for the tests that follow
-	public void Dispose() { Screen.SetResolution(1024, 768, false); QualitySettings.SetQualityLevel(3, true); }
+	public void Dispose() { Screen.SetResolution(1024, 768, false); QualitySettings.SetQualityLevel(3); }
 
 	/// <summary>Starts as the player does: the splash scene, which goes on to the titles.</summary>
 	static void Start() { EngineHost.LoadScene("splash"); TestHost.Frames(3); }

@@ -169,7 +169,7 @@ namespace ButterflyPlayer
 			vPick.pAudioPickup = Art.Clip("pickup", 0.8f);
 			vPick.pAudioUberthon = Art.Clip("uberthon", 2);
 			vObj.transform.localScale = new Vector3(3, 3, 3);
-			Shape("icon", "icon", new Color(1, 0.92f, 0.016f)).transform.parent = vObj.transform;
+			Shape("icon", "icon", Color.yellow).transform.parent = vObj.transform;
 			return vObj;
 		}
 

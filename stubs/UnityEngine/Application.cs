@@ -85,7 +85,9 @@ namespace UnityEngine
 	{
 		static int gLevel = 3;
 		static readonly string[] gNames = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { gLevel = Mathf.Clamp(index, 0, gNames.Length - 1); }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
+		/// <summary>For the host: puts the level back.</summary>
+		public static void SetQualityLevel(int index) { gLevel = Mathf.Clamp(index, 0, gNames.Length - 1); }
 		public static int GetQualityLevel() { return gLevel; }
 	}
 

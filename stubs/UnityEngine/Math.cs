@@ -211,6 +211,10 @@ namespace UnityEngine
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
 		public static Color blue { get { return new Color(0, 0, 1, 1); } }
+		// yellow, cyan, magenta: the player's and tests' placeholder colours
+		public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
+		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
+		public static Color magenta { get { return new Color(1, 0, 1, 1); } }
 		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public float this[int i]
 		{
@@ -320,6 +324,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random gRandom = new System.Random();
+		/// <summary>For the host: seeds the game's randomness.</summary>
+		public static void InitState(int seed) { gRandom = new System.Random(seed); }
 		public static float Range(float min, float max) { return min + (float)gRandom.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : gRandom.Next(min, max); }
 	}

@@ -219,6 +219,8 @@ namespace UnityEngine
 			if (p != null) p.pChildren.Add(this);
 		}
 		internal Transform root { get { Transform t = this; while (t.pParent != null) t = t.pParent; return t; } }
+		// childCount and eulerAngles: read by the hosts' tests
+		public int childCount { get { return pChildren.Count; } }
 		public IEnumerator GetEnumerator() { return new List<Transform>(pChildren).GetEnumerator(); }
 
 		public Vector3 lossyScale { get { return pParent == null ? localScale : Vector3.Scale(pParent.lossyScale, localScale); } }
@@ -232,6 +234,7 @@ namespace UnityEngine
 			get { return pParent == null ? localRotation : pParent.rotation * localRotation; }
 			set { localRotation = pParent == null ? value : Quaternion.Inverse(pParent.rotation) * value; }
 		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
