@@ -19,6 +19,7 @@ namespace UnityEngine
 		static readonly List<Invocation> gInvokes = new List<Invocation>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> gMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static string gPendingLevel;
+		static bool gLoading;
 
 		class Invocation { public MonoBehaviour pOwner; public string pMethod; public float pAt, pRate; }
 
@@ -62,7 +63,7 @@ namespace UnityEngine
 		{
 			gObjects.Clear(); gScenes.Clear(); gResources.Clear(); gDestroys.Clear();
 			gCoroutines.Clear(); gInvokes.Clear(); gPendingLevel = null;
-			Time.Reset(); Application.loadedLevelName = ""; Application.pLoadedLevel = -1;
+			Time.Reset(); Application.loadedLevelName = "";
 			Input.Reset(); GUI.Reset();
 		}
 
@@ -74,8 +75,12 @@ namespace UnityEngine
 				if (!g.pDestroyed && g.transform.parent == null && !g.pKeep) DestroyNow(g);
 			Application.loadedLevelName = name;
 			Action b;
-			if (gScenes.TryGetValue(name, out b)) b();
-			else Print("[log] Level '" + name + "' couldn't be loaded");
+			if (!gScenes.TryGetValue(name, out b)) { Print("[log] Level '" + name + "' couldn't be loaded"); return; }
+			// as a scene loads, its objects wake once all of them are built and set
+			gLoading = true;
+			try { b(); }
+			finally { gLoading = false; }
+			foreach (GameObject g in gObjects.ToArray()) if (!g.pDestroyed && g.transform.parent == null) AwakeTree(g);
 		}
 		internal static void RequestLevel(string name) { gPendingLevel = name; }
 
@@ -175,7 +180,7 @@ namespace UnityEngine
 
 		internal static void AwakeComponent(Component c)
 		{
-			if (c.pAwoken) return;
+			if (c.pAwoken || gLoading) return;
 			c.pAwoken = true;
 			if (c is MonoBehaviour) Call(c, "Awake");
 		}
@@ -198,16 +203,6 @@ namespace UnityEngine
 			return l;
 		}
 
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-				if (t != null) return t;
-			}
-			return null;
-		}
-
 		// ---------- Instantiate ----------
 
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
@@ -227,7 +222,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
 		{
-			GameObject g = new GameObject(source.name, false);
+			GameObject g = new GameObject(source.name, BuildingTemplates);
 			map[source] = g;
 			g.tag = source.tag; g.layer = source.layer; g.pActive = source.pActive;
 			foreach (Component c in source.pComponents)
@@ -259,11 +254,13 @@ namespace UnityEngine
 					if (f.Name == "pParent" || f.Name == "pChildren") continue;
 					object v = f.GetValue(c);
 					if (v is Object o && map.TryGetValue(o, out Object n)) f.SetValue(c, n);
-					else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+					else if (v is Array arr)
 					{
+						// the copy gets its own array, as the engine copies a script's arrays
 						Array copy = (Array)arr.Clone();
-						for (int i = 0; i < copy.Length; i++)
-							if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object ne)) copy.SetValue(ne, i);
+						if (typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+							for (int i = 0; i < copy.Length; i++)
+								if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object ne)) copy.SetValue(ne, i);
 						f.SetValue(c, copy);
 					}
 				}
@@ -323,7 +320,7 @@ namespace UnityEngine
 				object y = e.Current;
 				if (y is IEnumerator nested) { c.pStack.Push(nested); continue; }
 				c.pWaitFor = y;
-				if (y is WaitForSeconds w) c.pResumeAt = Time.time + w.pSeconds;
+				c.pFrame = Time.frameCount;
 				return;
 			}
 			c.pDone = true;
@@ -338,10 +335,9 @@ namespace UnityEngine
 				bool ready;
 				if (w is WaitForEndOfFrame) ready = endOfFrame;
 				else if (endOfFrame) ready = false;
-				else if (w is WaitForSeconds) ready = Time.time >= c.pResumeAt;
 				else if (w is WWW www) ready = www.isDone;
 				else if (w is Coroutine other) ready = other.pDone;
-				else ready = true;
+				else ready = c.pFrame < Time.frameCount;
 				if (ready) Advance(c);
 			}
 			gCoroutines.RemoveAll(c => c.pDone);
@@ -355,7 +351,6 @@ namespace UnityEngine
 		{
 			if (owner != null) gInvokes.RemoveAll(i => i.pOwner == owner && (method == null || i.pMethod == method));
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method) { return gInvokes.Any(i => i.pOwner == owner && i.pMethod == method); }
 
 		static void RunInvokes()
 		{
@@ -363,7 +358,7 @@ namespace UnityEngine
 			{
 				if (i.pOwner.pDestroyed) { gInvokes.Remove(i); continue; }
 				if (Time.time + 1e-4f < i.pAt) continue;
-				if (i.pRate < 0) gInvokes.Remove(i); else i.pAt += Math.Max(i.pRate, Time.deltaTime);
+				i.pAt += Math.Max(i.pRate, Time.deltaTime);
 				Call(i.pOwner, i.pMethod);
 			}
 		}
