@@ -272,7 +272,7 @@ public class LevelTests
 		TestHost.Frames(40);
 		Assert.True(c.pLeaf > 0.5f);
 		Assert.NotNull(GameObject.Find("MunchHolePrefab(Clone)"));
-		Transform[] parts = c.GetComponentsInChildren<Transform>();
+		Transform[] parts = c.gameObject.GetComponentsInChildren<Transform>();
 		Assert.True(parts.Last().position.z < c.transform.position.z - 1);
 		c.pLeaf = c.pMaxLeaf;
 		TestHost.Frames(20);

@@ -192,7 +192,7 @@ namespace UnityEngine
 	{
 		internal Transform pParent;
 		internal List<Transform> pChildren = new List<Transform>();
-		internal Vector3 localPosition = Vector3.zero;
+		public Vector3 localPosition = Vector3.zero;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
