@@ -1,29 +1,21 @@
 // Jobs of the levels (5-11, 14-18) through the game's scripts in the player's own level scenes
 // and prefabs, and the rules they rest on.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ButterflyPlayer;
 using ButterflyServers;
-using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 using Hashtable = System.Collections.Hashtable;
 
 public class LevelTests
 {
-	/// <summary>Starts the game and enters the level as a room join does (gLevel, "Start game"),
-	/// with a peer not connected to any server.</summary>
+	/// <summary>Starts the game and enters the level as a room join does.</summary>
 	static void Enter()
 	{
 		TestHost.Fresh();
-		EngineHost.LoadScene("splash");
-		TestHost.Frames(2);
-		MUSScript.SetupMUS();
 		GameScript.gName = "Bob";
-		GameScript.gLevel = "Golden Pond";
-		GameScript.gState = "Start game";
-		TestHost.Frames(3);
+		TestHost.InLevel("Golden Pond");
 	}
 
 	/// <summary>Puts the player's creature at rest at a place, facing +z.</summary>
@@ -35,26 +27,10 @@ public class LevelTests
 		return t;
 	}
 
-	/// <summary>An event from another actor as the peer delivers it.</summary>
-	static void Event(byte code, int sender, Hashtable data)
-	{
-		EventData e = new EventData { Code = code };
-		e[(byte)254] = sender;
-		e[(byte)245] = data;
-		MUSScript.gMUS.OnEvent(e);
-	}
-
-	/// <summary>A position update (WHERE) from another player, as GoodMUS sends it.</summary>
+	/// <summary>A position update (WHERE) from another player's butterfly.</summary>
 	static void Where(int sender, string name, Vector3 pos)
 	{
-		Event(19, sender, Pose(name, pos, "butterfly"));
-	}
-
-	static Hashtable Pose(string name, Vector3 pos, string type)
-	{
-		Hashtable h = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), pos, "pos"), Quaternion.identity, "rot");
-		h.Add("name", name); h.Add("age", "100"); h.Add("upv", "0"); h.Add("anim", "idle"); h.Add("type", type);
-		return h;
+		TestHost.Event(19, sender, TestHost.Where(name, pos, "butterfly"));
 	}
 
 	static GuiItem Drawn(string kind, string text, float minY = 0)
@@ -67,53 +43,26 @@ public class LevelTests
 		EngineHost.SetKey(key, true); EngineHost.Step(); EngineHost.SetKey(key, false); EngineHost.Step();
 	}
 
-	/// <summary>Another player outside the game: a raw peer in the same room, keeping what reaches it.</summary>
-	class Remote : IPhotonPeerListener
-	{
-		public LiteLobbyPeer pPeer;
-		public int pNumber;
-		public List<EventData> pEvents = new List<EventData>();
-		public Remote() { pPeer = new LiteLobbyPeer(this); }
-		public void DebugReturn(DebugLevel level, string message) { }
-		public void OnOperationResponse(OperationResponse r) { if (r.OperationCode == 255) pNumber = (int)r[254]; }
-		public void OnStatusChanged(StatusCode s) { }
-		public void OnEvent(EventData e) { pEvents.Add(e); }
-	}
-
-	/// <summary>Runs frames and the remote peer until the condition holds (3 s at most).</summary>
-	static void Until(Remote remote, Func<bool> condition)
-	{
-		for (int i = 0; i < 600 && !condition(); i++) { EngineHost.Step(); remote.pPeer.Service(); System.Threading.Thread.Sleep(5); }
-		Assert.True(condition());
-	}
-
 	/// <summary>Starts a server on a free port; the game joins a room through MUSScript as the
 	/// room list does, then the remote peer joins the same room and hears the game's position.</summary>
-	static PhotonServer InRoomWith(Remote alice)
+	static PhotonServer InRoomWith(TestHost.RemotePeer alice)
 	{
 		PhotonServer server = new PhotonServer();
 		server.Start(0);
 		TestHost.Fresh("127.0.0.1:" + server.Port);
-		// the send interval counts from an earlier test's clock
-		typeof(MUSScript).GetField("lastSend", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
 		EngineHost.LoadScene("splash");
 		TestHost.Frames(2);
 		GameScript.gName = "Bob";
 		MUSScript.ConnectToServer();
-		Until(alice, () => GameScript.gState == "Choose Room");
+		TestHost.Until(() => GameScript.gState == "Choose Room");
 		MUSScript.JoinRoom(1);
-		Until(alice, () => GameScript.gState == "Play");
-		alice.pPeer.Connect("127.0.0.1:" + server.Port, "LiteLobby");
-		Until(alice, () => alice.pPeer.OpJoin(MUSScript.LobbyForGame));
-		Until(alice, () => alice.pNumber > 0);
-		alice.pNumber = 0;
-		alice.pPeer.OpJoinFromLobby(MUSScript.gRoomName, MUSScript.LobbyForGame, null, false);
-		Until(alice, () => alice.pNumber > 0);
-		Until(alice, () => alice.pEvents.Any(e => e.Code == 19 && (string)((Hashtable)e[245])["name"] == "Bob"));
+		TestHost.Until(() => GameScript.gState == "Play");
+		alice.Join(server.Port, MUSScript.gRoomName);
+		TestHost.Until(() => alice.pEvents.Any(e => e.Code == 19 && (string)((Hashtable)e[245])["name"] == "Bob"), alice);
 		return server;
 	}
 
-	static void Close(PhotonServer server, Remote alice)
+	static void Close(PhotonServer server, TestHost.RemotePeer alice)
 	{
 		MUSScript.DisconnectFromServer();
 		alice.pPeer.Disconnect();
@@ -123,23 +72,23 @@ public class LevelTests
 	[Fact]
 	public void RemotePlayerJoinsGlidesChangesFormTeleportsAndExits()
 	{
-		Remote alice = new Remote();
+		TestHost.RemotePeer alice = new TestHost.RemotePeer();
 		PhotonServer server = InRoomWith(alice);
 		try
 		{
-			alice.pPeer.OpRaiseEvent(19, Pose("Alice", new Vector3(330, 5, 100), "butterfly"), false);
-			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) != null);
+			alice.pPeer.OpRaiseEvent(19, TestHost.Where("Alice", new Vector3(330, 5, 100), "butterfly"), false);
+			TestHost.Until(() => BaddyScript.FindBaddy(alice.pNumber) != null, alice);
 			Assert.Equal("Alice has joined ", GoodyScript.gFeedback[0]);
 			Transform shown = BaddyScript.FindBaddy(alice.pNumber).transform;
-			alice.pPeer.OpRaiseEvent(19, Pose("Alice", new Vector3(340, 5, 100), "butterfly"), false);
-			Until(alice, () => shown.position.x > 330.5f);
+			alice.pPeer.OpRaiseEvent(19, TestHost.Where("Alice", new Vector3(340, 5, 100), "butterfly"), false);
+			TestHost.Until(() => shown.position.x > 330.5f, alice);
 			Assert.True(shown.position.x < 339.5f);
-			alice.pPeer.OpRaiseEvent(19, Pose("Alice", new Vector3(340, 5, 100), "caterpillar"), false);
-			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) is BaddyCaterpillarScript);
+			alice.pPeer.OpRaiseEvent(19, TestHost.Where("Alice", new Vector3(340, 5, 100), "caterpillar"), false);
+			TestHost.Until(() => BaddyScript.FindBaddy(alice.pNumber) is BaddyCaterpillarScript, alice);
 			alice.pPeer.OpRaiseEvent(28, MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(10, 5, 20), "p"), Quaternion.identity, "r"), false);
-			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber).transform.position == new Vector3(10, 5, 20));
+			TestHost.Until(() => BaddyScript.FindBaddy(alice.pNumber).transform.position == new Vector3(10, 5, 20), alice);
 			alice.pPeer.OpLeave();
-			Until(alice, () => BaddyScript.FindBaddy(alice.pNumber) == null);
+			TestHost.Until(() => BaddyScript.FindBaddy(alice.pNumber) == null, alice);
 			Assert.Equal("Alice exits", GoodyScript.gFeedback[0]);
 		}
 		finally { Close(server, alice); }
@@ -148,7 +97,7 @@ public class LevelTests
 	[Fact]
 	public void ChatOpensWithTAndSendsTypedLineOnReturnToBothLogs()
 	{
-		Remote alice = new Remote();
+		TestHost.RemotePeer alice = new TestHost.RemotePeer();
 		PhotonServer server = InRoomWith(alice);
 		try
 		{
@@ -157,9 +106,9 @@ public class LevelTests
 			foreach (char c in "hi all\n") { EngineHost.Type(c); EngineHost.Step(); }
 			Assert.False(GoodyScript.gTalkTog);
 			Assert.Equal("Bob> hi all", GoodyScript.gFeedback[0]);
-			Until(alice, () => alice.pEvents.Any(e => e.Code == 17 && (string)((Hashtable)e[245])["talk"] == "Bob> hi all"));
+			TestHost.Until(() => alice.pEvents.Any(e => e.Code == 17 && (string)((Hashtable)e[245])["talk"] == "Bob> hi all"), alice);
 			alice.pPeer.OpRaiseEvent(17, new Hashtable { { "talk", "Alice> hello" }, { "team", "1;1;1" } }, false);
-			Until(alice, () => GoodyScript.gFeedback[0] == "Alice> hello");
+			TestHost.Until(() => GoodyScript.gFeedback[0] == "Alice> hello", alice);
 		}
 		finally { Close(server, alice); }
 	}
@@ -179,7 +128,7 @@ public class LevelTests
 		TestHost.Frames(1);
 		Assert.DoesNotContain(EngineHost.ScreenItems(), i => i.kind == "button" && i.text.Contains("upvote") && i.rect.y > 100);
 		int upvotes = GoodyScript.gUpvotes;
-		Event(26, 2, new Hashtable { { "id", GameScript.gID } });
+		TestHost.Event(26, 2, new Hashtable { { "id", GameScript.gID } });
 		Assert.Equal(upvotes + 1, GoodyScript.gUpvotes);
 		Assert.Equal("Alice just upvoted you :)", GoodyScript.gFeedback[0]);
 		r = Drawn("repeatbutton", "upvote").rect;
@@ -195,7 +144,7 @@ public class LevelTests
 		Where(2, "Alice", new Vector3(320, 2, 115));
 		BaddyScript alice = BaddyScript.FindBaddy(2);
 		for (int i = 0; i < 200 && alice.renderer.material.mainTexture.name != "remote wings"; i++) TestHost.Frames(1);
-		Event(30, 2, new Hashtable { { "id", GameScript.gID }, { "bb", "" } });
+		TestHost.Event(30, 2, new Hashtable { { "id", GameScript.gID }, { "bb", "" } });
 		Color mixed = GameScript.gThis.pMyFinaltexture.GetPixel(5, 5);
 		Color[] modes = { new Color(0.5f, 0.5f, 1, 1), new Color(1, 1, 2, 2), new Color(1, 1, 0, 0), new Color(0, 0, 1, 1) };
 		Assert.Contains(mixed, modes);

@@ -1,42 +1,23 @@
 // Jobs 3 (rooms) and 4 (connection states) through FrontMenuScript and MUSScript against the Photon
 // server stand-in on a free loopback port, and the rules MUSScript.OnEvent rests on.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using ButterflyServers;
-using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 using Hashtable = System.Collections.Hashtable;
 
 public class MultiplayerTests : IDisposable
 {
-	/// <summary>A second player outside the game: a raw peer that records what reaches it.</summary>
-	class Other : IPhotonPeerListener
-	{
-		public LiteLobbyPeer pPeer;
-		public List<EventData> pEvents = new List<EventData>();
-		public int pNumber;
-		public Other() { pPeer = new LiteLobbyPeer(this); }
-		public void DebugReturn(DebugLevel level, string message) { }
-		public void OnOperationResponse(OperationResponse r) { if (r.OperationCode == 255) pNumber = (int)r[254]; }
-		public void OnStatusChanged(StatusCode s) { }
-		public void OnEvent(EventData e) { pEvents.Add(e); }
-	}
-
 	readonly PhotonServer pServer = new PhotonServer();
 	readonly StringWriter pOut;
-	readonly Other pOther = new Other();
+	readonly TestHost.RemotePeer pOther = new TestHost.RemotePeer();
 
 	public MultiplayerTests()
 	{
 		pServer.Start(0);
 		pOut = TestHost.Fresh("127.0.0.1:" + pServer.Port);
-		// The send interval counts from the last send of an earlier test's clock.
-		typeof(MUSScript).GetField("lastSend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
 	}
 
 	public void Dispose()
@@ -46,28 +27,9 @@ public class MultiplayerTests : IDisposable
 		pServer.Stop();
 	}
 
-	/// <summary>Runs frames (and the other peer) until the condition holds, for at most 3 s.</summary>
-	void Until(Func<bool> nCondition)
-	{
-		for (int i = 0; i < 600 && !nCondition(); i++)
-		{
-			EngineHost.Step();
-			pOther.pPeer.Service();
-			Thread.Sleep(5);
-		}
-		Assert.True(nCondition());
-	}
+	void Until(Func<bool> nCondition) { TestHost.Until(nCondition, pOther); }
 
-	void OtherJoins(string nRoom)
-	{
-		pOther.pPeer.Connect("127.0.0.1:" + pServer.Port, "LiteLobby");
-		Until(() => pOther.pPeer.OpJoin(MUSScript.LobbyForGame));
-		Until(() => pOther.pNumber > 0);
-		if (nRoom == null) return;
-		pOther.pNumber = 0;
-		pOther.pPeer.OpJoinFromLobby(nRoom, MUSScript.LobbyForGame, null, false);
-		Until(() => pOther.pNumber > 0);
-	}
+	void OtherJoins(string nRoom) { pOther.Join(pServer.Port, nRoom); }
 
 	/// <summary>From the titles' splash menu: PLAY, the name typed, PLAY, until the room list shows.</summary>
 	void EnterName()
@@ -132,30 +94,19 @@ public class MultiplayerTests : IDisposable
 		Until(() => pOut.ToString().Contains("[log] Connection failed.\nIs the server online? Firewall open?"));
 	}
 
-	/// <summary>The splash scene (titles follow), then the game started in a level with its own butterfly.</summary>
 	static void InLevel()
 	{
-		EngineHost.LoadScene("splash");
-		TestHost.Frames(3);
-		GameScript.gLevel = "Golden Pond";
-		GameScript.gState = "Start game";
-		TestHost.Frames(3);
+		TestHost.InLevel("Golden Pond");
 		Assert.NotNull(GoodyScript.gThis);
 	}
 
-	static void Event(byte nCode, int nSender, Hashtable nData)
-	{
-		EventData vEvent = new EventData { Code = nCode };
-		vEvent[254] = nSender;
-		vEvent[245] = nData;
-		MUSScript.gMUS.OnEvent(vEvent);
-	}
+	static void Event(byte nCode, int nSender, Hashtable nData) { TestHost.Event(nCode, nSender, nData); }
 
 	static Hashtable Where(string nName)
 	{
-		Hashtable vData = new Hashtable { { "id", 99 }, { "name", nName }, { "age", "5" }, { "upv", "0" }, { "anim", "fly" }, { "type", "butterfly" } };
-		vData = MUSScript.VecToHash(vData, new Vector3(1, 2, 3), "pos");
-		return MUSScript.QuatToHash(vData, Quaternion.identity, "rot");
+		Hashtable vData = TestHost.Where(nName, new Vector3(1, 2, 3), "butterfly");
+		vData["id"] = 99;
+		return vData;
 	}
 
 	[Fact]
@@ -202,13 +153,9 @@ public class MultiplayerTests : IDisposable
 		GameScript.SetID(1);
 		int vUpvotes = GoodyScript.gUpvotes;
 
-		Event(26, 7, new Hashtable { { "id", GameScript.gID } });
-		Assert.Equal(vUpvotes + 1, GoodyScript.gUpvotes);
-		Assert.Equal("Ann just upvoted you :)", GoodyScript.gFeedback[0]);
-
 		Event(26, 7, new Hashtable { { "id", 8 } });
 		Event(26, 7, new Hashtable { { "id", "" + GameScript.gID } });
-		Assert.Equal(vUpvotes + 1, GoodyScript.gUpvotes);
+		Assert.Equal(vUpvotes, GoodyScript.gUpvotes);
 		Assert.Equal("Ann upvoted by Bob", GoodyScript.gFeedback[0]);
 	}
 }

@@ -2,12 +2,10 @@
 // through Paint3D (12), the photo (13), a remote butterfly without a stored picture (5), and the
 // rules painting rests on (edge dabs, flood fill, undo, palette).
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using ButterflyServers;
-using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 using Hashtable = System.Collections.Hashtable;
@@ -20,17 +18,7 @@ public class PaintTests : IDisposable
 	public PaintTests() { pPhoton.Start(0); pWeb.Start(0); }
 	public void Dispose() { MUSScript.DisconnectFromServer(); pPhoton.Stop(); pWeb.Stop(); }
 
-	/// <summary>Runs frames until the condition holds (answers come over the network), at most 5 s.</summary>
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch vClock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(vClock.ElapsedMilliseconds < 5000, "timed out");
-			EngineHost.Step();
-			System.Threading.Thread.Sleep(1);
-		}
-	}
+	static void Until(Func<bool> condition) { TestHost.Until(condition); }
 
 	StringWriter Fresh() { return TestHost.Fresh("127.0.0.1:" + pPhoton.Port, "127.0.0.1:" + pWeb.Port); }
 
@@ -55,10 +43,7 @@ public class PaintTests : IDisposable
 	/// <summary>The game started straight into a level, without a server.</summary>
 	static Paint3D InLevel()
 	{
-		EngineHost.LoadScene("splash"); TestHost.Frames(3);
-		GameScript.gLevel = "Old Sycamore";
-		GameScript.gState = "Start game";
-		TestHost.Frames(4);
+		TestHost.InLevel("Old Sycamore");
 		return Paint3D.gThis;
 	}
 
@@ -119,11 +104,7 @@ public class PaintTests : IDisposable
 	{
 		StringWriter vOut = Fresh();
 		InLevel();
-		Hashtable vWhere = new Hashtable { { "id", 7 }, { "name", "Al" }, { "age", "5" }, { "upv", "0" }, { "anim", "idle" }, { "type", "butterfly" } };
-		vWhere = MUSScript.QuatToHash(MUSScript.VecToHash(vWhere, new Vector3(300, 1, 300), "pos"), Quaternion.identity, "rot");
-		EventData vEvent = new EventData { Code = 19 };
-		vEvent[254] = 7; vEvent[245] = vWhere;
-		MUSScript.gMUS.OnEvent(vEvent);
+		TestHost.Event(19, 7, TestHost.Where("Al", new Vector3(300, 1, 300), "butterfly"));
 		Until(() => vOut.ToString().Contains("[log] baddy image load failedAl"));
 		BaddyButterflyScript vAl = (BaddyButterflyScript)BaddyScript.FindBaddy(7);
 		Assert.Same(vAl.pTexture, vAl.renderer.material.mainTexture);

@@ -1,11 +1,16 @@
-// Shared test helpers: a fresh engine with the player's own scenes and prefabs, frames, output and
-// GUI clicks.
+// Shared test helpers: a fresh engine with the player's own scenes and prefabs, frames, output,
+// GUI clicks, the game in a level, and other players' events and peers.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ButterflyPlayer;
+using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
+using Hashtable = System.Collections.Hashtable;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -20,6 +25,8 @@ public static class TestHost
 		EngineHost.Output = output;
 		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "butterfly-tests-" + Guid.NewGuid().ToString("N") + ".txt");
 		Player.Setup(photon, web);
+		// MUSScript's send interval is static and counts from an earlier test's clock
+		typeof(MUSScript).GetField("lastSend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
 		return output;
 	}
 
@@ -38,5 +45,72 @@ public static class TestHost
 		EngineHost.SetMouse(r.x + r.width / 2, r.y + r.height / 2);
 		EngineHost.SetKey(KeyCode.Mouse0, true); EngineHost.Step();
 		EngineHost.SetKey(KeyCode.Mouse0, false); EngineHost.Step();
+	}
+
+	/// <summary>Runs frames (and the other player's peer) until the condition holds, 5 s at most.</summary>
+	public static void Until(Func<bool> condition, RemotePeer other = null)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.ElapsedMilliseconds < 5000, "timed out");
+			EngineHost.Step();
+			if (other != null) other.pPeer.Service();
+			System.Threading.Thread.Sleep(2);
+		}
+	}
+
+	/// <summary>The game started in a level as a room join does (gLevel, "Start game"), with a
+	/// peer connected to no server.</summary>
+	public static void InLevel(string level)
+	{
+		EngineHost.LoadScene("splash");
+		Frames(3);
+		MUSScript.SetupMUS();
+		GameScript.gLevel = level;
+		GameScript.gState = "Start game";
+		Frames(3);
+	}
+
+	/// <summary>An event from another actor, as the peer delivers it to MUSScript.</summary>
+	public static void Event(byte code, int sender, Hashtable data)
+	{
+		EventData e = new EventData { Code = code };
+		e[(byte)254] = sender;
+		e[(byte)245] = data;
+		MUSScript.gMUS.OnEvent(e);
+	}
+
+	/// <summary>A position update (WHERE) as another player's game sends it.</summary>
+	public static Hashtable Where(string name, Vector3 pos, string type)
+	{
+		Hashtable h = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), pos, "pos"), Quaternion.identity, "rot");
+		h.Add("name", name); h.Add("age", "100"); h.Add("upv", "0"); h.Add("anim", "idle"); h.Add("type", type);
+		return h;
+	}
+
+	/// <summary>Another player outside the game: a raw peer that keeps what reaches it.</summary>
+	public class RemotePeer : IPhotonPeerListener
+	{
+		public LiteLobbyPeer pPeer;
+		public int pNumber;
+		public List<EventData> pEvents = new List<EventData>();
+		public RemotePeer() { pPeer = new LiteLobbyPeer(this); }
+		public void DebugReturn(DebugLevel level, string message) { }
+		public void OnOperationResponse(OperationResponse r) { if (r.OperationCode == 255) pNumber = (int)r[254]; }
+		public void OnStatusChanged(StatusCode s) { }
+		public void OnEvent(EventData e) { pEvents.Add(e); }
+
+		/// <summary>Joins the lobby, then the room if one is named.</summary>
+		public void Join(int port, string room)
+		{
+			pPeer.Connect("127.0.0.1:" + port, "LiteLobby");
+			Until(() => pPeer.OpJoin(MUSScript.LobbyForGame), this);
+			Until(() => pNumber > 0, this);
+			if (room == null) return;
+			pNumber = 0;
+			pPeer.OpJoinFromLobby(room, MUSScript.LobbyForGame, null, false);
+			Until(() => pNumber > 0, this);
+		}
 	}
 }
