@@ -8,7 +8,6 @@ using System.Reflection;
 using ButterflyServers;
 using UnityEngine;
 using Xunit;
-using Hashtable = System.Collections.Hashtable;
 
 public class PaintTests : IDisposable
 {
