@@ -16,11 +16,10 @@ namespace ExitGames.Client.Photon
 		TimeoutDisconnect = 1040, DisconnectByServerTimeout = 1041, DisconnectByServerUserLimit = 1042, DisconnectByServerLogic = 1043
 	}
 
-	public enum DebugLevel : byte { OFF = 0, ERROR = 1, WARNING = 2, INFO = 3, ALL = 5 }
+	public enum DebugLevel : byte { }
 
 	public interface IPhotonPeerListener
 	{
-		void DebugReturn(DebugLevel level, string message);
 		void OnOperationResponse(OperationResponse operationResponse);
 		void OnStatusChanged(StatusCode statusCode);
 		void OnEvent(EventData eventData);
@@ -36,8 +35,6 @@ namespace ExitGames.Client.Photon
 	public class OperationResponse
 	{
 		public byte OperationCode;
-		public short ReturnCode;
-		public string DebugMessage;
 		public Dictionary<byte, object> Parameters = new Dictionary<byte, object>();
 		public object this[byte key] { get { object v; return Parameters.TryGetValue(key, out v) ? v : null; } set { Parameters[key] = value; } }
 	}

@@ -25,7 +25,7 @@ namespace UnityEngine
 	{
 		public string name;
 		public AnimationClip clip;
-		public float speed = 1, time, weight;
+		public float speed = 1, time;
 		public WrapMode wrapMode;
 		public bool enabled;
 		public float length { get { return clip != null ? clip.length : 0; } }
@@ -44,8 +44,6 @@ namespace UnityEngine
 		}
 		public AnimationState this[string name] { get { AnimationState s; return pStates.TryGetValue(name, out s) ? s : null; } }
 		public void AddClip(AnimationClip clip, string name) { pStates[name] = new AnimationState { name = name, clip = clip, wrapMode = clip.wrapMode }; }
-		public bool isPlaying { get { return pCurrent != null; } }
-		public bool IsPlaying(string name) { return pCurrent != null && pCurrent.name == name; }
 		/// <summary>Makes the state current; a state faded out earlier goes on from its time (only
 		/// a state that ran out starts again).</summary>
 		public void CrossFade(string name)
@@ -56,10 +54,6 @@ namespace UnityEngine
 			s.enabled = true;
 			pCurrent = s;
 		}
-		public void CrossFade(string name, float fadeLength) { CrossFade(name); }
-		public bool Play(string name) { AnimationState s = this[name]; if (s == null) return false; if (pCurrent != s) { s.time = 0; pCurrent = s; } s.enabled = true; return true; }
-		public bool Play() { return false; }
-		public void Stop() { pCurrent = null; }
 		public IEnumerator GetEnumerator() { return pStates.Values.GetEnumerator(); }
 		// how many times the played time, running from t0 to t1, passes clip time x
 		static int Passes(float t0, float t1, float x, float length, WrapMode mode)

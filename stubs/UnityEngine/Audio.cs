@@ -13,13 +13,12 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float pitch = 1, volume = 1, dopplerLevel = 1;
-		public bool loop, playOnAwake = true, mute;
+		public bool loop;
 		internal float pStarted = -1;
 		public bool isPlaying { get; internal set; }
 		public float time { get { return isPlaying ? (Time.time - pStarted) * Math.Abs(pitch) : 0; } }
 		public void Play() { isPlaying = clip != null; pStarted = Time.time; }
 		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip c) { }
 		/// <summary>Each frame: a source not looping stops once its clip's length has passed.</summary>
 		internal static void StepAll()
 		{

@@ -3,20 +3,16 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
-{	public enum LightType { Spot, Directional, Point }
+{
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1, range = 10;
-		public LightType type = LightType.Directional;
+		public float intensity = 1;
 	}
 
-	public enum DepthTextureMode { None, Depth }
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
-		public Color backgroundColor = Color.black;
-		public float depth;
+		public float fieldOfView = 60;
 		public static Camera main { get { GameObject g = GameObject.FindWithTag("MainCamera"); return g != null ? g.GetComponent<Camera>() : null; } }
 		public static Camera[] allCameras
 		{

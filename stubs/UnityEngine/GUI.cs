@@ -1,7 +1,6 @@
 // Stand-in of the Unity engine's immediate-mode GUI: each call is recorded for the frame (kind,
 // rect on screen, text or texture name) so the host can print the screen; buttons, sliders and
 // text areas answer the frame's Event.current.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,22 +8,11 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public string name = "";
-		public GUIStyle() { }
 		public GUIStyle(string name) { this.name = name; }
 		public static implicit operator GUIStyle(string name) { return new GUIStyle(name); }
 	}
 
-	public class GUIContent
-	{
-		public string text; public Texture image;
-		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
-	}
-
-	public class GUISkin : Object
-	{
-		public GUIStyle box = new GUIStyle("box"), button = new GUIStyle("button"), label = new GUIStyle("label"), textArea = new GUIStyle("textarea");
-	}
+	public class GUISkin : Object { }
 
 	/// <summary>One thing GUI drew in a frame, with its rect on the screen.</summary>
 	public struct GuiItem
@@ -33,15 +21,10 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("{0} ({1:0},{2:0},{3:0},{4:0}) {5}", kind, rect.x, rect.y, rect.width, rect.height, text == null ? null : text.Replace("\n", "\\n")); }
 	}
 
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-
 	public static class GUI
 	{
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static bool enabled = true;
-		public static int depth;
 		static GUISkin gSkin;
 		public static GUISkin skin { get { return gSkin ?? (gSkin = new GUISkin { name = "default" }); } set { gSkin = value; } }
 		public delegate void WindowFunction(int id);
@@ -82,26 +65,16 @@ namespace UnityEngine
 
 		public static void Label(Rect r, string text) { Record("label", r, text); }
 		public static void Label(Rect r, string text, GUIStyle style) { Record("label", r, text); }
-		public static void Label(Rect r, Texture image) { Record("label", r, Name(image)); }
 		public static void Box(Rect r, string text) { Record("box", r, text); }
-		public static void Box(Rect r, Texture image) { Record("box", r, Name(image)); }
 		public static void DrawTexture(Rect r, Texture image) { Record("texture", r, Name(image)); }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { Record("texture", r, Name(image)); }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alpha) { Record("texture", r, Name(image)); }
 
 		public static bool Button(Rect r, string text) { Record("button", r, text); return Clicked(r); }
-		public static bool Button(Rect r, string text, GUIStyle style) { Record("button", r, text); return Clicked(r); }
 		public static bool Button(Rect r, Texture image) { Record("button", r, Name(image)); return Clicked(r); }
-		public static bool Button(Rect r, Texture image, GUIStyle style) { Record("button", r, Name(image)); return Clicked(r); }
-		public static bool Button(Rect r, GUIContent c) { Record("button", r, c.text ?? Name(c.image)); return Clicked(r); }
-		public static bool RepeatButton(Rect r, string text) { Record("repeatbutton", r, text); return Held(r); }
 		public static bool RepeatButton(Rect r, string text, GUIStyle style) { Record("repeatbutton", r, text); return Held(r); }
 		public static bool RepeatButton(Rect r, Texture image) { Record("repeatbutton", r, Name(image)); return Held(r); }
-		public static bool RepeatButton(Rect r, Texture image, GUIStyle style) { Record("repeatbutton", r, Name(image)); return Held(r); }
 
 		public static void SetNextControlName(string name) { gNextName = name; }
 		public static void FocusControl(string name) { gFocus = name; }
-		public static string GetNameOfFocusedControl() { return gFocus ?? ""; }
 
 		public static string TextArea(Rect r, string text)
 		{
@@ -117,7 +90,6 @@ namespace UnityEngine
 			Record("textarea", r, text);
 			return text;
 		}
-		public static string TextField(Rect r, string text) { return TextArea(r, text).Replace("\n", ""); }
 
 		public static float HorizontalSlider(Rect r, float value, float left, float right)
 		{
@@ -126,7 +98,6 @@ namespace UnityEngine
 			return value;
 		}
 
-		public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view) { return BeginScrollView(r, scroll, view, false, false); }
 		public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view, bool alwaysH, bool alwaysV)
 		{
 			Record("scrollview", r, "");
@@ -144,6 +115,5 @@ namespace UnityEngine
 			return r;
 		}
 		public static void DragWindow(Rect r) { }
-		public static void DragWindow() { }
 	}
 }

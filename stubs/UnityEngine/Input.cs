@@ -10,20 +10,12 @@ namespace UnityEngine
 		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		RightShift = 303, LeftShift, RightControl, LeftControl,
-		Mouse0 = 323, Mouse1, Mouse2
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		RightShift = 303, LeftShift,
+		Mouse0 = 323, Mouse1
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position;
-		public Vector2 deltaPosition;
-		public TouchPhase phase;
-	}
+	public struct Touch { public Vector2 position; }
 
 	public static class Input
 	{
@@ -70,9 +62,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode k) { return gHeld.Contains(k); }
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
 		public static bool GetKeyDown(KeyCode k) { return gDown.Contains(k); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 		public static bool GetKeyUp(KeyCode k) { return gUp.Contains(k); }
-		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonUp(int b) { return GetKeyUp(KeyCode.Mouse0 + b); }
 
@@ -92,14 +82,9 @@ namespace UnityEngine
 		/// <summary>Bottom-left origin, as the engine gives it.</summary>
 		public static Vector3 mousePosition { get { return gMouse; } }
 		public static Touch[] touches { get { return gTouches; } }
-		public static int touchCount { get { return gTouches.Length; } }
-		public static Touch GetTouch(int i) { return gTouches[i]; }
-		public static string inputString { get { return gTyped == '\0' ? "" : gTyped.ToString(); } }
-		public static bool anyKey { get { return gHeld.Count > 0; } }
-		public static bool anyKeyDown { get { return gDown.Count > 0; } }
 	}
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, Used = 12 }
+	public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, Repaint = 7, Used = 12 }
 
 	public class Event
 	{
@@ -109,8 +94,6 @@ namespace UnityEngine
 		public KeyCode keyCode;
 		/// <summary>Top-left origin, in the current GUI group's coordinates.</summary>
 		public Vector2 mousePosition;
-		public int button;
-		public bool shift;
 		public void Use() { type = EventType.Used; }
 	}
 }

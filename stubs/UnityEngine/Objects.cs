@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -219,8 +218,6 @@ namespace UnityEngine
 			if (p != null) p.pChildren.Add(this);
 		}
 		internal Transform root { get { Transform t = this; while (t.pParent != null) t = t.pParent; return t; } }
-		// childCount and eulerAngles: read by the hosts' tests
-		public int childCount { get { return pChildren.Count; } }
 		public IEnumerator GetEnumerator() { return new List<Transform>(pChildren).GetEnumerator(); }
 
 		public Vector3 lossyScale { get { return pParent == null ? localScale : Vector3.Scale(pParent.lossyScale, localScale); } }

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
-	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum ForceMode { Force, Impulse, Acceleration }
+	[Flags] public enum CollisionFlags { None = 0, Sides = 1 }
 
 	public struct RaycastHit
 	{
@@ -14,7 +14,6 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Vector2 textureCoord;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
@@ -82,7 +81,6 @@ namespace UnityEngine
 		internal override Vector3 BoxCenter { get { return center; } }
 		internal override Vector3 BoxSize { get { return size; } }
 	}
-	public class SphereCollider : Collider { public float radius = 0.5f; }
 	public class MeshCollider : Collider { public Mesh sharedMesh; }
 
 	/// <summary>A plain body: forces and torques gathered through the step, gravity, drag, then
@@ -105,10 +103,8 @@ namespace UnityEngine
 				default: pDeltaV += f; break;
 			}
 		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
 		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
 		public void AddTorque(Vector3 t) { pAngAccel += t / mass; }
-		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
 
 		internal void Integrate(float dt)
 		{

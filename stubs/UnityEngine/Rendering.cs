@@ -1,5 +1,6 @@
 // Stand-in of the Unity engine's rendering: Graphics and GL draw into the active RenderTexture;
-// Shader, Material, Renderer, Mesh, TrailRenderer and ParticleSystem hold their settings.
+// Shader, Material and Renderer hold their settings; Mesh, TrailRenderer and ParticleSystem are
+// bare types the game's fields name.
 using System;
 using System.Collections.Generic;
 
@@ -78,7 +79,6 @@ namespace UnityEngine
 		public Color GetColor(string prop) { Color c; return pColors.TryGetValue(prop, out c) ? c : Color.white; }
 		public void SetTexture(string prop, Texture t) { pTextures[prop] = t; }
 		public Texture GetTexture(string prop) { Texture t; return pTextures.TryGetValue(prop, out t) ? t : null; }
-		public bool HasProperty(string prop) { return pColors.ContainsKey(prop) || pTextures.ContainsKey(prop); }
 	}
 
 	public class Renderer : Component
@@ -86,7 +86,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		Material[] pShared = new Material[0];
 		bool pInstanced;
-		public bool castShadows = true, receiveShadows = true;
 		internal override void OnCloned() { pInstanced = false; }
 		public Material sharedMaterial { get { return pShared.Length > 0 ? pShared[0] : null; } set { pShared = new[] { value }; pInstanced = false; } }
 		public Material[] sharedMaterials { get { return pShared; } set { pShared = value; pInstanced = false; } }
@@ -102,27 +101,11 @@ namespace UnityEngine
 		public Material material { get { Material[] m = Instanced(); return m.Length > 0 ? m[0] : null; } set { pShared = new[] { value }; pInstanced = true; } }
 		public Material[] materials { get { return (Material[])Instanced().Clone(); } set { pShared = value; pInstanced = true; } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool isVisible { get { return enabled; } }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class TrailRenderer : Renderer { public float time = 1, startWidth = 1, endWidth = 1; }
+	public class TrailRenderer : Renderer { }
 
-	public class Mesh : Object
-	{
-		public Vector3[] vertices = new Vector3[0];
-		public int[] triangles = new int[0];
-		public Vector2[] uv = new Vector2[0];
-		public Bounds bounds;
-	}
-	public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+	public class Mesh : Object { }
 
-	public class ParticleSystem : Component
-	{
-		public bool isPlaying { get; private set; }
-		public bool loop; public float startSize = 1; public Color startColor = Color.white; public float emissionRate = 10;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Emit(int count) { }
-	}
+	public class ParticleSystem : Component { }
 }

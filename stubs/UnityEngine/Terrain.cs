@@ -14,7 +14,7 @@ namespace UnityEngine
 	}
 
 	public class TreePrototype { public GameObject prefab; public float bendFactor; }
-	public enum DetailRenderMode { GrassBillboard, VertexLit, Grass }
+	public enum DetailRenderMode { GrassBillboard, VertexLit }
 	public class DetailPrototype
 	{
 		public GameObject prototype; public Texture2D prototypeTexture;

@@ -6,9 +6,9 @@ using BigGustave;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum RenderTextureFormat { ARGB32 = 0 }
+	public enum FilterMode { Point, Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
@@ -17,7 +17,6 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
 	}
 
 	public class Texture2D : Texture
@@ -54,13 +53,6 @@ namespace UnityEngine
 		}
 		public Color[] GetPixels() { return (Color[])pPixels.Clone(); }
 		public Color[] GetPixels(int miplevel) { return GetPixels(); }
-		public Color[] GetPixels(int x, int y, int w, int h)
-		{
-			CheckBlock(x, y, w, h);
-			Color[] c = new Color[w * h];
-			for (int j = 0; j < h; j++) Array.Copy(pPixels, (y + j) * width + x, c, j * w, w);
-			return c;
-		}
 		public void SetPixel(int x, int y, Color c)
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height) pPixels[y * width + x] = c;
@@ -73,7 +65,6 @@ namespace UnityEngine
 			if (colors.Length < w * h) throw new ArgumentException("Array size must be at least width*height");
 			for (int j = 0; j < h; j++) Array.Copy(colors, j * w, pPixels, (y + j) * width + x, w);
 		}
-		public void SetPixels(int x, int y, int w, int h, Color[] colors, int miplevel) { SetPixels(x, y, w, h, colors); }
 		void CheckBlock(int x, int y, int w, int h)
 		{
 			if (x < 0 || y < 0 || w < 0 || h < 0 || x + w > width || y + h > height)
@@ -81,7 +72,6 @@ namespace UnityEngine
 		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-		public bool Resize(int w, int h) { width = w; height = h; pPixels = new Color[w * h]; return true; }
 
 		/// <summary>Reads from the active RenderTexture, or from a blank screen when none is active.</summary>
 		public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
@@ -130,7 +120,6 @@ namespace UnityEngine
 		public static RenderTexture active;
 		public RenderTexture(int w, int h, int depth) { width = w; height = h; pPixels = new Color[w * h]; }
 		public static RenderTexture GetTemporary(int w, int h, int depth, RenderTextureFormat format) { return new RenderTexture(w, h, depth); }
-		public static void ReleaseTemporary(RenderTexture t) { }
 		public void Release() { }
 	}
 }

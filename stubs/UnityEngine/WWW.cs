@@ -16,10 +16,7 @@ namespace UnityEngine
 		internal List<KeyValuePair<string, string>> pFields = new List<KeyValuePair<string, string>>();
 		internal List<Tuple<string, byte[], string, string>> pFiles = new List<Tuple<string, byte[], string, string>>();
 		public void AddField(string name, string value) { pFields.Add(new KeyValuePair<string, string>(name, value)); }
-		public void AddField(string name, int value) { AddField(name, value.ToString()); }
 		public void AddBinaryData(string name, byte[] data, string fileName, string mimeType) { pFiles.Add(Tuple.Create(name, data, fileName, mimeType)); }
-		public void AddBinaryData(string name, byte[] data, string fileName) { AddBinaryData(name, data, fileName, "application/octet-stream"); }
-		public void AddBinaryData(string name, byte[] data) { AddBinaryData(name, data, name + ".dat"); }
 
 		/// <summary>Fields and files as multipart form data.</summary>
 		internal HttpContent Content()
