@@ -122,9 +122,6 @@ namespace UnityEngine
 			gObjects.RemoveAll(g => g.pDestroyed);
 		}
 
-		/// <summary>Sends an engine message (OnApplicationPause, OnApplicationQuit, ...) to every behaviour.</summary>
-		public static void BroadcastAll(string method, params object[] args) { Broadcast(method, args); }
-
 		static void Broadcast(string method, params object[] args)
 		{
 			foreach (MonoBehaviour b in Behaviours())
