@@ -16,8 +16,8 @@ namespace ButterflyPlayer
 		/// <summary>Registers every scene and resource and points the game at the servers.</summary>
 		public static void Setup(string photon, string web)
 		{
-			// photon (HOST:PORT of the Photon server stand-in) and web (HOST:PORT of the web
-			// backend's proxy) are wired by the multiplayer and web parts
+			// photon: HOST:PORT of the Photon server stand-in; web: HOST:PORT of the web backend,
+			// reached as an HTTP proxy so the game's URLs stay as they are
 			Titles.Register();
 			Prefabs.Register();
 			Levels.Register();
