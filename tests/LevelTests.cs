@@ -143,7 +143,8 @@ public class LevelTests
 		Enter();
 		Where(2, "Alice", new Vector3(320, 2, 115));
 		BaddyScript alice = BaddyScript.FindBaddy(2);
-		TestHost.Until(() => alice.renderer.material.mainTexture.name == "remote wings");
+		// Alice keeps talking while her picture's request fails (no backend here), or she goes silent
+		TestHost.Until(() => { Where(2, "Alice", new Vector3(320, 2, 115)); return alice.renderer.material.mainTexture.name == "remote wings"; });
 		TestHost.Event(30, 2, new Hashtable { { "id", GameScript.gID }, { "bb", "" } });
 		Color mixed = GameScript.gThis.pMyFinaltexture.GetPixel(5, 5);
 		Color[] modes = { new Color(0.5f, 0.5f, 1, 1), new Color(1, 1, 2, 2), new Color(1, 1, 0, 0), new Color(0, 0, 1, 1) };

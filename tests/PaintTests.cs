@@ -103,8 +103,8 @@ public class PaintTests : IDisposable
 	{
 		StringWriter vOut = Fresh();
 		InLevel();
-		TestHost.Event(19, 7, TestHost.Where("Al", new Vector3(300, 1, 300), "butterfly"));
-		Until(() => vOut.ToString().Contains("[log] baddy image load failedAl"));
+		// Al keeps talking while the answer comes, or he goes silent and is removed
+		Until(() => { TestHost.Event(19, 7, TestHost.Where("Al", new Vector3(300, 1, 300), "butterfly")); return vOut.ToString().Contains("[log] baddy image load failedAl"); });
 		BaddyButterflyScript vAl = (BaddyButterflyScript)BaddyScript.FindBaddy(7);
 		Assert.Same(vAl.pTexture, vAl.renderer.material.mainTexture);
 	}
