@@ -41,11 +41,12 @@ public class SnakeOldSkool : MonoBehaviour {
         // Skips ticking only when the game is paused and the tick interval is not positive.
         if (Time.timeScale == 0 && updateEvery <= 0)
             return;
-        // Catches up missed ticks; the snake moves only on ticks.
+        // Catches up missed ticks, then moves once more every frame regardless.
         while (Time.time > nextTick) {
             UpdateSnake();
             nextTick += updateEvery;
         }
+        UpdateSnake();
     }
 
     void UpdateSnake () {

@@ -239,8 +239,9 @@ using UnityEngine;
 			List<TreeInstance> lNewTrees = new List<TreeInstance>();
 			for (int i=0;i<pTerrainData.treeInstances.Length;i++)
 			{
-                // Compared across the ground in world units: trees within 3 units (9.0 squared) go.
-                Vector3 lDist = Vector3.Scale(pTerrainData.treeInstances[i].position - GetNormalizedPos(), new Vector3(pTerrainData.size.x, 0, pTerrainData.size.z));
+                // Tree positions are normalised 0..1, so they are scaled to world offsets for the
+                // 9.0 (3 units squared) radius.
+                Vector3 lDist = Vector3.Scale(pTerrainData.treeInstances[i].position, pTerrainData.size) - (pHitPoint - Terrain.activeTerrain.transform.position);
 				if (lDist.sqrMagnitude> 9.0f)
 				{
 					lNewTrees.Add(pTerrainData.treeInstances[i]);
