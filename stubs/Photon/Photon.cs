@@ -44,7 +44,6 @@ namespace ExitGames.Client.Photon
 	/// them, so the listener is only called from the game's own thread.</summary>
 	public class LiteLobbyPeer
 	{
-		const byte JOIN = 255, LEAVE = 254, RAISEEVENT = 253;
 		readonly IPhotonPeerListener pListener;
 		readonly Queue<Action> pIncoming = new Queue<Action>();
 		readonly Queue<byte[]> pOutgoing = new Queue<byte[]>();
@@ -83,13 +82,17 @@ namespace ExitGames.Client.Photon
 				return;
 			}
 			Status(StatusCode.Connect, false);
+			StatusCode vEnd = StatusCode.Disconnect;
 			try
 			{
 				BinaryReader vR;
 				while ((vR = Wire.Read(pStream)) != null) Receive(vR);
 			}
-			catch (Exception) { }
-			Status(StatusCode.Disconnect, true);
+			catch (IOException) { }
+			catch (ObjectDisposedException) { }
+			catch (Exception) { vEnd = StatusCode.Exception; }
+			Status(vEnd, true);
+			nTcp.Close();
 		}
 
 		void Receive(BinaryReader nR)
@@ -128,35 +131,37 @@ namespace ExitGames.Client.Photon
 		}
 
 		/// <summary>Joins the lobby by name.</summary>
-		public bool OpJoin(string lobby) { return Put(JOIN, new Dictionary<byte, object> { { 255, lobby } }); }
+		public bool OpJoin(string lobby) { return Put(Wire.JOIN, new Dictionary<byte, object> { { 255, lobby } }); }
 
 		/// <summary>Joins a room listed in the lobby; the actor properties and broadcast flag are not used.</summary>
 		public bool OpJoinFromLobby(string room, string lobby, Hashtable actorProperties, bool broadcast)
 		{
-			return Put(JOIN, new Dictionary<byte, object> { { 255, room }, { 242, lobby } });
+			return Put(Wire.JOIN, new Dictionary<byte, object> { { 255, room }, { 242, lobby } });
 		}
 
-		public bool OpLeave() { return Put(LEAVE, null); }
+		public bool OpLeave() { return Put(Wire.LEAVE, null); }
 
 		/// <summary>Sends an event to the others in the room; TCP delivers it either way, reliable or not.</summary>
 		public bool OpRaiseEvent(byte code, Hashtable data, bool reliable)
 		{
-			return Put(RAISEEVENT, new Dictionary<byte, object> { { 244, (int)code }, { 245, data } });
+			return Put(Wire.RAISEEVENT, new Dictionary<byte, object> { { 244, (int)code }, { 245, data } });
 		}
 
 		/// <summary>Writes the queued operations; a broken connection shows as a status from the reader.</summary>
 		public bool SendOutgoingCommands()
 		{
+			byte[][] vFrames;
 			lock (pIncoming)
 			{
-				try
-				{
-					while (pOutgoing.Count > 0 && pStream != null && !pClosed) pStream.Write(pOutgoing.Dequeue());
-				}
-				catch (Exception) { }
+				vFrames = pStream != null && !pClosed ? pOutgoing.ToArray() : new byte[0][];
 				pOutgoing.Clear();
-				return false;
 			}
+			try
+			{
+				foreach (byte[] vFrame in vFrames) pStream.Write(vFrame);
+			}
+			catch (Exception) { }
+			return false;
 		}
 
 		/// <summary>Delivers one waiting status, response or event; true if more wait.</summary>

@@ -12,6 +12,8 @@ namespace ExitGames.Client.Photon
 	internal static class Wire
 	{
 		public const byte OPERATION = 0, RESPONSE = 1, EVENT = 2, HELLO = 3;
+		/// <summary>The operation codes the client sends.</summary>
+		public const byte JOIN = 255, LEAVE = 254, RAISEEVENT = 253;
 		const byte NULL = 0, STRING = 1, INT = 2, HASHTABLE = 3;
 
 		/// <summary>Builds one frame; only the server passes its clock.</summary>

@@ -14,7 +14,6 @@ namespace ButterflyServers
 {
 	public class PhotonServer
 	{
-		const byte JOIN = 255, LEAVE = 254, RAISEEVENT = 253;
 		const byte JOINROOM = 255, LEAVEROOM = 254, RLSTART = 252, RLUPDATE = 251;
 
 		class Actor
@@ -89,7 +88,7 @@ namespace ButterflyServers
 		{
 			switch (nCode)
 			{
-				case JOIN:
+				case Wire.JOIN:
 					LeaveRoom(nActor);
 					string vName = (string)nParams[255];
 					bool vLobby = !nParams.ContainsKey(242);
@@ -104,11 +103,11 @@ namespace ButterflyServers
 					if (vLobby) Send(nActor, Wire.EVENT, RLSTART, new Dictionary<byte, object> { { 245, RoomList(vName, null) } });
 					else ToLobby(nActor.pLobby, vName);
 					break;
-				case LEAVE:
+				case Wire.LEAVE:
 					Send(nActor, Wire.RESPONSE, LEAVEROOM, null);
 					LeaveRoom(nActor);
 					break;
-				case RAISEEVENT:
+				case Wire.RAISEEVENT:
 					Dictionary<byte, object> vEvent = new Dictionary<byte, object> { { 254, nActor.pNumber }, { 245, nParams[245] } };
 					foreach (Actor vOther in Others(nActor)) Send(vOther, Wire.EVENT, (byte)(int)nParams[244], vEvent);
 					break;
@@ -118,14 +117,11 @@ namespace ButterflyServers
 		/// <summary>Takes the actor out of its room: a game room tells its others and its lobby.</summary>
 		void LeaveRoom(Actor nActor)
 		{
-			if (nActor.pRoom != null && !nActor.pInLobby)
-			{
-				foreach (Actor vOther in Others(nActor)) Send(vOther, Wire.EVENT, LEAVEROOM, new Dictionary<byte, object> { { 254, nActor.pNumber } });
-				string vRoom = nActor.pRoom;
-				nActor.pRoom = null;
-				ToLobby(nActor.pLobby, vRoom);
-			}
+			string vRoom = nActor.pRoom;
+			bool vGame = vRoom != null && !nActor.pInLobby;
+			if (vGame) foreach (Actor vOther in Others(nActor)) Send(vOther, Wire.EVENT, LEAVEROOM, new Dictionary<byte, object> { { 254, nActor.pNumber } });
 			nActor.pRoom = null;
+			if (vGame) ToLobby(nActor.pLobby, vRoom);
 		}
 
 		List<Actor> Others(Actor nActor)
