@@ -74,7 +74,9 @@ namespace ButterflyServers
 					vStream.Write(gLatin1.GetBytes(vHead));
 					vStream.Write(vAnswer);
 				}
-				catch (Exception) { }
+				// a connection closed early (socket errors come wrapped in IOException); other faults fault the Task
+				catch (IOException) { }
+				catch (ObjectDisposedException) { }
 			}
 		}
 
