@@ -68,9 +68,8 @@ namespace UnityEngine
 		/// it passes are sent to the object's behaviours, and a Once state stops at its end.</summary>
 		internal static void StepAll()
 		{
-			foreach (Object o in EngineHost.FindAll(typeof(Animation)))
+			foreach (Animation a in EngineHost.FindAll<Animation>())
 			{
-				Animation a = (Animation)o;
 				AnimationState s = a.pCurrent;
 				if (!a.enabled || s == null || s.clip == null) continue;
 				float t0 = s.time, length = Math.Max(s.length, 1e-4f);

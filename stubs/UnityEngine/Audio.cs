@@ -22,9 +22,8 @@ namespace UnityEngine
 		/// <summary>Each frame: a source not looping stops once its clip's length has passed.</summary>
 		internal static void StepAll()
 		{
-			foreach (Object o in EngineHost.FindAll(typeof(AudioSource)))
+			foreach (AudioSource a in EngineHost.FindAll<AudioSource>())
 			{
-				AudioSource a = (AudioSource)o;
 				if (a.isPlaying && !a.loop && (a.clip == null || a.time >= a.clip.length)) a.isPlaying = false;
 			}
 		}

@@ -1,6 +1,5 @@
 // Stand-in of the Unity engine's Camera (perspective projection from the transform) and Light.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -18,9 +17,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				List<Camera> l = new List<Camera>();
-				foreach (Object o in EngineHost.FindAll(typeof(Camera))) if (((Camera)o).enabled) l.Add((Camera)o);
-				return l.ToArray();
+				return EngineHost.FindAll<Camera>().FindAll(c => c.enabled).ToArray();
 			}
 		}
 		float Focal { get { return Screen.height * 0.5f / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }

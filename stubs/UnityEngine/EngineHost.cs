@@ -17,7 +17,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> gDestroys = new List<KeyValuePair<Object, float>>();
 		static readonly List<Coroutine> gCoroutines = new List<Coroutine>();
 		static readonly List<Invocation> gInvokes = new List<Invocation>();
-		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> gMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+		static readonly Dictionary<Type, Dictionary<string, KeyValuePair<MethodInfo, int>>> gMethods = new Dictionary<Type, Dictionary<string, KeyValuePair<MethodInfo, int>>>();
 		static string gPendingLevel;
 		static bool gLoading;
 
@@ -45,16 +45,14 @@ namespace UnityEngine
 		public static KeyCode KeyFromName(string name) { return Input.KeyFromName(name); }
 		/// <summary>What GUI drew in the last frame.</summary>
 		public static List<GuiItem> ScreenItems() { return new List<GuiItem>(GUI.LastFrame); }
-		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
-		public static void Quit() { Broadcast("OnApplicationQuit"); }
+		public static void Pause(bool paused) { Broadcast("OnApplicationPause", true, paused); }
+		public static void Quit() { Broadcast("OnApplicationQuit", true); }
 		/// <summary>Draws every gizmo as the editor does, with one object selected; returns the calls.</summary>
 		public static List<string> DrawGizmos(GameObject selected)
 		{
 			Gizmos.gCalls.Clear();
-			Broadcast("OnDrawGizmos");
-			if (selected != null)
-				foreach (Component c in selected.pComponents.ToArray())
-					if (c is MonoBehaviour) Call(c, "OnDrawGizmosSelected");
+			Broadcast("OnDrawGizmos", true);
+			if (selected != null) Send(selected, "OnDrawGizmosSelected");
 			return new List<string>(Gizmos.gCalls);
 		}
 
@@ -90,23 +88,23 @@ namespace UnityEngine
 		{
 			Time.Advance();
 			Input.BeginFrame();
-			foreach (MonoBehaviour b in Behaviours()) if (!b.pStarted && b.enabled)
+			foreach (MonoBehaviour b in FindAll<MonoBehaviour>()) if (!b.pStarted && b.enabled)
 				{
 					b.pStarted = true;
 					object r = Call(b, "Start");
 					if (r is IEnumerator e) StartCoroutine(b, e);
 				}
-			Broadcast("FixedUpdate");
+			Broadcast("FixedUpdate", false);
 			Physics.Step();
-			Broadcast("Update");
+			Broadcast("Update", false);
 			RunInvokes();
 			RunCoroutines(false);
 			Animation.StepAll();
 			AudioSource.StepAll();
-			Broadcast("LateUpdate");
+			Broadcast("LateUpdate", false);
 			foreach (Camera c in Camera.allCameras) { Send(c.gameObject, "OnPreCull"); Send(c.gameObject, "OnPostRender"); }
 			GUI.BeginFrame();
-			Broadcast("OnGUI");
+			Broadcast("OnGUI", false);
 			GUI.EndFrame();
 			RunCoroutines(true);
 			Input.EndFrame();
@@ -122,47 +120,38 @@ namespace UnityEngine
 			gObjects.RemoveAll(g => g.pDestroyed);
 		}
 
-		static void Broadcast(string method, params object[] args)
+		// unstarted: behaviours not yet started get the call too (application and gizmo messages)
+		static void Broadcast(string method, bool unstarted, params object[] args)
 		{
-			foreach (MonoBehaviour b in Behaviours())
-				if (b.enabled && !b.pDestroyed && b.gameObject.activeInHierarchy && (b.pStarted || method.StartsWith("OnApplication") || method.StartsWith("OnDraw")))
+			foreach (MonoBehaviour b in FindAll<MonoBehaviour>())
+				if (b.enabled && !b.pDestroyed && b.gameObject.activeInHierarchy && (b.pStarted || unstarted))
 					Call(b, method, args);
 		}
 
-		internal static List<MonoBehaviour> Behaviours()
+		// the method and its parameter count
+		static KeyValuePair<MethodInfo, int> Method(Type t, string name)
 		{
-			List<MonoBehaviour> l = new List<MonoBehaviour>();
-			foreach (GameObject g in gObjects.ToArray())
-				if (!g.pDestroyed && g.activeInHierarchy)
-					foreach (Component c in g.pComponents.ToArray())
-						if (c is MonoBehaviour m && !c.pDestroyed) l.Add(m);
-			return l;
-		}
-
-		static MethodInfo Method(Type t, string name)
-		{
-			Dictionary<string, MethodInfo> d;
-			if (!gMethods.TryGetValue(t, out d)) gMethods[t] = d = new Dictionary<string, MethodInfo>();
-			MethodInfo m;
-			if (!d.TryGetValue(name, out m))
+			Dictionary<string, KeyValuePair<MethodInfo, int>> d;
+			if (!gMethods.TryGetValue(t, out d)) gMethods[t] = d = new Dictionary<string, KeyValuePair<MethodInfo, int>>();
+			KeyValuePair<MethodInfo, int> p;
+			if (!d.TryGetValue(name, out p))
 			{
+				MethodInfo m = null;
 				for (Type k = t; k != null && m == null; k = k.BaseType)
 					m = k.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 						.Where(x => x.Name == name).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-				d[name] = m;
+				d[name] = p = new KeyValuePair<MethodInfo, int>(m, m == null ? 0 : m.GetParameters().Length);
 			}
-			return m;
+			return p;
 		}
 
 		/// <summary>Calls a behaviour's method by name, as the engine does; missing methods are skipped.</summary>
 		internal static object Call(Component c, string name, params object[] args)
 		{
-			MethodInfo m = Method(c.GetType(), name);
-			if (m == null) return null;
-			int n = m.GetParameters().Length;
-			object[] a = args.Length >= n ? args.Take(n).ToArray() : null;
-			if (a == null) return null;
-			try { return m.Invoke(c, a); }
+			KeyValuePair<MethodInfo, int> m = Method(c.GetType(), name);
+			if (m.Key == null || args.Length < m.Value) return null;
+			object[] a = args.Length == m.Value ? args : args.Take(m.Value).ToArray();
+			try { return m.Key.Invoke(c, a); }
 			catch (TargetInvocationException e) { ReportException(e.InnerException); return null; }
 		}
 
@@ -188,14 +177,16 @@ namespace UnityEngine
 			foreach (Transform t in g.transform.pChildren.ToArray()) AwakeTree(t.gameObject);
 		}
 
-		internal static List<Object> FindAll(Type t)
+		/// <summary>The live objects and components of type t (by default T), in scene order.</summary>
+		internal static List<T> FindAll<T>(Type t = null) where T : Object
 		{
-			List<Object> l = new List<Object>();
+			t = t ?? typeof(T);
+			List<T> l = new List<T>();
 			foreach (GameObject g in gObjects)
 				if (!g.pDestroyed && g.activeInHierarchy)
 				{
-					if (t.IsInstanceOfType(g)) l.Add(g);
-					foreach (Component c in g.pComponents) if (t.IsInstanceOfType(c) && !c.pDestroyed) l.Add(c);
+					if (t.IsInstanceOfType(g)) l.Add((T)(Object)g);
+					foreach (Component c in g.pComponents) if (t.IsInstanceOfType(c) && !c.pDestroyed) l.Add((T)(Object)c);
 				}
 			return l;
 		}

@@ -39,12 +39,12 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type t)
 		{
 			// an array of the asked type, as callers cast it to one (WayPoint.ResetWayPoints)
-			List<Object> l = EngineHost.FindAll(t);
+			List<Object> l = EngineHost.FindAll<Object>(t);
 			Object[] a = (Object[])Array.CreateInstance(t, l.Count);
 			l.CopyTo(a);
 			return a;
 		}
-		public static Object FindObjectOfType(Type t) { List<Object> l = EngineHost.FindAll(t); return l.Count > 0 ? l[0] : null; }
+		public static Object FindObjectOfType(Type t) { List<Object> l = EngineHost.FindAll<Object>(t); return l.Count > 0 ? l[0] : null; }
 	}
 
 	public sealed class GameObject : Object
@@ -57,14 +57,11 @@ namespace UnityEngine
 		public int layer;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name)
+		public GameObject(string name) : this(name, EngineHost.BuildingTemplates)
 		{
-			this.name = name;
-			pTemplate = EngineHost.BuildingTemplates;
 			pTransform = new Transform();
 			pTransform.Attach(this);
 			pComponents.Add(pTransform);
-			if (!pTemplate) EngineHost.gObjects.Add(this);
 		}
 		internal GameObject(string name, bool template)
 		{

@@ -150,9 +150,7 @@ namespace UnityEngine
 
 		internal static List<Collider> Colliders()
 		{
-			List<Collider> l = new List<Collider>();
-			foreach (Object o in EngineHost.FindAll(typeof(Collider))) if (((Collider)o).enabled) l.Add((Collider)o);
-			return l;
+			return EngineHost.FindAll<Collider>().FindAll(c => c.enabled);
 		}
 
 		/// <summary>One physics step after FixedUpdate: bodies move and rest, then trigger
@@ -160,8 +158,7 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			List<Collider> colliders = Colliders();
-			List<Rigidbody> bodies = new List<Rigidbody>();
-			foreach (Object o in EngineHost.FindAll(typeof(Rigidbody))) bodies.Add((Rigidbody)o);
+			List<Rigidbody> bodies = EngineHost.FindAll<Rigidbody>();
 			foreach (Rigidbody r in bodies) { r.Integrate(Time.fixedDeltaTime); r.Rest(colliders); }
 			gInside.RemoveWhere(p => !p.Key.gameObject.activeInHierarchy || p.Key.pDestroyed || !p.Value.Live);
 			foreach (Rigidbody r in bodies)
