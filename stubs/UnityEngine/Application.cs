@@ -83,11 +83,10 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int gLevel = 3;
-		static readonly string[] gNames = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+		static int gLevel = 3;		// of the six levels, 0 to 5
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
 		/// <summary>For the host: puts the level back.</summary>
-		public static void SetQualityLevel(int index) { gLevel = Mathf.Clamp(index, 0, gNames.Length - 1); }
+		public static void SetQualityLevel(int index) { gLevel = Mathf.Clamp(index, 0, 5); }
 		public static int GetQualityLevel() { return gLevel; }
 	}
 

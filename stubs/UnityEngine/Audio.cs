@@ -13,18 +13,17 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float pitch = 1, volume = 1, dopplerLevel = 1;
-		public bool loop;
-		internal float pStarted = -1;
+		internal float pPlayedAt = -1;
 		public bool isPlaying { get; internal set; }
-		public float time { get { return isPlaying ? (Time.time - pStarted) * Math.Abs(pitch) : 0; } }
-		public void Play() { isPlaying = clip != null; pStarted = Time.time; }
+		public float time { get { return isPlaying ? (Time.time - pPlayedAt) * Math.Abs(pitch) : 0; } }
+		public void Play() { isPlaying = clip != null; pPlayedAt = Time.time; }
 		public void Stop() { isPlaying = false; }
-		/// <summary>Each frame: a source not looping stops once its clip's length has passed.</summary>
+		/// <summary>Each frame: a source stops once its clip's length has passed.</summary>
 		internal static void StepAll()
 		{
 			foreach (AudioSource a in EngineHost.FindAll<AudioSource>())
 			{
-				if (a.isPlaying && !a.loop && (a.clip == null || a.time >= a.clip.length)) a.isPlaying = false;
+				if (a.isPlaying && (a.clip == null || a.time >= a.clip.length)) a.isPlaying = false;
 			}
 		}
 	}

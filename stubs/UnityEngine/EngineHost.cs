@@ -239,7 +239,6 @@ namespace UnityEngine
 			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.Name == "pParent" || f.Name == "pChildren") continue;
 					object v = f.GetValue(c);
 					if (v is Object o && map.TryGetValue(o, out Object n)) f.SetValue(c, n);
 					else if (v is Array arr)
@@ -265,7 +264,7 @@ namespace UnityEngine
 			{
 				foreach (Transform c in g.transform.pChildren.ToArray()) DestroyNow(c.gameObject);
 				g.transform.SetParentRaw(null);
-				foreach (Component c in g.pComponents) { c.pDestroyed = true; StopCoroutines(c as MonoBehaviour); CancelInvokes(c as MonoBehaviour, null); }
+				foreach (Component c in g.pComponents) { c.pDestroyed = true; StopCoroutines(c as MonoBehaviour); CancelInvokes(c as MonoBehaviour); }
 				g.pDestroyed = true;
 			}
 			else if (o is Transform tr) DestroyNow(tr.gameObject);
@@ -273,7 +272,7 @@ namespace UnityEngine
 			{
 				c.pDestroyed = true;
 				c.gameObject.pComponents.Remove(c);
-				StopCoroutines(c as MonoBehaviour); CancelInvokes(c as MonoBehaviour, null);
+				StopCoroutines(c as MonoBehaviour); CancelInvokes(c as MonoBehaviour);
 			}
 			else o.pDestroyed = true;
 		}
@@ -335,9 +334,9 @@ namespace UnityEngine
 		{
 			gInvokes.Add(new Invocation { pOwner = owner, pMethod = method, pAt = Time.time + delay, pRate = rate });
 		}
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		internal static void CancelInvokes(MonoBehaviour owner)
 		{
-			if (owner != null) gInvokes.RemoveAll(i => i.pOwner == owner && (method == null || i.pMethod == method));
+			if (owner != null) gInvokes.RemoveAll(i => i.pOwner == owner);
 		}
 
 		static void RunInvokes()

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Impulse, Acceleration }
 	[Flags] public enum CollisionFlags { None = 0, Sides = 1 }
 
 	public struct RaycastHit
@@ -90,19 +89,9 @@ namespace UnityEngine
 	{
 		public Vector3 velocity, angularVelocity;
 		public float mass = 1, drag, angularDrag = 0.05f;
-		public bool useGravity = true, isKinematic, freezeRotation;
-		internal Vector3 pAccel, pDeltaV, pAngAccel;
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: pAccel += f / mass; break;
-				case ForceMode.Acceleration: pAccel += f; break;
-				case ForceMode.Impulse: pDeltaV += f / mass; break;
-				default: pDeltaV += f; break;
-			}
-		}
+		public bool useGravity = true, isKinematic;
+		internal Vector3 pAccel, pAngAccel;
+		public void AddForce(Vector3 f) { pAccel += f / mass; }
 		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
 		public void AddTorque(Vector3 t) { pAngAccel += t / mass; }
 
@@ -110,14 +99,14 @@ namespace UnityEngine
 		{
 			if (!isKinematic)
 			{
-				velocity += (pAccel + (useGravity ? Physics.gravity : Vector3.zero)) * dt + pDeltaV;
+				velocity += (pAccel + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
 				velocity *= Mathf.Clamp01(1 - drag * dt);
-				angularVelocity = freezeRotation ? Vector3.zero : (angularVelocity + pAngAccel * dt) * Mathf.Clamp01(1 - angularDrag * dt);
+				angularVelocity = (angularVelocity + pAngAccel * dt) * Mathf.Clamp01(1 - angularDrag * dt);
 				transform.position += velocity * dt;
 				float w = angularVelocity.magnitude;
 				if (w > 1e-6f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
 			}
-			pAccel = pDeltaV = pAngAccel = Vector3.zero;
+			pAccel = pAngAccel = Vector3.zero;
 		}
 
 		// the body's own box, or its position as a point
@@ -126,14 +115,14 @@ namespace UnityEngine
 			get { Collider c = GetComponent<Collider>(); return c != null && c.Live ? c.bounds : new Bounds(transform.position, Vector3.zero); }
 		}
 
-		internal void Rest(List<Collider> colliders)
+		// ground: the boxes of the non-trigger colliders without a body
+		internal void Rest(List<Bounds> ground)
 		{
 			if (isKinematic || velocity.y > 0) return;
-			foreach (Collider c in colliders)
+			foreach (Bounds g in ground)
 			{
-				if (c.isTrigger || c.attachedRigidbody != null) continue;
-				Bounds b = Box, g = c.bounds;
-				if (b.min.x <= g.max.x && b.max.x >= g.min.x && b.min.z <= g.max.z && b.max.z >= g.min.z && b.min.y < g.max.y && b.max.y > g.min.y)
+				Bounds b = Box;
+				if (Physics.Overlap(b, g, true))
 				{
 					transform.position += new Vector3(0, g.max.y - b.min.y, 0);
 					velocity = new Vector3(velocity.x, 0, velocity.z);
@@ -159,19 +148,28 @@ namespace UnityEngine
 		{
 			List<Collider> colliders = Colliders();
 			List<Rigidbody> bodies = EngineHost.FindAll<Rigidbody>();
-			foreach (Rigidbody r in bodies) { r.Integrate(Time.fixedDeltaTime); r.Rest(colliders); }
+			// no body moves these boxes, and no script runs while the bodies move
+			List<Bounds> ground = new List<Bounds>();
+			foreach (Collider c in colliders) if (!c.isTrigger && c.attachedRigidbody == null) ground.Add(c.bounds);
+			foreach (Rigidbody r in bodies) { r.Integrate(Time.fixedDeltaTime); r.Rest(ground); }
 			gInside.RemoveWhere(p => !p.Key.gameObject.activeInHierarchy || p.Key.pDestroyed || !p.Value.Live);
 			foreach (Rigidbody r in bodies)
 				foreach (Collider c in colliders)
 				{
 					if (!c.isTrigger || c.attachedRigidbody == r) continue;
-					Bounds b = r.Box, g = c.bounds;
-					bool overlap = b.min.x <= g.max.x && b.max.x >= g.min.x && b.min.y <= g.max.y && b.max.y >= g.min.y && b.min.z <= g.max.z && b.max.z >= g.min.z;
+					bool overlap = Overlap(r.Box, c.bounds, false);
 					var pair = new KeyValuePair<Rigidbody, Collider>(r, c);
 					if (overlap && gInside.Add(pair)) EngineHost.Send(r.gameObject, "OnTriggerEnter", c);
 					else if (!overlap && gInside.Remove(pair)) EngineHost.Send(r.gameObject, "OnTriggerExit", c);
 				}
 			Mouse();
+		}
+
+		// boxes touching (or, with strictY, overlapping in height)
+		internal static bool Overlap(Bounds b, Bounds g, bool strictY)
+		{
+			bool y = strictY ? b.min.y < g.max.y && b.max.y > g.min.y : b.min.y <= g.max.y && b.max.y >= g.min.y;
+			return b.min.x <= g.max.x && b.max.x >= g.min.x && b.min.z <= g.max.z && b.max.z >= g.min.z && y;
 		}
 
 		// the object under the mouse when Mouse0 went down (its body's, if it has one) gets
