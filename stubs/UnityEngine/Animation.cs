@@ -75,7 +75,7 @@ namespace UnityEngine
 				float t0 = s.time, length = Math.Max(s.length, 1e-4f);
 				s.time += Time.deltaTime * s.speed;
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : a.wrapMode;
-				foreach (AnimationEvent e in s.clip.pEvents.ToArray())
+				foreach (AnimationEvent e in s.clip.pEvents)
 					for (int n = Passes(t0, s.time, e.time, length, mode); n > 0; n--) EngineHost.Send(a.gameObject, e.functionName);
 				if ((mode == WrapMode.Once || mode == WrapMode.Default) && s.time >= length) { a.pCurrent = null; s.enabled = false; }
 				else if (mode == WrapMode.ClampForever) s.time = Math.Min(s.time, length);

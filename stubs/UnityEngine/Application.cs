@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
 		public static string absoluteURL = "";
 		public static bool runInBackground;
-		/// <summary>Set by the host when Quit is called.</summary>
+		/// <summary>Set by Quit; the host reads it.</summary>
 		public static bool quitRequested;
 		public static void LoadLevel(string name) { EngineHost.RequestLevel(name); }
 		public static void OpenURL(string url) { EngineHost.Print("[open] " + url); }

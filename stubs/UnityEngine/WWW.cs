@@ -39,6 +39,7 @@ namespace UnityEngine
 		public static string proxy;
 		static string gClientProxy;
 		static HttpClient gClient;
+		static readonly object gLock = new object();
 
 		readonly CancellationTokenSource pCancel = new CancellationTokenSource();
 		volatile bool pDone;
@@ -58,10 +59,11 @@ namespace UnityEngine
 
 		static HttpClient Client()
 		{
-			lock (typeof(WWW))
+			lock (gLock)
 			{
 				if (gClient == null || gClientProxy != proxy)
 				{
+					if (gClient != null) gClient.Dispose();
 					HttpClientHandler vHandler = new HttpClientHandler();
 					if (proxy != null) { vHandler.Proxy = new WebProxy("http://" + proxy); vHandler.UseProxy = true; }
 					gClient = new HttpClient(vHandler);
@@ -75,12 +77,14 @@ namespace UnityEngine
 		{
 			try
 			{
-				HttpRequestMessage vRequest = new HttpRequestMessage(nForm == null ? HttpMethod.Get : HttpMethod.Post, url);
-				if (nForm != null) vRequest.Content = nForm.Content();
-				using (HttpResponseMessage vResponse = await nClient.SendAsync(vRequest, pCancel.Token))
+				using (HttpRequestMessage vRequest = new HttpRequestMessage(nForm == null ? HttpMethod.Get : HttpMethod.Post, url))
 				{
-					bytes = await vResponse.Content.ReadAsByteArrayAsync();
-					if (!vResponse.IsSuccessStatusCode) error = (int)vResponse.StatusCode + " " + vResponse.ReasonPhrase;
+					if (nForm != null) vRequest.Content = nForm.Content();
+					using (HttpResponseMessage vResponse = await nClient.SendAsync(vRequest, pCancel.Token))
+					{
+						bytes = await vResponse.Content.ReadAsByteArrayAsync();
+						if (!vResponse.IsSuccessStatusCode) error = (int)vResponse.StatusCode + " " + vResponse.ReasonPhrase;
+					}
 				}
 			}
 			catch (Exception x) { error = x.Message; }
@@ -93,6 +97,6 @@ namespace UnityEngine
 			get { Texture2D t = new Texture2D(2, 2); return t.LoadImage(bytes) ? t : null; }
 		}
 
-		public void Dispose() { pCancel.Cancel(); }
+		public void Dispose() { pCancel.Cancel(); pCancel.Dispose(); }
 	}
 }
