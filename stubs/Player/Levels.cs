@@ -1,6 +1,5 @@
 // The player's level scenes: one builder serves the rooms' levels (named as MUSScript.FillRooms
 // names them) and GameOver, with only what the level's scripts look up or need.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace ButterflyPlayer
@@ -21,32 +20,25 @@ namespace ButterflyPlayer
 			foreach (string vName in gNames) EngineHost.RegisterScene(vName, Build);
 		}
 
-		// objects are built inactive and woken together once their fields are set
-		static List<GameObject> gBuilt;
 		static GameObject Make(string name, Vector3 position)
 		{
 			GameObject vObj = new GameObject(name);
-			vObj.SetActive(false);
 			vObj.transform.position = position;
-			gBuilt.Add(vObj);
 			return vObj;
 		}
 
 		static GameObject Box(string name, string tag, Vector3 position, Vector3 scale, Color colour)
 		{
-			GameObject vObj = Make(name, position);
+			GameObject vObj = Prefabs.Shape(name, name, colour);
+			vObj.transform.position = position;
 			vObj.tag = tag;
 			vObj.transform.localScale = scale;
 			vObj.AddComponent<BoxCollider>();
-			Material vMat = new Material(Shader.Find("Diffuse")) { name = name };
-			vMat.mainTexture = Art.Blank(name, 8, 8, colour);
-			vObj.AddComponent<MeshRenderer>().sharedMaterial = vMat;
 			return vObj;
 		}
 
 		static void Build()
 		{
-			gBuilt = new List<GameObject>();
 			GameObject vCam = Make("Main Camera", new Vector3(320, 60, -40));
 			vCam.tag = "MainCamera";
 			vCam.AddComponent<Camera>();
@@ -97,7 +89,6 @@ namespace ButterflyPlayer
 			vHud.pJoyTex = Art.Blank("joystick");
 			vHud.pOmbionce = new[] { Art.Clip("birdsong", 4), Art.Clip("breeze", 3) };
 
-			foreach (GameObject vObj in gBuilt) vObj.SetActive(true);
 			Object.Instantiate(Resources.Load("Prefabs/PickUpPrefab"), gPickUp, Quaternion.Euler(90, 0, 0));
 		}
 	}

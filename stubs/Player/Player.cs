@@ -101,7 +101,7 @@ namespace ButterflyPlayer
 		{
 			if (nName.Length == 1 && char.IsLetterOrDigit(nName[0])) return nName[0];
 			KeyCode vKey = Key(nName);
-			if (vKey >= KeyCode.A && vKey <= KeyCode.Z || vKey >= KeyCode.Alpha0 && vKey <= KeyCode.Alpha9 || vKey == KeyCode.Space) return (char)vKey;
+			if (vKey >= KeyCode.Alpha0 && vKey <= KeyCode.Alpha9 || vKey == KeyCode.Space) return (char)vKey;
 			return vKey == KeyCode.Return ? '\n' : '\0';
 		}
 

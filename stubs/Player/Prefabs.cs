@@ -59,6 +59,14 @@ namespace ButterflyPlayer
 			Box(obj, size);
 		}
 
+		/// <summary>A caterpillar's shape, the player's or a remote one, with the source its chomps play from.</summary>
+		static GameObject Crawler(string name)
+		{
+			GameObject vObj = Shape(name, "butterfly", Color.white);
+			vObj.AddComponent<AudioSource>();
+			return vObj;
+		}
+
 		static AudioClip[] Chomps()
 		{
 			return new[] { Art.Clip("chomp1", 0.3f), Art.Clip("chomp2", 0.4f) };
@@ -118,9 +126,8 @@ namespace ButterflyPlayer
 
 		static GameObject Caterpillar()
 		{
-			GameObject vObj = Shape("CaterpillarPrefab", "butterfly", Color.white);
+			GameObject vObj = Crawler("CaterpillarPrefab");
 			Body(vObj, 30, new Vector3(0.5f, 0.5f, 0.5f));
-			vObj.AddComponent<AudioSource>();
 			vObj.AddComponent<CatepillarScript>().pChompSounds = Chomps();
 			return vObj;
 		}
@@ -148,8 +155,7 @@ namespace ButterflyPlayer
 
 		static GameObject BaddyCaterpillar()
 		{
-			GameObject vObj = Shape("BaddyCaterpillarPrefab", "butterfly", Color.white);
-			vObj.AddComponent<AudioSource>();
+			GameObject vObj = Crawler("BaddyCaterpillarPrefab");
 			BaddyCaterpillarScript vBaddy = vObj.AddComponent<BaddyCaterpillarScript>();
 			vBaddy.pChompSounds = Chomps();
 			vBaddy.pTexture = RemoteWings();

@@ -31,13 +31,6 @@ namespace UnityEngine
 			pPixels = new Color[width * height];
 			name = "";
 		}
-		/// <summary>A plain texture of one colour: the stand-in for missing art.</summary>
-		public static Texture2D Blank(string name, int width, int height, Color c)
-		{
-			Texture2D t = new Texture2D(width, height) { name = name };
-			for (int i = 0; i < t.pPixels.Length; i++) t.pPixels[i] = c;
-			return t;
-		}
 		internal override Object CloneObject() { Texture2D t = (Texture2D)base.CloneObject(); t.pPixels = (Color[])pPixels.Clone(); return t; }
 
 		int Wrap(int v, int size) { return wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(v, 0, size - 1) : ((v % size) + size) % size; }
