@@ -8,32 +8,22 @@ using Xunit;
 
 public class CoreTests
 {
-	static T Attach<T>(string name, Vector3 position) where T : Component
-	{
-		GameObject g = new GameObject(name);
-		g.transform.position = position;
-		return g.AddComponent<T>();
-	}
-
 	[Fact]
 	public void HeartClimbsAndTurnsFiveASecond()
 	{
 		TestHost.Fresh();
-		HeartScript heart = Attach<HeartScript>("Heart", new Vector3(1, 0, 0));
+		HeartScript heart = TestHost.Add<HeartScript>("Heart", new Vector3(1, 0, 0));
 		TestHost.Frames(50); // one second
 		Assert.True(heart.transform.position == new Vector3(1, 5, 0), heart.transform.position.ToString());
 		Vector3 f = heart.transform.forward;
 		Assert.Equal(5.0, System.Math.Atan2(f.x, f.z) * 180 / System.Math.PI, 2);
 	}
 
-	/// <summary>The player's start: the splash scene, which goes on to the titles.</summary>
-	static void Splash() { EngineHost.LoadScene("splash"); TestHost.Frames(2); }
-
 	[Fact]
 	public void MunchHoleIsGoneAfterTwentySeconds()
 	{
 		TestHost.Fresh();
-		Splash();
+		TestHost.Splash();
 		// as the caterpillar munches: a hole from the prefab GameScript loaded
 		GameObject hole = (GameObject)Object.Instantiate(GameScript.gMunchHole, new Vector3(0, 1, 0), Quaternion.identity);
 		TestHost.Frames(995);
@@ -48,23 +38,16 @@ public class CoreTests
 	public void FlowerGetsNectarAndFoliageBetweenSixAndTen()
 	{
 		TestHost.Fresh();
-		FlowerScript flower = Attach<FlowerScript>("flower", Vector3.zero);
+		FlowerScript flower = TestHost.Add<FlowerScript>("flower", Vector3.zero);
 		TestHost.Frames(1);
 		Assert.InRange(flower.pNectar, 6f, 10f);
 		Assert.InRange(flower.pFoliage, 6f, 10f);
 	}
 
-	// A -3-> B -4-> D and A -2-> C -6.4-> D, links one-way
+	// A -3-> B -4-> D and A -2-> C -6.4-> D, links one-way (A-B given twice)
 	static WayPoint[] Graph()
 	{
-		WayPoint[] w = {
-			Attach<WayPoint>("A", Vector3.zero), Attach<WayPoint>("B", new Vector3(3, 0, 0)),
-			Attach<WayPoint>("C", new Vector3(-2, 0, 0)), Attach<WayPoint>("D", new Vector3(3, 4, 0)) };
-		foreach (WayPoint p in w) p.pAllowed = new WayPoint[0];
-		WayPoint.ConnectWayPoint(w[0], w[1]); WayPoint.ConnectWayPoint(w[1], w[3]);
-		WayPoint.ConnectWayPoint(w[0], w[2]); WayPoint.ConnectWayPoint(w[2], w[3]);
-		WayPoint.ConnectWayPoint(w[0], w[1]);
-		EngineHost.DrawGizmos(null); // the editor measures the links before a scene is saved
+		WayPoint[] w = TestHost.Waypoints(new[] { Vector3.zero, new Vector3(3, 0, 0), new Vector3(-2, 0, 0), new Vector3(3, 4, 0) }, 0, 1, 1, 3, 0, 2, 2, 3, 0, 1);
 		WayPoint.ResetWayPoints();
 		return w;
 	}
@@ -90,7 +73,7 @@ public class CoreTests
 		Assert.Equal(new[] { c }, a.pAllowed);
 		Assert.Same(c, WayPoint.ReturnBestMove(a, d));
 
-		WayPoint e = Attach<WayPoint>("E", new Vector3(0, 0, 5));
+		WayPoint e = TestHost.Add<WayPoint>("E", new Vector3(0, 0, 5));
 		e.pAllowed = new WayPoint[0];
 		e.pScanForConns = true;
 		EngineHost.DrawGizmos(e.gameObject);
@@ -131,7 +114,7 @@ public class CoreTests
 	public void GameScriptSoundFollowsThenGoesAndLeaveGameLoadsGameOver()
 	{
 		TestHost.Fresh();
-		Splash();
+		TestHost.Splash();
 		Transform owner = new GameObject("owner").transform;
 		owner.position = new Vector3(1, 2, 3);
 		Assert.Equal(1f, GameScript.gAudioUpvote.length);
@@ -199,7 +182,7 @@ public class CoreTests
 	public void Md5SumIsLowercaseHex()
 	{
 		TestHost.Fresh();
-		PHPScript php = Attach<PHPScript>("php", Vector3.zero);
+		PHPScript php = TestHost.Add<PHPScript>("php", Vector3.zero);
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", php.Md5Sum("abc"));
 		Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", php.Md5Sum(""));
 	}

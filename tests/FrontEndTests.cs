@@ -11,20 +11,8 @@ public class FrontEndTests : IDisposable
 	// Screen and quality are engine-wide; put them back for the tests that follow
 	public void Dispose() { Screen.SetResolution(1024, 768, false); QualitySettings.SetQualityLevel(3); }
 
-	/// <summary>Starts as the player does: the splash scene, which goes on to the titles.</summary>
-	static void Start() { EngineHost.LoadScene("splash"); TestHost.Frames(3); }
-
 	/// <summary>Clicks a menu button and waits until the menu it leads to is laid out.</summary>
 	static void Pick(string text) { TestHost.Click(text); TestHost.Frames(2); }
-
-	/// <summary>Presses a key for a frame, typing its character, then releases it for a frame.</summary>
-	static void Press(KeyCode key, char typed)
-	{
-		EngineHost.SetKey(key, true); EngineHost.Type(typed); EngineHost.Step();
-		EngineHost.SetKey(key, false); EngineHost.Step();
-	}
-
-	static void Type(string text) { foreach (char c in text) Press(EngineHost.KeyFromName(c.ToString()), c); }
 
 	static string Field() { return EngineHost.ScreenItems().Single(i => i.kind == "textarea").text; }
 
@@ -32,7 +20,7 @@ public class FrontEndTests : IDisposable
 	public void TitleMenuLeadsToHelpOptionsAndTheMakersPage()
 	{
 		var output = TestHost.Fresh();
-		Start();
+		TestHost.Splash();
 		TestHost.Click("MELVATRO"); TestHost.Click("MELVATRO");
 		Assert.Equal(2, Regex.Matches(output.ToString(), @"\[open\] http://www\.melvatro\.example/").Count);
 		Pick("INSTRUCTIONS");
@@ -50,19 +38,19 @@ public class FrontEndTests : IDisposable
 	public void NameEntryFiltersChecksSavesAndPreloadsTheName()
 	{
 		TestHost.Fresh();
-		Start();
+		TestHost.Splash();
 		Pick("PLAY");
-		Type("B"); Pick("PLAY");
+		TestHost.Type("B"); Pick("PLAY");
 		Assert.Equal("Choose name", GameScript.gState);
-		Type("ob!7");
+		TestHost.Type("ob!7");
 		Assert.Equal("Bob7", Field());
-		Type("sexsexsexsex");
+		TestHost.Type("sexsexsexsex");
 		Assert.Equal("Bob7sexsexsexse", Field());
 		TestHost.Click("PLAY"); TestHost.Frames(1);
 		Assert.Equal("rudeness is banned", Field());
 		Assert.Equal("Choose name", GameScript.gState);
-		for (int n = 0; n < 15; n++) Press(KeyCode.Backspace, '\0');
-		Type("Bob7\n");
+		for (int n = 0; n < 15; n++) TestHost.Press(KeyCode.Backspace);
+		TestHost.Type("Bob7\n");
 		Assert.Equal("Waiting", GameScript.gState);
 		Assert.Equal("Bob7", PlayerPrefs.GetString("ButterflyName"));
 
@@ -70,16 +58,17 @@ public class FrontEndTests : IDisposable
 		string prefs = PlayerPrefs.path;
 		TestHost.Fresh();
 		PlayerPrefs.path = prefs;
-		Start();
+		TestHost.Splash();
 		Pick("PLAY");
 		Assert.Equal("Bob7", Field());
+		MUSScript.DisconnectFromServer();
 	}
 
 	[Fact]
 	public void IntroButterflyGetsItsOwnIdleSpeed()
 	{
 		TestHost.Fresh();
-		Start();
+		TestHost.Splash();
 		float speed = GameObject.Find("IntroButterfly").animation["idle"].speed;
 		Assert.InRange(speed, 0.1f, 2f);
 		Assert.NotEqual(1f, speed);
@@ -90,7 +79,7 @@ public class FrontEndTests : IDisposable
 	{
 		TestHost.Fresh();
 		HUDFPS.format = null;
-		Start();
+		TestHost.Splash();
 		new GameObject("SpeedTest").AddComponent<GUISpeedTestScript>();
 		TestHost.Frames(30);
 		Assert.Equal("50.00 FPS", HUDFPS.format);

@@ -13,7 +13,7 @@ public class HostedTerrainTests
 	static Terrain Land(params TreeInstance[] trees)
 	{
 		GameTile.gTileRect = new Rect(0, 0, 640, 640);
-		Terrain t = HostedTests.Add<Terrain>("Terrain", new Vector3(-320, 0, -320));
+		Terrain t = TestHost.Add<Terrain>("Terrain", new Vector3(-320, 0, -320));
 		t.terrainData = new TerrainData { size = new Vector3(1280, 100, 1280), treeInstances = trees };
 		return t;
 	}
@@ -28,7 +28,7 @@ public class HostedTerrainTests
 
 	static GameObject Prefab(string name)
 	{
-		GameObject g = HostedTests.Make(name, Vector3.zero, null, true);
+		GameObject g = TestHost.Make(name, Vector3.zero, null, true);
 		g.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
 		return g;
 	}
@@ -47,7 +47,7 @@ public class HostedTerrainTests
 		Terrain land = Land(Tree(100, 100), Tree(400, 400), Tree(-200, 100));
 		land.treeBillboardDistance = 100;
 		land.gameObject.AddComponent<MagicTerrain>().pReplacements = new[] { Prefab("Oak") };
-		Transform player = GoodyScript.gTrans = HostedTests.Make("Goody", new Vector3(110, 0, 100)).transform;
+		Transform player = GoodyScript.gTrans = TestHost.Make("Goody", new Vector3(110, 0, 100)).transform;
 		TestHost.Frames(5);
 		Assert.Equal("(100.0, 0.0, 100.0)", Models("Oak"));
 		Assert.Equal("(400.0, 0.0, 400.0) (-200.0, 0.0, 100.0)", Trees(land));
@@ -65,7 +65,7 @@ public class HostedTerrainTests
 		TestHost.Fresh();
 		Terrain land = Land(Tree(100, 100), Tree(105, 105), Tree(400, 400), Tree(-200, 100));
 		land.gameObject.AddComponent<MagicTerrainCells>().pReplacements = new[] { Prefab("Oak") };
-		Transform player = GoodyScript.gTrans = HostedTests.Make("Goody", new Vector3(110, 0, 110)).transform;
+		Transform player = GoodyScript.gTrans = TestHost.Make("Goody", new Vector3(110, 0, 110)).transform;
 		TestHost.Frames(5);
 		Assert.Equal("(100.0, 0.0, 100.0) (105.0, 0.0, 105.0)", Models("Oak"));
 		Assert.All(Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>(), r => Assert.Equal(Color.red, r.material.color));
@@ -126,7 +126,7 @@ public class HostedTerrainTests
 		d.detailPrototypes = new[] { new DetailPrototype(), new DetailPrototype() };
 		d.treePrototypes = new[] { new TreePrototype { prefab = Prefab("Oak") } };
 		d.treeInstances = new[] { new TreeInstance { position = new Vector3(0.25f, 0, 0.75f) } };
-		BoxCollider box = HostedTests.Add<BoxCollider>("Terrain", Vector3.zero);
+		BoxCollider box = TestHost.Add<BoxCollider>("Terrain", Vector3.zero);
 		box.center = new Vector3(50, -0.5f, 50);
 		box.size = new Vector3(100, 1, 100);
 		box.gameObject.AddComponent<Terrain>().terrainData = d;

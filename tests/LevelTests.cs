@@ -38,43 +38,39 @@ public class LevelTests
 		return EngineHost.ScreenItems().First(i => i.kind == kind && i.text.Contains(text) && i.rect.y >= minY);
 	}
 
-	static void Press(KeyCode key)
-	{
-		EngineHost.SetKey(key, true); EngineHost.Step(); EngineHost.SetKey(key, false); EngineHost.Step();
-	}
-
 	/// <summary>Starts a server on a free port; the game joins a room through MUSScript as the
-	/// room list does, then the remote peer joins the same room and hears the game's position.</summary>
-	static PhotonServer InRoomWith(TestHost.RemotePeer alice)
+	/// room list does, then the remote peer joins the same room and hears the game's position;
+	/// then the test runs, and both peers and the server stop, whatever happened.</summary>
+	static void InRoomWith(Action<TestHost.RemotePeer> test)
 	{
 		PhotonServer server = new PhotonServer();
-		server.Start(0);
-		TestHost.Fresh("127.0.0.1:" + server.Port);
-		EngineHost.LoadScene("splash");
-		TestHost.Frames(2);
-		GameScript.gName = "Bob";
-		MUSScript.ConnectToServer();
-		TestHost.Until(() => GameScript.gState == "Choose Room");
-		MUSScript.JoinRoom(1);
-		TestHost.Until(() => GameScript.gState == "Play");
-		alice.Join(server.Port, MUSScript.gRoomName);
-		TestHost.Until(() => alice.pEvents.Any(e => e.Code == 19 && (string)((Hashtable)e[245])["name"] == "Bob"), alice);
-		return server;
-	}
-
-	static void Close(PhotonServer server, TestHost.RemotePeer alice)
-	{
-		MUSScript.DisconnectFromServer();
-		alice.pPeer.Disconnect();
-		server.Stop();
+		TestHost.RemotePeer alice = new TestHost.RemotePeer();
+		try
+		{
+			server.Start(0);
+			TestHost.Fresh("127.0.0.1:" + server.Port);
+			TestHost.Splash();
+			GameScript.gName = "Bob";
+			MUSScript.ConnectToServer();
+			TestHost.Until(() => GameScript.gState == "Choose Room");
+			MUSScript.JoinRoom(1);
+			TestHost.Until(() => GameScript.gState == "Play");
+			alice.Join(server.Port, MUSScript.gRoomName);
+			TestHost.Until(() => alice.pEvents.Any(e => e.Code == 19 && (string)((Hashtable)e[245])["name"] == "Bob"), alice);
+			test(alice);
+		}
+		finally
+		{
+			MUSScript.DisconnectFromServer();
+			alice.pPeer.Disconnect();
+			server.Stop();
+		}
 	}
 
 	[Fact]
 	public void RemotePlayerJoinsGlidesChangesFormTeleportsAndExits()
 	{
-		TestHost.RemotePeer alice = new TestHost.RemotePeer();
-		PhotonServer server = InRoomWith(alice);
-		try
+		InRoomWith(alice =>
 		{
 			alice.pPeer.OpRaiseEvent(19, TestHost.Where("Alice", new Vector3(330, 5, 100), "butterfly"), false);
 			TestHost.Until(() => BaddyScript.FindBaddy(alice.pNumber) != null, alice);
@@ -90,27 +86,23 @@ public class LevelTests
 			alice.pPeer.OpLeave();
 			TestHost.Until(() => BaddyScript.FindBaddy(alice.pNumber) == null, alice);
 			Assert.Equal("Alice exits", GoodyScript.gFeedback[0]);
-		}
-		finally { Close(server, alice); }
+		});
 	}
 
 	[Fact]
 	public void ChatOpensWithTAndSendsTypedLineOnReturnToBothLogs()
 	{
-		TestHost.RemotePeer alice = new TestHost.RemotePeer();
-		PhotonServer server = InRoomWith(alice);
-		try
+		InRoomWith(alice =>
 		{
-			Press(KeyCode.T);
+			TestHost.Press(KeyCode.T);
 			Assert.True(GoodyScript.gTalkTog);
-			foreach (char c in "hi all\n") { EngineHost.Type(c); EngineHost.Step(); }
+			TestHost.Type("hi all\n");
 			Assert.False(GoodyScript.gTalkTog);
 			Assert.Equal("Bob> hi all", GoodyScript.gFeedback[0]);
 			TestHost.Until(() => alice.pEvents.Any(e => e.Code == 17 && (string)((Hashtable)e[245])["talk"] == "Bob> hi all"), alice);
 			alice.pPeer.OpRaiseEvent(17, new Hashtable { { "talk", "Alice> hello" }, { "team", "1;1;1" } }, false);
 			TestHost.Until(() => GoodyScript.gFeedback[0] == "Alice> hello", alice);
-		}
-		finally { Close(server, alice); }
+		});
 	}
 
 	[Fact]
@@ -122,7 +114,7 @@ public class LevelTests
 		TestHost.Frames(150);
 		Rect r = Drawn("button", "upvote", 100).rect;
 		EngineHost.SetMouse(r.x + 5, r.y + 5);
-		Press(KeyCode.Mouse0);
+		TestHost.Press(KeyCode.Mouse0);
 		Assert.Equal("You upvoted Alice", GoodyScript.gFeedback[0]);
 		Assert.InRange(BaddyScript.FindBaddy(2).pUpvoteTimer, 59, 60);
 		TestHost.Frames(1);
@@ -265,7 +257,7 @@ public class LevelTests
 	public void EscapeLeavesTheLevelForTheTitles()
 	{
 		Enter();
-		Press(KeyCode.Escape);
+		TestHost.Press(KeyCode.Escape);
 		Assert.Equal("titles", Application.loadedLevelName);
 		Assert.True(GoodyScript.gThis == null);
 	}

@@ -31,24 +31,13 @@ public class MultiplayerTests : IDisposable
 
 	void OtherJoins(string nRoom) { pOther.Join(pServer.Port, nRoom); }
 
-	/// <summary>From the titles' splash menu: PLAY, the name typed, PLAY, until the room list shows.</summary>
-	void EnterName()
-	{
-		EngineHost.LoadScene("splash");
-		TestHost.Frames(3);
-		TestHost.Click("PLAY");
-		foreach (char c in "Tester") { EngineHost.Type(c); EngineHost.Step(); }
-		TestHost.Click("PLAY");
-		Until(() => GameScript.gState == "Choose Room");
-	}
-
 	static string[] Rooms() { return EngineHost.ScreenItems().Where(i => i.text != null && i.text.Contains("_____")).Select(i => i.text).Distinct().ToArray(); }
 
 	[Fact]
 	public void Job3_RoomsListCountsPageBackAndJoin()
 	{
 		OtherJoins("Golden Pond1");
-		EnterName();
+		TestHost.EnterName("Tester", pOther);
 		Until(() => Rooms().Contains("Golden Pond1_____1/20"));
 		Assert.Equal(new[] { "Old Sycamore1_____0/20", "Golden Pond1_____1/20", "Jardin de Nuit1_____0/20", "Old Sycamore2_____0/20", "Golden Pond2_____0/20", "Jardin de Nuit2_____0/20" }, Rooms());
 		TestHost.Click("pDownTex");
@@ -73,7 +62,7 @@ public class MultiplayerTests : IDisposable
 	public void Job4_ConnectionStatesLogsLeaveAndDisconnect()
 	{
 		OtherJoins(null);
-		EnterName();
+		TestHost.EnterName("Tester", pOther);
 		Assert.Contains("[log] connected successfully to 127.0.0.1:" + pServer.Port, pOut.ToString());
 		TestHost.Click("Jardin de Nuit1");
 		Until(() => pOther.pEvents.Any(e => e.Code == 251 && (int)((Hashtable)e[245])["Jardin de Nuit1"] == 1));
@@ -94,14 +83,6 @@ public class MultiplayerTests : IDisposable
 		Until(() => pOut.ToString().Contains("[log] Connection failed.\nIs the server online? Firewall open?"));
 	}
 
-	static void InLevel()
-	{
-		TestHost.InLevel("Golden Pond");
-		Assert.NotNull(GoodyScript.gThis);
-	}
-
-	static void Event(byte nCode, int nSender, Hashtable nData) { TestHost.Event(nCode, nSender, nData); }
-
 	static Hashtable Where(string nName)
 	{
 		Hashtable vData = TestHost.Where(nName, new Vector3(1, 2, 3), "butterfly");
@@ -112,14 +93,14 @@ public class MultiplayerTests : IDisposable
 	[Fact]
 	public void WhereFromUnknownSender_MakesRemotePlayerOutsideTitlesOnly()
 	{
-		EngineHost.LoadScene("splash");
-		TestHost.Frames(3);
+		TestHost.Splash();
 		Assert.Equal("titles", Application.loadedLevelName);
-		Event(19, 7, Where("Ann"));
+		TestHost.Event(19, 7, Where("Ann"));
 		Assert.Null(BaddyScript.FindBaddy(7));
 
-		InLevel();
-		Event(19, 7, Where("Ann"));
+		TestHost.InLevel("Golden Pond");
+		Assert.NotNull(GoodyScript.gThis);
+		TestHost.Event(19, 7, Where("Ann"));
 		Assert.Equal("Ann", BaddyScript.FindBaddy(7).pName);
 		Assert.Null(BaddyScript.FindBaddy(99));
 	}
@@ -127,34 +108,34 @@ public class MultiplayerTests : IDisposable
 	[Fact]
 	public void MalformedTeleportOrTalkColour_IsIgnored()
 	{
-		InLevel();
-		Event(19, 7, Where("Ann"));
+		TestHost.InLevel("Golden Pond");
+		TestHost.Event(19, 7, Where("Ann"));
 		Transform vAnn = BaddyScript.FindBaddy(7).transform;
 		Hashtable vTele = MUSScript.QuatToHash(MUSScript.VecToHash(new Hashtable(), new Vector3(4, 5, 6), "p"), Quaternion.identity, "r");
 		vTele["py"] = "five";
-		Event(28, 7, vTele);
+		TestHost.Event(28, 7, vTele);
 		Assert.Equal(new Vector3(1, 2, 3), vAnn.position);
 		vTele["py"] = "5";
-		Event(28, 7, vTele);
+		TestHost.Event(28, 7, vTele);
 		Assert.Equal(new Vector3(4, 5, 6), vAnn.position);
 
-		Event(17, 7, new Hashtable { { "talk", "Ann> hi" }, { "team", "1;0.5" } });
+		TestHost.Event(17, 7, new Hashtable { { "talk", "Ann> hi" }, { "team", "1;0.5" } });
 		Assert.DoesNotContain("Ann> hi", GoodyScript.gFeedback);
-		Event(17, 7, new Hashtable { { "talk", "Ann> hi" }, { "team", "1;0.5;0" } });
+		TestHost.Event(17, 7, new Hashtable { { "talk", "Ann> hi" }, { "team", "1;0.5;0" } });
 		Assert.Equal("Ann> hi", GoodyScript.gFeedback[0]);
 	}
 
 	[Fact]
 	public void Upvote_ToMeCountsAndToAnotherOnlyTells()
 	{
-		InLevel();
-		Event(19, 7, Where("Ann"));
-		Event(19, 8, Where("Bob"));
+		TestHost.InLevel("Golden Pond");
+		TestHost.Event(19, 7, Where("Ann"));
+		TestHost.Event(19, 8, Where("Bob"));
 		GameScript.SetID(1);
 		int vUpvotes = GoodyScript.gUpvotes;
 
-		Event(26, 7, new Hashtable { { "id", 8 } });
-		Event(26, 7, new Hashtable { { "id", "" + GameScript.gID } });
+		TestHost.Event(26, 7, new Hashtable { { "id", 8 } });
+		TestHost.Event(26, 7, new Hashtable { { "id", "" + GameScript.gID } });
 		Assert.Equal(vUpvotes, GoodyScript.gUpvotes);
 		Assert.Equal("Ann upvoted by Bob", GoodyScript.gFeedback[0]);
 	}

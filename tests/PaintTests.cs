@@ -17,25 +17,15 @@ public class PaintTests : IDisposable
 	public PaintTests() { pPhoton.Start(0); pWeb.Start(0); }
 	public void Dispose() { MUSScript.DisconnectFromServer(); pPhoton.Stop(); pWeb.Stop(); }
 
-	static void Until(Func<bool> condition) { TestHost.Until(condition); }
-
 	StringWriter Fresh() { return TestHost.Fresh("127.0.0.1:" + pPhoton.Port, "127.0.0.1:" + pWeb.Port); }
 
-	/// <summary>As a player: PLAY, the name, Return, the first room, until the butterfly stands.</summary>
+	/// <summary>As a player: the name entered, the first room, until the butterfly stands.</summary>
 	StringWriter Join(string name)
 	{
 		StringWriter vOut = Fresh();
-		EngineHost.LoadScene("splash"); TestHost.Frames(3);
-		TestHost.Click("PLAY"); TestHost.Frames(2);
-		foreach (char c in name + "\n")
-		{
-			KeyCode k = EngineHost.KeyFromName(c == '\n' ? "Return" : c.ToString());
-			EngineHost.SetKey(k, true); EngineHost.Type(c); EngineHost.Step();
-			EngineHost.SetKey(k, false); EngineHost.Step();
-		}
-		Until(() => EngineHost.ScreenItems().Any(i => i.text != null && i.text.StartsWith("Old Sycamore1")));
+		TestHost.EnterName(name);
 		TestHost.Click("Old Sycamore1");
-		Until(() => EngineHost.ScreenItems().Any(i => i.text == "[paint]"));
+		TestHost.Until(() => EngineHost.ScreenItems().Any(i => i.text == "[paint]"));
 		return vOut;
 	}
 
@@ -76,16 +66,16 @@ public class PaintTests : IDisposable
 		Dab();
 		vBody.pNectar = 50;
 		TestHost.Click("[save]");
-		Until(() => vOut.ToString().Contains("[log] Image Saved tha noo: "));
+		TestHost.Until(() => vOut.ToString().Contains("[log] Image Saved tha noo: "));
 		Assert.Equal(0, vBody.pNectar);
 		Assert.Equal("Bob paints Butterfly", GoodyScript.gFeedback[0]);
 		WWW vStored = new WWW("http://www.butterfly-game.example/butterfly/upload/Bob.png");
-		Until(() => vStored.isDone);
+		TestHost.Until(() => vStored.isDone);
 		Assert.Equal(81, Red(vStored.texture));
 
 		MUSScript.DisconnectFromServer();
 		vOut = Join("Bob");
-		Until(() => vOut.ToString().Contains("[log] image loaded :)"));
+		TestHost.Until(() => vOut.ToString().Contains("[log] image loaded :)"));
 		Assert.Equal(81, Red(Wings()));
 	}
 
@@ -104,7 +94,7 @@ public class PaintTests : IDisposable
 		StringWriter vOut = Fresh();
 		InLevel();
 		// Al keeps talking while the answer comes, or he goes silent and is removed
-		Until(() => { TestHost.Event(19, 7, TestHost.Where("Al", new Vector3(300, 1, 300), "butterfly")); return vOut.ToString().Contains("[log] baddy image load failedAl"); });
+		TestHost.Until(() => { TestHost.Event(19, 7, TestHost.Where("Al", new Vector3(300, 1, 300), "butterfly")); return vOut.ToString().Contains("[log] baddy image load failedAl"); });
 		BaddyButterflyScript vAl = (BaddyButterflyScript)BaddyScript.FindBaddy(7);
 		Assert.Same(vAl.pTexture, vAl.renderer.material.mainTexture);
 	}
