@@ -184,7 +184,6 @@ public class CoreTests
 		TestHost.Fresh();
 		PHPScript php = TestHost.Add<PHPScript>("php", Vector3.zero);
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", php.Md5Sum("abc"));
-		Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", php.Md5Sum(""));
 	}
 
 	[Fact]

@@ -246,10 +246,10 @@ public class HostedTerrainTests
 	static string Places(Terrain t) { return string.Join(" ", t.terrainData.treeInstances.Select(i => i.position)); }
 
 	[Fact]
-	public void TerrainTileAllCopiesTheLowerLeftQuarterOfEveryMapWhenTicked()
+	public void TerrainTileAllCopiesTheLowerLeftQuarterOfEveryMapAndKeepsOnlyItsTreesFourTimesWhenTicked()
 	{
 		TestHost.Fresh();
-		Terrain land = Numbered();
+		Terrain land = Numbered(At(0.1f, 0.2f), At(0.7f, 0.2f), At(0.2f, 0.6f), At(0.8f, 0.9f));
 		TerrainData d = land.terrainData;
 		float[,] h = d.GetHeights(0, 0, 9, 9);
 		land.gameObject.AddComponent<TerrainTileAll>().TileLand = true;
@@ -263,15 +263,6 @@ public class HostedTerrainTests
 				Assert.Equal(j % 4 * 8 + i % 4, nd[j, i]);
 			}
 		Assert.Equal(h[8, 8], nh[8, 8]);
-	}
-
-	[Fact]
-	public void TerrainTileAllKeepsOnlyLowerLeftTreesFourTimes()
-	{
-		TestHost.Fresh();
-		Terrain land = Land(At(0.1f, 0.2f), At(0.7f, 0.2f), At(0.2f, 0.6f), At(0.8f, 0.9f));
-		land.gameObject.AddComponent<TerrainTileAll>().TileTrees = true;
-		EngineHost.DrawGizmos(null);
 		Assert.Equal("(0.1, 0.0, 0.2) (0.6, 0.0, 0.2) (0.6, 0.0, 0.7) (0.1, 0.0, 0.7)", Places(land));
 	}
 
@@ -280,33 +271,23 @@ public class HostedTerrainTests
 	static int Middle(int i) { int c = i / 2; return (c == 0 ? 2 : c == 3 ? 1 : c) * 2 + i % 2; }
 
 	[Fact]
-	public void TerrainTilerRepeatsTheMiddleOfEveryMapWhenTicked()
+	public void TerrainTilerRepeatsTheMiddleOfEveryMapTwoStepsAwayWhenTicked()
 	{
 		TestHost.Fresh();
 		Terrain land = Numbered(At(0.3f, 0.4f), At(0.1f, 0.1f), At(0.6f, 0.7f), At(0.5f, 0.3f));
+		TerrainData d = land.terrainData;
+		float[,] h = d.GetHeights(0, 0, 9, 9);
 		TerrainTiler tiler = land.gameObject.AddComponent<TerrainTiler>();
 		tiler.TileLand = true;
 		TestHost.Frames(2);
 		Assert.True(tiler.TileLand);
 		EngineHost.DrawGizmos(null);
-		TerrainData d = land.terrainData;
-		Assert.Equal(Middle(0) * 9 + Middle(3) + 1, Mathf.RoundToInt(d.GetHeights(3, 0, 1, 1)[0, 0] * 100));
-		Assert.Equal(Middle(7) * 8 + Middle(0), Mathf.RoundToInt(d.GetAlphamaps(0, 7, 1, 1)[0, 0, 0] * 100));
-		Assert.Equal(Middle(1) * 8 + Middle(6), d.GetDetailLayer(6, 1, 1, 1, 0)[0, 0]);
-		Assert.Equal("(0.3, 0.0, 0.4) (0.8, 0.0, 0.4) (0.3, 0.0, 0.9) (0.8, 0.0, 0.9) (0.6, 0.0, 0.7) (0.1, 0.0, 0.7) (0.6, 0.0, 0.2) (0.1, 0.0, 0.2)", Places(land));
-	}
-
-	[Fact]
-	public void TerrainTilerCopiesTheMiddleCellsTwoStepsAway()
-	{
-		TestHost.Fresh();
-		Terrain land = Numbered();
-		float[,] h = land.terrainData.GetHeights(0, 0, 9, 9);
-		land.gameObject.AddComponent<TerrainTiler>().TileHeightMap = true;
-		EngineHost.DrawGizmos(null);
-		float[,] nh = land.terrainData.GetHeights(0, 0, 9, 9);
+		float[,] nh = d.GetHeights(0, 0, 9, 9);
 		for (int j = 0; j < 9; j++)
 			for (int i = 0; i < 9; i++)
 				Assert.Equal(j < 8 && i < 8 ? h[Middle(j), Middle(i)] : h[j, i], nh[j, i]);
+		Assert.Equal(Middle(7) * 8 + Middle(0), Mathf.RoundToInt(d.GetAlphamaps(0, 7, 1, 1)[0, 0, 0] * 100));
+		Assert.Equal(Middle(1) * 8 + Middle(6), d.GetDetailLayer(6, 1, 1, 1, 0)[0, 0]);
+		Assert.Equal("(0.3, 0.0, 0.4) (0.8, 0.0, 0.4) (0.3, 0.0, 0.9) (0.8, 0.0, 0.9) (0.6, 0.0, 0.7) (0.1, 0.0, 0.7) (0.6, 0.0, 0.2) (0.1, 0.0, 0.2)", Places(land));
 	}
 }
