@@ -1,5 +1,5 @@
-// Jobs of the front end: the title menu (1), the name entry up to the connect (2), the intro
-// butterfly (23), and HUDFPS with GUISpeedTestScript (42), through the player's own scenes.
+// Jobs of the front end: the title menu (1), the name entry up to the connect and STOP (2), the
+// intro butterfly (23), and HUDFPS with GUISpeedTestScript (42), through the player's own scenes.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -53,6 +53,9 @@ public class FrontEndTests : IDisposable
 		TestHost.Type("Bob7\n");
 		Assert.Equal("Waiting", GameScript.gState);
 		Assert.Equal("Bob7", PlayerPrefs.GetString("ButterflyName"));
+		TestHost.Frames(30); // the STOP button slides in from below
+		Pick("STOP");
+		Assert.Equal("Splash", GameScript.gState);
 
 		EngineHost.Quit();
 		string prefs = PlayerPrefs.path;
@@ -61,7 +64,6 @@ public class FrontEndTests : IDisposable
 		TestHost.Splash();
 		Pick("PLAY");
 		Assert.Equal("Bob7", Field());
-		MUSScript.DisconnectFromServer();
 	}
 
 	[Fact]

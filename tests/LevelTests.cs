@@ -90,7 +90,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ChatOpensWithTAndSendsTypedLineOnReturnToBothLogs()
+	public void ChatOpensWithTSendsTypedLineOnReturnToBothLogsRudeTextReplacedCrossCancels()
 	{
 		InRoomWith(alice =>
 		{
@@ -102,6 +102,14 @@ public class LevelTests
 			TestHost.Until(() => alice.pEvents.Any(e => e.Code == 17 && (string)((Hashtable)e[245])["talk"] == "Bob> hi all"), alice);
 			alice.pPeer.OpRaiseEvent(17, new Hashtable { { "talk", "Alice> hello" }, { "team", "1;1;1" } }, false);
 			TestHost.Until(() => GoodyScript.gFeedback[0] == "Alice> hello", alice);
+			TestHost.Press(KeyCode.T);
+			TestHost.Type("sexy\n");
+			Assert.Equal("Bob> rudeness detected", GoodyScript.gFeedback[0]);
+			TestHost.Press(KeyCode.T);
+			TestHost.Type("oops");
+			TestHost.Click("cross");
+			Assert.False(GoodyScript.gTalkTog);
+			Assert.Equal("Bob> rudeness detected", GoodyScript.gFeedback[0]);
 		});
 	}
 
@@ -130,13 +138,23 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void LoveFromARemoteButterflyMixesWingsAndMakesACaterpillar()
+	public void HeartGivesAWriggleAnsweredWhileHotGivesTwoUpvotesAndLoveReceivedMakesACaterpillar()
 	{
 		Enter();
+		Place(new Vector3(320, 0.3f, 100));
 		Where(2, "Alice", new Vector3(320, 2, 115));
 		BaddyScript alice = BaddyScript.FindBaddy(2);
 		// Alice keeps talking while her picture's request fails (no backend here), or she goes silent
 		TestHost.Until(() => { Where(2, "Alice", new Vector3(320, 2, 115)); return alice.renderer.material.mainTexture.name == "remote wings"; });
+		TestHost.Frames(150);
+		TestHost.Click("love");
+		Assert.Equal("You gave Alice a cheeky wriggle", GoodyScript.gFeedback[0]);
+		alice.pLoveTimer = 0; // its 60 s cooldown over
+		TestHost.Event(30, 2, new Hashtable { { "id", GameScript.gID } });
+		TestHost.Frames(1);
+		int upvotes = GoodyScript.gUpvotes;
+		TestHost.Click("love");
+		Assert.Equal(upvotes + 2, GoodyScript.gUpvotes);
 		TestHost.Event(30, 2, new Hashtable { { "id", GameScript.gID }, { "bb", "" } });
 		Color mixed = GameScript.gThis.pMyFinaltexture.GetPixel(5, 5);
 		Color[] modes = { new Color(0.5f, 0.5f, 1, 1), new Color(1, 1, 2, 2), new Color(1, 1, 0, 0), new Color(0, 0, 1, 1) };
