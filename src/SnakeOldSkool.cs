@@ -50,7 +50,7 @@ public class SnakeOldSkool : MonoBehaviour {
     }
 
     void UpdateSnake () {
-		// The head advances one unit a tick.
+		// The head advances one unit a step.
 		Vector3 newHeadPosition = snake[0].position + move * 1;
         snake.Insert(0, new SnakePart(newHeadPosition, move)); //position is where the head will be next, direction is where it is now
         // Without food the tail is dropped so length stays constant; eating keeps it, growing by
