@@ -60,7 +60,7 @@ using UnityEngine;
 
         // Snapshot taken before any edit so OnApplicationQuit can put the terrain asset back;
         // trees and details are not saved.
-        pSavedHeight = pTerrainData.GetHeights(0,0, pXHeightmapRes,pYHeightmapRes);
+        pSavedHeight = pTerrainData.GetHeights(0,0, pTerrainData.heightmapWidth,pTerrainData.heightmapHeight);
 
 
 		pBrushChosen = pBrushes[0];

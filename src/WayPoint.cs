@@ -154,6 +154,8 @@ public class WayPoint : MonoBehaviour {
 		gWayPoints = (WayPoint[]) FindObjectsOfType(typeof(WayPoint));
 		foreach (WayPoint tNode in gWayPoints) {
 			tNode.GetDistances();
+		}
+		foreach (WayPoint tNode in gWayPoints) {
 			tNode.MeasurePointWeights();
 		}
 	}

@@ -79,6 +79,10 @@ public class CoreTests
 		EngineHost.DrawGizmos(e.gameObject);
 		Assert.Equal(4, e.pAllowed.Length);
 		Assert.Equal(5f, Weight(e, a), 3);
+
+		d.pScanForConns = true; // not first in the list: points measured before it walk through it
+		EngineHost.DrawGizmos(d.gameObject);
+		Assert.Equal(new[] { 5f, 9f }, new[] { Weight(d, a), Weight(b, a) });
 	}
 
 	[Fact]

@@ -130,7 +130,7 @@ public class HostedTerrainTests
 		box.center = new Vector3(50, -0.5f, 50);
 		box.size = new Vector3(100, 1, 100);
 		box.gameObject.AddComponent<Terrain>().terrainData = d;
-		box.gameObject.AddComponent<TerrainEditRuntime>().pBrushes = new[] { Art.Blank("brush", 10, 10, Color.white) };
+		box.gameObject.AddComponent<TerrainEditRuntime>().pBrushes = new[] { Art.Blank("brush", 15, 15, Color.white) };
 		EngineHost.Step();
 		EngineHost.SetKey(KeyCode.Space, true); EngineHost.Step(); EngineHost.SetKey(KeyCode.Space, false);
 		return d;
@@ -155,6 +155,8 @@ public class HostedTerrainTests
 		Press(KeyCode.LeftShift);
 		Assert.Equal(0f, d.GetHeights(16, 16, 1, 1)[0, 0], 4);
 		Press();
+		Press(KeyCode.None, 512, 319); // near the far edge: the 3-wide brush reaches the last row
+		Assert.Equal(0.003f, d.GetHeights(16, 32, 1, 1)[0, 0], 4);
 		TestHost.Click("Paint");
 		Press(KeyCode.None, 130, 110); // the second layer's button
 		Press();
@@ -162,7 +164,7 @@ public class HostedTerrainTests
 		Assert.Equal(new[] { 0.7f, 0.3f }, new[] { a[0, 0, 0], a[0, 0, 1] });
 		EngineHost.Quit();
 		a = d.GetAlphamaps(8, 8, 1, 1);
-		Assert.Equal(new[] { 0f, 1f, 0f }, new[] { d.GetHeights(16, 16, 1, 1)[0, 0], a[0, 0, 0], a[0, 0, 1] });
+		Assert.Equal(new[] { 0f, 0f, 1f, 0f }, new[] { d.GetHeights(16, 16, 1, 1)[0, 0], d.GetHeights(16, 32, 1, 1)[0, 0], a[0, 0, 0], a[0, 0, 1] });
 	}
 
 	[Fact]
