@@ -71,9 +71,12 @@ public class FrontEndTests : IDisposable
 	{
 		TestHost.Fresh();
 		TestHost.Splash();
-		float speed = GameObject.Find("IntroButterfly").animation["idle"].speed;
-		Assert.InRange(speed, 0.1f, 2f);
-		Assert.NotEqual(1f, speed);
+		AnimationState idle = GameObject.Find("IntroButterfly").animation["idle"];
+		float start = idle.time;
+		TestHost.Frames(50);
+		Assert.InRange(idle.speed, 0.1f, 2f);
+		Assert.NotEqual(1f, idle.speed);
+		Assert.Equal(idle.speed, idle.time - start, 3);
 	}
 
 	[Fact]

@@ -10,7 +10,7 @@ namespace ButterflyPlayer
 	public static class Player
 	{
 		const string Help = "commands: frames N, hold KEY, release KEY, press KEY, type TEXT, mouse X Y, click X Y, screen, scene, pause, quit";
-		static readonly Stopwatch gClock = new Stopwatch();
+		static readonly Stopwatch gClock = Stopwatch.StartNew();
 		static TimeSpan gNextFrame;
 
 		/// <summary>Registers every scene and resource and points the game at the servers.</summary>
@@ -55,7 +55,6 @@ namespace ButterflyPlayer
 			if (nLine == "") return;
 			string[] vWords = nLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			string vRest = nLine.Substring(vWords[0].Length).TrimStart();
-			gClock.Restart(); gNextFrame = TimeSpan.Zero;
 			switch (vWords[0])
 			{
 				case "frames":
@@ -119,7 +118,7 @@ namespace ButterflyPlayer
 		static void Frame()
 		{
 			TimeSpan vWait = gNextFrame - gClock.Elapsed;
-			if (vWait > TimeSpan.Zero) Thread.Sleep(vWait);
+			if (vWait > TimeSpan.Zero) Thread.Sleep((int)Math.Ceiling(vWait.TotalMilliseconds)); // whole ms, rounded up
 			gNextFrame = gClock.Elapsed + TimeSpan.FromMilliseconds(20);
 			EngineHost.Step();
 		}

@@ -42,6 +42,7 @@ namespace ButterflyPlayer
 			vButterfly.transform.position = new Vector3(0, 0, 5);
 			Animation vAnimation = vButterfly.AddComponent<Animation>();
 			vAnimation.AddClip(new AnimationClip { name = "idle", length = 1, wrapMode = WrapMode.Loop }, "idle");
+			vAnimation.CrossFade("idle"); // its default clip, which the engine plays by itself
 			vButterfly.AddComponent<IntroButterflyScript>();
 		}
 	}

@@ -45,7 +45,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		/// <summary>The file the preferences live in; the host may point it elsewhere.</summary>
-		public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "butterfly", "playerprefs.txt");
+		public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "butterfly", "playerprefs.txt");
 		static Dictionary<string, string> Read()
 		{
 			Dictionary<string, string> d = new Dictionary<string, string>();
