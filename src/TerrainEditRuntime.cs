@@ -95,7 +95,8 @@ using UnityEngine;
 		if (pBrushSize != pOldBrushSize || pBrush != pBrushChosen)
 		{
 			// Size is a factor of the source brush; e.g. a 64-pixel brush at 0.2 gives a 12x12
-			// brush (int truncation of 12.8).
+			// brush (int truncation of 12.8). The brush it replaces is destroyed.
+			Destroy(pBrush);
 			pBrush = (ScaleTexture(pBrushChosen,(int)(pBrushChosen.width*pBrushSize),(int)(pBrushChosen.height*pBrushSize)));
 			pBrushInfo = pBrush.GetPixels();
 			
@@ -109,6 +110,7 @@ using UnityEngine;
 			
 			// Rotation starts from the unscaled chosen brush, so the size factor is dropped until
 			// the next size or brush change triggers a rescale.
+			Destroy(pBrush);
 			pBrush =(RotateTexture(pBrushChosen,pBrushRot));
 			pBrushInfo = pBrush.GetPixels();
 		}
@@ -205,24 +207,24 @@ using UnityEngine;
 		int x =(int) Mathf.Lerp(0, pTerrainData.alphamapWidth,Mathf.InverseLerp(0,pTerrainData.size.x,pHitPoint.x));
 		int y =(int) Mathf.Lerp(0, pTerrainData.alphamapHeight,Mathf.InverseLerp(0,pTerrainData.size.z,pHitPoint.z));
 		
-		x=Mathf.Clamp(x,pBrush.width/2, pTerrainData.alphamapWidth - pBrush.width/2);
-		y=Mathf.Clamp(y,pBrush.height/2, pTerrainData.alphamapHeight - pBrush.height/2);
+		x=Mathf.Clamp(x,pBrush.width/2, pTerrainData.alphamapWidth - pBrush.width + pBrush.width/2);
+		y=Mathf.Clamp(y,pBrush.height/2, pTerrainData.alphamapHeight - pBrush.height + pBrush.height/2);
 		float[,,] lData = pTerrainData.GetAlphamaps(x- (pBrush.width/2),y - (pBrush.height/2) ,pBrush.width,pBrush.height);
 		for(int oy=0;oy<pBrush.height;oy++)
 		{
 			for(int ox=0;ox<pBrush.width;ox++)
 			{
-				// Adds to the selected layer and subtracts from all others with no
-				// renormalisation, so weights can leave the 0..1 range or stop summing to 1.
+				// Adds to the selected layer and subtracts from all others, each weight kept
+				// within 0..1.
 				for (int i=0;i<pTerrainData.alphamapLayers;i++)
 				{
 					if (i == pSelected)
 					{
-						lData[oy,ox,i]+=pBrushInfo[oy * pBrush.width + ox].a *pBrushStrength;
+						lData[oy,ox,i]=Mathf.Clamp01(lData[oy,ox,i]+pBrushInfo[oy * pBrush.width + ox].a *pBrushStrength);
 					}
 					else
 					{
-						lData[oy,ox,i]-=pBrushInfo[oy * pBrush.width + ox].a *pBrushStrength;
+						lData[oy,ox,i]=Mathf.Clamp01(lData[oy,ox,i]-pBrushInfo[oy * pBrush.width + ox].a *pBrushStrength);
 					}
 				}
 			}
@@ -287,18 +289,17 @@ using UnityEngine;
 		else
 		{
 			// Sets density 1 in one cell of the selected layer; pSelected is shared with the paint
-			// and tree pickers, so it may exceed the detail layer count after switching modes.
+			// and tree pickers, so each mode's button starts it again at the first item.
 			pTerrainData.SetDetailLayer( x, y, pSelected, new int[,]{{1}});
 		}
 	}
 	/// <summary>
-	/// X and Z become 0..1 fractions of terrain size relative to the active terrain's origin; Y is
-	/// left as the world hit height.
+	/// X, Y and Z become 0..1 fractions of terrain size relative to the active terrain's origin.
 	/// </summary>
 	Vector3 GetNormalizedPos()
 	{
         Vector3 lDiff = pHitPoint - Terrain.activeTerrain.transform.position;
-        Vector3 lNormPos = new Vector3(Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.x, lDiff.x), pHitPoint.y, Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.z, lDiff.z));
+        Vector3 lNormPos = new Vector3(Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.x, lDiff.x), Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.y, lDiff.y), Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.z, lDiff.z));
         return lNormPos;
 	}
 	
@@ -357,14 +358,14 @@ using UnityEngine;
 			for(y = 0; y < tex.height; y++) {
 				
 				// Increment happens before sampling, so each column starts one step past (x1,y1).
-				x2 += dx_x;
-				y2 += dx_y;
+				x2 += dy_x;
+				y2 += dy_y;
 				
 				rotImage.SetPixel ((int)Mathf.Floor (x), (int)Mathf.Floor (y), getPixel (tex, x2, y2));
 			}
 			
-			x1 += dy_x;
-			y1 += dy_y;
+			x1 += dx_x;
+			y1 += dx_y;
 		}
 		rotImage.Apply();
 		return rotImage;
@@ -449,12 +450,14 @@ using UnityEngine;
 			if (GUI.Button(new Rect(110,10,90,30) , "Paint"))
 			{
 				pMode = "paint";
+				pSelected = 0;
 				lDetails = "Use brushes";
 			}
 			
 			if (GUI.Button(new Rect(210,10,90,30) , "Trees"))
 			{
 				pMode = "trees";
+				pSelected = 0;
 				lDetails = "Click to place + SHIFT to remove";
 				
 			}
@@ -462,6 +465,7 @@ using UnityEngine;
 			if (GUI.Button(new Rect(310,10,90,30) , "Details"))
 			{
 				pMode = "details";
+				pSelected = 0;
 				lDetails ="Click to place + SHIFT to remove";
 			}
 			if (GUI.Button(new Rect(410,10,90,30) , "AutoFill"))

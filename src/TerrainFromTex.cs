@@ -81,9 +81,9 @@ public class TerrainFromTex : MonoBehaviour {
             for (int x= 0; x < lSize;x++)
             {
                 lTemp = pHeightMap.GetPixel(x,y);
-                // Indexed [x,y] while SetHeights expects [y,x], so the image is transposed onto
-                // the terrain. Only the red channel is used, as 0..1 normalised height.
-                lData[x,y]= lTemp.r ;
+                // Indexed [y,x] as SetHeights expects, so the image lies on the terrain as drawn.
+                // Only the red channel is used, as 0..1 normalised height.
+                lData[y,x]= lTemp.r ;
             }
         }
         pTerrainData.SetHeights(0,0,lData);
@@ -152,11 +152,11 @@ public class TerrainFromTex : MonoBehaviour {
                         // Alpha above 0.5 means one detail instance in that cell, otherwise none.
                         if (pDetailAlphas[a].GetPixel(x, y).a > 0.5f)
                         {
-                            lData[x, y] = 1;
+                            lData[y, x] = 1;
                         }
                         else
                         {
-                            lData[x, y] = 0;
+                            lData[y, x] = 0;
                         }
                     }
                 }
@@ -222,12 +222,11 @@ public class TerrainFromTex : MonoBehaviour {
             for (int x=0;x < lSize;x++)
             {
                 Color lTemp = pSplatMap.GetPixel(x,y);
-                // Both axes are mirrored, and with the [y,x] ordering the image ends up rotated
-                // 180 degrees. R, G and B drive layers 0 to 2, so at least four splat textures are
-                // required.
-                lData[lSize-y-1,lSize-x-1,0] = lTemp.r;
-            lData[lSize-y-1,lSize-x-1,1] = lTemp.g;
-            lData[lSize-y-1,lSize-x-1,2] = lTemp.b;
+                // Indexed [y,x] like the heights, so the splat map lines up with the heightmap.
+                // R, G and B drive layers 0 to 2, so at least four splat textures are required.
+                lData[y,x,0] = lTemp.r;
+            lData[y,x,1] = lTemp.g;
+            lData[y,x,2] = lTemp.b;
             // Layer 3 takes whatever weight R+G+B leaves, clamped at 0, so the four weights sum to
             // 1 when R+G+B stays at or below 1.
             float lBlack = 1.0f- lTemp.r - lTemp.g - lTemp.b;
@@ -235,7 +234,7 @@ public class TerrainFromTex : MonoBehaviour {
             {
                 lBlack =0;
             }
-            lData[lSize-y-1,lSize-x-1,3] = lBlack;
+            lData[y,x,3] = lBlack;
             }
         }
         pTerrainData.SetAlphamaps(0,0,lData);

@@ -2,6 +2,7 @@
 // per-tree colliders and objects (33, 34), runtime editing (35), terrain from textures (36) and
 // tiling (37, 38), with the tiling rules.
 using System.Linq;
+using System.Reflection;
 using ButterflyPlayer;
 using UnityEngine;
 using Xunit;
@@ -111,7 +112,7 @@ public class HostedTerrainTests
 	// ---------- runtime editing ----------
 
 	/// <summary>A 100-unit terrain at the origin on a box collider, two splat layers (the first
-	/// painted all over), two detail layers, a tree at (25, 75), the camera looking down on it from
+	/// painted all over), two detail layers, three tree prototypes, a tree at (25, 75), the camera looking down on it from
 	/// 500 up (so the GUI's buttons point off it); SPACE is pressed once.</summary>
 	static TerrainData Editable()
 	{
@@ -124,7 +125,7 @@ public class HostedTerrainTests
 		for (int j = 0; j < 16; j++) for (int i = 0; i < 16; i++) a[j, i, 0] = 1;
 		d.SetAlphamaps(0, 0, a);
 		d.detailPrototypes = new[] { new DetailPrototype(), new DetailPrototype() };
-		d.treePrototypes = new[] { new TreePrototype { prefab = Prefab("Oak") } };
+		d.treePrototypes = Enumerable.Repeat(new TreePrototype { prefab = Prefab("Oak") }, 3).ToArray();
 		d.treeInstances = new[] { new TreeInstance { position = new Vector3(0.25f, 0, 0.75f) } };
 		BoxCollider box = TestHost.Add<BoxCollider>("Terrain", Vector3.zero);
 		box.center = new Vector3(50, -0.5f, 50);
@@ -162,6 +163,11 @@ public class HostedTerrainTests
 		Press();
 		float[,,] a = d.GetAlphamaps(8, 8, 1, 1);
 		Assert.Equal(new[] { 0.7f, 0.3f }, new[] { a[0, 0, 0], a[0, 0, 1] });
+		Press(); Press(); Press(); // held on: the weights stay within 0..1
+		a = d.GetAlphamaps(8, 8, 1, 1);
+		Assert.Equal(new[] { 0f, 1f }, new[] { a[0, 0, 0], a[0, 0, 1] });
+		Press(KeyCode.None, 512, 319); // the 3-wide brush reaches the alphamap's last row
+		Assert.Equal(0.3f, d.GetAlphamaps(8, 15, 1, 1)[0, 0, 1]);
 		EngineHost.Quit();
 		a = d.GetAlphamaps(8, 8, 1, 1);
 		Assert.Equal(new[] { 0f, 0f, 1f, 0f }, new[] { d.GetHeights(16, 16, 1, 1)[0, 0], d.GetHeights(16, 32, 1, 1)[0, 0], a[0, 0, 0], a[0, 0, 1] });
@@ -171,13 +177,23 @@ public class HostedTerrainTests
 	public void TerrainEditorPlacesAndRemovesTreesAndDetailsAndFillsAroundTrees()
 	{
 		TerrainData d = Editable();
+		TerrainEditRuntime ed = (TerrainEditRuntime)Object.FindObjectOfType(typeof(TerrainEditRuntime));
+		FieldInfo brush = typeof(TerrainEditRuntime).GetField("pBrush", BindingFlags.NonPublic | BindingFlags.Instance);
+		Texture2D old = (Texture2D)brush.GetValue(ed);
+		for (int i = 8; i < 15; i++) for (int j = 0; j < 15; j++) ed.pBrushes[0].SetPixel(i, j, Color.clear); // its left half only
+		Press(KeyCode.Mouse1); // raises under the brush turned by 5 degrees, at full size
+		Assert.True(old == null && d.GetHeights(12, 16, 1, 1)[0, 0] > 0 && d.GetHeights(20, 16, 1, 1)[0, 0] == 0);
+		((BoxCollider)Object.FindObjectOfType(typeof(BoxCollider))).center = new Vector3(50, 9.5f, 50); // the ground 10 up
 		TestHost.Click("Trees");
 		Press(KeyCode.None, 50, 110); // the first prototype's button
 		Press();
-		Assert.Equal("(0.2, 0.0, 0.8) (0.5, 0.0, 0.5)", string.Join(" ", d.treeInstances.Select(t => t.position)));
+		Assert.Equal("(0.2, 0.0, 0.8) (0.5, 0.2, 0.5)", string.Join(" ", d.treeInstances.Select(t => t.position)));
 		Press(KeyCode.LeftShift);
 		Assert.Single(d.treeInstances);
+		Press(KeyCode.None, 230, 110); // the third prototype's button: there is no third detail layer
 		TestHost.Click("Details");
+		Press();
+		Assert.Equal(1, d.GetDetailLayer(8, 8, 1, 1, 0)[0, 0]);
 		Press(KeyCode.None, 90, 110); // the second detail layer's button
 		Press();
 		Assert.Equal(1, d.GetDetailLayer(8, 8, 1, 1, 1)[0, 0]);
@@ -199,7 +215,7 @@ public class HostedTerrainTests
 		b.pHeightMap = Art.Blank("height", 4, 4, Color.black);
 		b.pHeightMap.SetPixel(1, 2, new Color(0.5f, 0, 0));
 		b.pSplatMap = Art.Blank("splat", 4, 4, Color.black);
-		b.pSplatMap.SetPixel(0, 0, new Color(0.2f, 0.3f, 0.1f));
+		b.pSplatMap.SetPixel(1, 2, new Color(0.2f, 0.3f, 0.1f));
 		b.pSplatTextures = new[] { Art.Blank("grass"), Art.Blank("rock"), Art.Blank("sand"), Art.Blank("soil") };
 		b.pTreeFabs = new[] { Prefab("Oak") };
 		b.pDetailTextures = new[] { Art.Blank("fern"), Art.Blank("tuft") };
@@ -212,13 +228,13 @@ public class HostedTerrainTests
 		EngineHost.DrawGizmos(land.gameObject);
 		TerrainData d = land.terrainData;
 		float[,] h = d.GetHeights(0, 0, 5, 5);
-		Assert.True(!b.BuildTerrain && d.size == new Vector3(640, 100, 640) && d.heightmapWidth == 5 && h[1, 2] == 0.5f && h[2, 1] == 0);
-		float[,,] a = d.GetAlphamaps(4, 4, 1, 1);
+		Assert.True(!b.BuildTerrain && d.size == new Vector3(640, 100, 640) && d.heightmapWidth == 5 && h[2, 1] == 0.5f && h[1, 2] == 0);
+		float[,,] a = d.GetAlphamaps(1, 2, 1, 1); // on the height drawn at the same place
 		Assert.Equal(new[] { 0.2f, 0.3f, 0.1f, 0.4f }, Enumerable.Range(0, 4).Select(l => (float)System.Math.Round(a[0, 0, l], 3)));
 		Assert.Equal("Oak", Assert.Single(d.treePrototypes).prefab.name);
 		Assert.Equal(new[] { DetailRenderMode.VertexLit, DetailRenderMode.GrassBillboard }, d.detailPrototypes.Select(p => p.renderMode));
 		int[,] ferns = d.GetDetailLayer(0, 0, 8, 8, 0);
-		Assert.Equal(new[] { 8, 1, 1 }, new[] { d.detailWidth, ferns.Cast<int>().Sum(), ferns[3, 5] });
+		Assert.Equal(new[] { 8, 1, 1 }, new[] { d.detailWidth, ferns.Cast<int>().Sum(), ferns[5, 3] });
 	}
 
 	// ---------- tiling ----------
