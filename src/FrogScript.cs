@@ -502,7 +502,7 @@ public class FrogScript : MonoBehaviour {
 		if (GoodyScript.gTrans != null) {
 			Vector3 nDelta = GoodyScript.gTrans.position - pPos;
 			float nMag = nDelta.magnitude;
-			bool nHeard = false;
+			bool nHeard = nMag < pHearDist;
 			// Within pFoundDist the player is always noticed: sighted with line of sight,
 			// otherwise heard (2).
 			if (nMag < pFoundDist) {
@@ -520,9 +520,11 @@ public class FrogScript : MonoBehaviour {
 				}
 			} else if (nMag < pSeeDist) {
 				pSighted = 0;
-				if (nHeard && ICanSee(nDelta)) {
+				if (ICanSee(nDelta)) {
 					pSighted = 1;
 				}
+			} else {
+				pSighted = 0;
 			}
 			if (pSighted > 0) {
 				pLastSeen = GoodyScript.gNearestWay;

@@ -18,9 +18,10 @@ public class HUDFPS : MonoBehaviour
 		public static string format;
 		void Update()
 		{
+		    // A paused game (timeScale 0) has no frame time, so its frames are not counted.
+		    if (Time.deltaTime == 0) return;
 		    timeleft -= Time.deltaTime;
-		    // This adds up the instantaneous FPS scaled by timeScale, so a paused game (timeScale
-		    // 0) adds zero.
+		    // This adds up the instantaneous FPS scaled by timeScale.
 		    accum += Time.timeScale/Time.deltaTime;
 		    ++frames;
 		    

@@ -87,9 +87,9 @@ public class MagicTerrain : MonoBehaviour {
 			Vector3 pos = tree.position;
 			
 			// The cell index is the normalised position times RES, truncated. For example, x 0.5
-			// gives cell 16 of 0..31.
-			int _x = (int)((pos.x) * RES);
-			int _y = (int)((pos.z) * RES);
+			// gives cell 16 of 0..31; the far edge, 1.0, stays in cell 31.
+			int _x = Mathf.Min((int)((pos.x) * RES), RES - 1);
+			int _y = Mathf.Min((int)((pos.z) * RES), RES - 1);
 			
 			_treeDictionary[new Vector2(_x, _y)].Add(tree);
 		}

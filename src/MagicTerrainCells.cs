@@ -20,7 +20,7 @@ public class MagicTerrainCells : MonoBehaviour {
 	private int pFrameCount;
 	private TreeInstance[] pStartTrees;
 	private Dictionary<Vector2, List<TreeInstance>> pTreeDictionary;
-	private Vector2 pOldCell;
+	private Vector2 pOldCell = new Vector2(-1, -1);  // no cell, so the first cell is built
 	private Vector2 pCell;
 	
 	private List<GameObject> pCellModels;
@@ -96,8 +96,9 @@ public class MagicTerrainCells : MonoBehaviour {
 		foreach ( TreeInstance tree in pInnerTrees.ToArray() ){
 			Vector3 pos = tree.position;
 			
-			var _x = (int)((pos.x) * RES);
-			var _y = (int)((pos.z) * RES);
+			// The far edge, 1.0, stays in cell 31.
+			var _x = Mathf.Min((int)((pos.x) * RES), RES - 1);
+			var _y = Mathf.Min((int)((pos.z) * RES), RES - 1);
 			
 			pTreeDictionary[new Vector2(_x, _y)].Add(tree);
 		}

@@ -41,12 +41,11 @@ public class SnakeOldSkool : MonoBehaviour {
         // Skips ticking only when the game is paused and the tick interval is not positive.
         if (Time.timeScale == 0 && updateEvery <= 0)
             return;
-        // Catches up missed ticks, then moves once more every frame regardless.
+        // Catches up missed ticks; the snake moves only on ticks.
         while (Time.time > nextTick) {
             UpdateSnake();
             nextTick += updateEvery;
         }
-        UpdateSnake();
     }
 
     void UpdateSnake () {
@@ -63,9 +62,9 @@ public class SnakeOldSkool : MonoBehaviour {
     bool isEatingFood (Vector3 point) {
         Collider[] cols = Physics.OverlapSphere(point, 0.4f);
         if (cols.Length > 0) {
-            // Only the first overlapping collider is checked; if it is one of the snake's own
-            // parts, the whole snake is destroyed.
-            if (cols[0].transform.parent == transform) {
+            // If any overlapping collider is one of the snake's own parts, the whole snake is
+            // destroyed.
+            if (System.Array.Exists(cols, c => c.transform.parent == transform)) {
                 Destroy(gameObject);
                 return false;
             }

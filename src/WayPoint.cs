@@ -69,11 +69,10 @@ public class WayPoint : MonoBehaviour {
 		} else if(nStart == nEnd){
 			Debug.Log("endpoint is same");
 		} else {
-			// Ranks neighbours by their own path length to nEnd; the step from nStart is not
-			// added.
+			// Ranks neighbours by the step from nStart plus their own path length to nEnd.
 			foreach(WayPoint tNode in nStart.pAllowed){
 				if(tNode != null){
-					float tWeight1 = tNode.pNodeWeights[tIndex];
+					float tWeight1 = (tNode.pPos - nStart.pPos).magnitude + tNode.pNodeWeights[tIndex];
 					if(tWeight1 < tWeight){
 						tWeight = tWeight1;
 						tBest = tNode;
@@ -89,9 +88,9 @@ public class WayPoint : MonoBehaviour {
 
 	public static WayPoint ReturnRandomMove(WayPoint nStart){
 		WayPoint tBest = nStart;
-		if(nStart != null) {
+		if(nStart != null && nStart.pAllowed.Length > 0) {
 			// The int overload of Random.Range excludes its upper bound, so any index of pAllowed
-			// can come out.
+			// can come out; with no links nStart stays.
 			tBest = nStart.pAllowed[Random.Range(0, nStart.pAllowed.Length)];
 		}
 		return tBest;

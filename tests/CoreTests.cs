@@ -67,6 +67,7 @@ public class CoreTests
 		Assert.Same(a, WayPoint.GetClosest(new Vector3(3, 4, 0), a));
 		Assert.Same(b, WayPoint.ReturnBestMove(a, d));
 		for (int i = 0; i < 20; i++) Assert.Contains(WayPoint.ReturnRandomMove(a), new[] { b, c });
+		Assert.Same(d, WayPoint.ReturnRandomMove(d)); // no links: it stays
 
 		WayPoint.DisconnectWayPoint(a, b);
 		WayPoint.ResetWayPoints();
@@ -83,6 +84,11 @@ public class CoreTests
 		d.pScanForConns = true; // not first in the list: points measured before it walk through it
 		EngineHost.DrawGizmos(d.gameObject);
 		Assert.Equal(new[] { 5f, 9f }, new[] { Weight(d, a), Weight(b, a) });
+
+		// S: a step of 1 to N, 9 from G, beats a step of 12 to F, 8 from G
+		WayPoint[] g = TestHost.Waypoints(new[] { new Vector3(0, 0, 20), new Vector3(1, 0, 20), new Vector3(9, 0, 28), new Vector3(10, 0, 20) }, 0, 1, 0, 2, 1, 3, 2, 3);
+		WayPoint.ResetWayPoints();
+		Assert.Same(g[1], WayPoint.ReturnBestMove(g[0], g[3]));
 	}
 
 	[Fact]

@@ -43,39 +43,42 @@ public class HostedTerrainTests
 	[Fact]
 	public void MagicTerrainSwapsSolidTreesNearThePlayerForModels()
 	{
-		TestHost.Fresh();
-		Terrain land = Land(Tree(100, 100), Tree(400, 400), Tree(-200, 100));
+		System.IO.StringWriter log = TestHost.Fresh();
+		Terrain land = Land(Tree(100, 100), Tree(400, 400), Tree(-200, 100), Tree(960, 100)); // the last on the far edge
 		land.treeBillboardDistance = 100;
 		land.gameObject.AddComponent<MagicTerrain>().pReplacements = new[] { Prefab("Oak") };
 		Transform player = GoodyScript.gTrans = TestHost.Make("Goody", new Vector3(110, 0, 100)).transform;
 		TestHost.Frames(5);
+		Assert.DoesNotContain("[error]", log.ToString());
 		Assert.Equal("(100.0, 0.0, 100.0)", Models("Oak"));
-		Assert.Equal("(400.0, 0.0, 400.0) (-200.0, 0.0, 100.0)", Trees(land));
+		Assert.Equal("(400.0, 0.0, 400.0) (-200.0, 0.0, 100.0) (960.0, 0.0, 100.0)", Trees(land));
 		player.position = new Vector3(390, 0, 410);
 		TestHost.Frames(3);
 		Assert.Equal("(400.0, 0.0, 400.0)", Models("Oak"));
-		Assert.Equal("(100.0, 0.0, 100.0) (-200.0, 0.0, 100.0)", Trees(land));
+		Assert.Equal("(100.0, 0.0, 100.0) (-200.0, 0.0, 100.0) (960.0, 0.0, 100.0)", Trees(land));
 		EngineHost.Quit();
-		Assert.Equal(3, land.terrainData.treeInstances.Length);
+		Assert.Equal(4, land.terrainData.treeInstances.Length);
 	}
 
 	[Fact]
 	public void MagicTerrainCellsSwapTheTreesOfThePlayersCell()
 	{
 		TestHost.Fresh();
-		Terrain land = Land(Tree(100, 100), Tree(105, 105), Tree(400, 400), Tree(-200, 100));
+		Terrain land = Land(Tree(100, 100), Tree(105, 105), Tree(400, 400), Tree(-200, 100), Tree(960, 100));
+		GameTile.gTileRect = new Rect(0, 0, 960, 640); // the tile reaches the terrain's far edge, so the last tree is solid
 		land.gameObject.AddComponent<MagicTerrainCells>().pReplacements = new[] { Prefab("Oak") };
 		Transform player = GoodyScript.gTrans = TestHost.Make("Goody", new Vector3(110, 0, 110)).transform;
 		TestHost.Frames(5);
 		Assert.Equal("(100.0, 0.0, 100.0) (105.0, 0.0, 105.0)", Models("Oak"));
 		Assert.All(Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>(), r => Assert.Equal(Color.red, r.material.color));
-		Assert.Equal("(400.0, 0.0, 400.0) (-200.0, 0.0, 100.0)", Trees(land));
+		Assert.Equal("(400.0, 0.0, 400.0) (960.0, 0.0, 100.0) (-200.0, 0.0, 100.0)", Trees(land));
 		player.position = new Vector3(400, 0, 400);
 		TestHost.Frames(3);
 		Assert.Equal("(400.0, 0.0, 400.0)", Models("Oak"));
-		Assert.Equal(3, land.terrainData.treeInstances.Length);
-		EngineHost.Quit();
 		Assert.Equal(4, land.terrainData.treeInstances.Length);
+		EngineHost.Quit();
+		Assert.Equal(5, land.terrainData.treeInstances.Length);
+		GameTile.gTileRect = new Rect(0, 0, 640, 640);
 	}
 
 	// ---------- per-tree colliders and objects ----------
