@@ -16,7 +16,7 @@ public class Paint3D : MonoBehaviour
 
     private string[] pModes = new string[]{"paint", "fill", "fillall", "pipette", "move", "zoom"};
     private string[] pModesAdmin = new string[]{"save", "close", "undo"};
-    string pMode = "paint", pOldMode;
+    string pMode = "paint", pOldMode = "paint";
 
     public Texture pTexSize, pTexStrength, pTexRotation;
     public Texture2D[] pIcons, pIconsAdmin;
@@ -206,7 +206,11 @@ public class Paint3D : MonoBehaviour
             // branch below rebuilds both, so no brush is built twice in one frame.
             if (pBrushSize != pOldBrushSize && pBrushRot == pOldBrushRot)
             {
-                pBrush = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
+                // The replaced brush is released, unless it is the picked brush itself.
+                if (pBrush != pBrushChosen) Destroy(pBrush);
+                Texture2D vScaled = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
+                pBrush = RotateTexture(vScaled, pBrushRot);
+                Destroy(vScaled);
                 pOldBrushSize = pBrushSize;
             }
 
@@ -214,8 +218,10 @@ public class Paint3D : MonoBehaviour
             {
                 // The brush is always rebuilt from the unscaled, unrotated pBrushChosen, so
                 // repeated rotations do not compound resampling blur.
-                pBrush = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
-                pBrush = RotateTexture(pBrush, pBrushRot);
+                if (pBrush != pBrushChosen) Destroy(pBrush);
+                Texture2D vScaled = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
+                pBrush = RotateTexture(vScaled, pBrushRot);
+                Destroy(vScaled);
                 pOldBrushRot = pBrushRot;
             }
 
@@ -227,7 +233,7 @@ public class Paint3D : MonoBehaviour
 
                 // pDoItOnce is only cleared by fill, so a fill runs once per mouse press.
                 // OnMouseUp re-arms it.
-                if (Physics.Raycast(vRay, out vHit, 1000) && vHit.collider.tag == "Subject" && Input.GetKey(KeyCode.Mouse0) && !pToolsRect.Contains(Input.mousePosition) && pDoItOnce)
+                if (Physics.Raycast(vRay, out vHit, 1000) && vHit.collider.tag == "Subject" && Input.GetKey(KeyCode.Mouse0) && !pToolsRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)) && pDoItOnce)
                 {
                     switch (pMode)
                     {
@@ -241,10 +247,10 @@ public class Paint3D : MonoBehaviour
 
                             break;
                         case "fill":
-                            FloodFill(pTexture, Mathf.RoundToInt(vHit.textureCoord.x * (float)pTexture.width), Mathf.RoundToInt(vHit.textureCoord.y * (float)pTexture.height), pColorPicked);
-                            // Fill saves undo at once, because it fires only once per press. Paint
-                            // strokes defer their undo to the mouse release.
+                            // Fill saves undo just before it fills, because it fires only once per
+                            // press. Paint strokes save theirs at their first dab.
                             SaveUndo();
+                            FloodFill(pTexture, Mathf.FloorToInt(vHit.textureCoord.x * (float)pTexture.width), Mathf.FloorToInt(vHit.textureCoord.y * (float)pTexture.height), pColorPicked);
                             pDoItOnce = false;
                             break;
                         case "pipette":
@@ -260,8 +266,8 @@ public class Paint3D : MonoBehaviour
                 {
                     case "fillall":
 
-                        FillAll();
                         SaveUndo();
+                        FillAll();
                         // One-shot actions run for a single Update and then return to the last
                         // drawing tool. Admin modes are not in vMerge, so pOldMode still holds
                         // that tool.
@@ -347,13 +353,9 @@ public class Paint3D : MonoBehaviour
         {
             if (pMode == "paint" || pMode == "texture")
             {
-                // pUndoAction is set by each dab. Saving here records a whole stroke as one undo
-                // step rather than one step per frame.
-                if (pUndoAction)
-                {
-                    SaveUndo();
-                    pUndoAction = false;
-                }
+                // The first dab of a stroke saves the undo step and sets pUndoAction. Clearing it
+                // here records a whole stroke as one undo step rather than one step per frame.
+                pUndoAction = false;
             }
 
             pDoItOnce = true;
@@ -395,6 +397,7 @@ public class Paint3D : MonoBehaviour
                 }
             }
 
+            if (!pUndoAction) SaveUndo();
             pTexture.SetPixels(x - pBrush.width / 2, y - pBrush.height / 2, pBrush.width, pBrush.height, pBrushColors);
             pTexture.Apply();
 
@@ -421,6 +424,7 @@ public class Paint3D : MonoBehaviour
         // inclusive.
         if (x + pBrush.width / 2 <= pTexture.width && y + pBrush.height / 2 <= pTexture.height && x - pBrush.width / 2 >= 0 && y - pBrush.height / 2 >= 0)
         {
+            if (!pUndoAction) SaveUndo();
             pTexture.SetPixels(x - pBrush.width / 2, y - pBrush.height / 2, pBrush.width, pBrush.height, pBrushColors);
             pTexture.Apply();
             pUndoAction = true;
@@ -452,6 +456,7 @@ public class Paint3D : MonoBehaviour
 
     void PaintGPU(int x, int y)
     {
+        if (!pUndoAction) SaveUndo();
 
         RenderTexture vTemp = RenderTexture.GetTemporary(pTexture.width, pTexture.height, 1, RenderTextureFormat.ARGB32);
 
@@ -559,12 +564,12 @@ public class Paint3D : MonoBehaviour
             for (y = 0; y < tex.height; y++)
             {
 
-                x2 += dx_x;
-                y2 += dx_y;
                 rotImage.SetPixel(Mathf.FloorToInt(x), Mathf.FloorToInt(y), GetPixelInt(tex, x2, y2));
+                x2 += dy_x;
+                y2 += dy_y;
             }
-            x1 += dy_x;
-            y1 += dy_y;
+            x1 += dx_x;
+            y1 += dx_y;
         }
 
         rotImage.Apply();
@@ -697,7 +702,7 @@ public class Paint3D : MonoBehaviour
 
     void ObjectExplore(bool nRot)
     {
-        if (!pToolsRect.Contains(Input.mousePosition))
+        if (!pToolsRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
         {
             if (nRot)
                 Camera.main.transform.position += Camera.main.transform.forward * 0.5f * Input.GetAxis("Mouse Y");
@@ -722,7 +727,8 @@ public class Paint3D : MonoBehaviour
 
     void UndoPic()
     {
-        // Undo restores the current image from slot 0, then pulls the older snapshots forward.
+        // Undo restores the image from slot 0, saved just before the last edit, then pulls the
+        // older snapshots forward.
         // Slot 4 keeps its content, so repeated undos stop at the oldest snapshot.
         SetTextures(pTexture, pUndoTextures[0]);
         SetTextures(pUndoTextures[0], pUndoTextures[1]);
@@ -889,6 +895,7 @@ public class Paint3D : MonoBehaviour
         vNewTexture.SetPixels(AP);
 
         vNewTexture.Apply(false);
+        Destroy(vTempTexture);
 
         return vNewTexture;
     }
@@ -902,16 +909,22 @@ public class Paint3D : MonoBehaviour
         yield return new WaitForEndOfFrame();
         MakePhotoPreview();
 
+        // The frame is in GUI coordinates (y from the top); ReadPixels counts y from the bottom and
+        // reads only inside the screen, so the frame is flipped and cut to the screen.
+        Rect vRead = Rect.MinMaxRect(Mathf.Clamp(pPhotoRect.xMin, 0, Screen.width), Mathf.Clamp(Screen.height - pPhotoRect.yMax, 0, Screen.height), Mathf.Clamp(pPhotoRect.xMax, 0, Screen.width), Mathf.Clamp(Screen.height - pPhotoRect.yMin, 0, Screen.height));
         // Create a texture the size of the photo frame, RGB24 format
-        Texture2D tex = new Texture2D((int)pPhotoRect.width, (int)pPhotoRect.height, TextureFormat.RGB24, false);
+        Texture2D tex = new Texture2D((int)vRead.width, (int)vRead.height, TextureFormat.RGB24, false);
         // Read screen contents into the texture
-        tex.ReadPixels(new Rect((int)pPhotoRect.xMin, (int)pPhotoRect.yMin, (int)pPhotoRect.width, (int)pPhotoRect.height), 0, 0);
+        tex.ReadPixels(new Rect((int)vRead.xMin, (int)vRead.yMin, (int)vRead.width, (int)vRead.height), 0, 0);
         tex.Apply();
 
+        Texture2D vShot = tex;
         tex = StampPhoto(tex);
+        Destroy(vShot);
 
         // Encode texture into PNG
         byte[] screenshot = tex.EncodeToPNG();
+        Destroy(tex);
 
         string _data = System.Convert.ToBase64String(screenshot);
         // The PNG is wrapped as a base64 data URL in single quotes, so it becomes a JavaScript
@@ -1002,7 +1015,7 @@ public class Paint3D : MonoBehaviour
 
         GUI.color = new Color(pColorPicked.r, pColorPicked.g, pColorPicked.b, pBrushStrength);
 
-        GUI.DrawTexture(new Rect(10 + pToolsRect.width / 2 - pBrush.width / 2, 250 - pBrush.height / 2, pBrush.height, pBrush.width), pBrush);
+        GUI.DrawTexture(new Rect(10 + pToolsRect.width / 2 - pBrush.width / 2, 250 - pBrush.height / 2, pBrush.width, pBrush.height), pBrush);
 
         GUI.color = Color.white;
 
@@ -1138,9 +1151,9 @@ public class Paint3D : MonoBehaviour
             {
                 if (vInput[j] == vString[i])
                 {
-                    // The letter's index times 10 is written into channel j, in order r, g, b, a.
-                    // Characters that match no letter leave that channel white.
-                    vCol[j] = i * 10;
+                    // The letter's index times 10, out of 255, is written into channel j, in order
+                    // r, g, b, a. Characters that match no letter leave that channel white.
+                    vCol[j] = i * 10 / 255f;
                 }
             }
         }

@@ -40,11 +40,12 @@ public class PaintTests : IDisposable
 	static int Red(Texture2D t) { return t.GetPixels().Count(c => c == Color.red); }
 	static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args); }
 	static void Set(object o, string field, object value) { o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value); }
+	static object Get(object o, string field) { return o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
 
-	/// <summary>Holds Mouse0 for a few frames over the painting surface, 1.5 right of the body.</summary>
-	static void Dab()
+	/// <summary>Holds Mouse0 for a few frames over the painting surface, 1.5 right of the body by default.</summary>
+	static void Dab(float x = 1.5f, float z = 0)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find("GoodyButterfly").transform.position + new Vector3(1.5f, 0, 0));
+		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find("GoodyButterfly").transform.position + new Vector3(x, 0, z));
 		EngineHost.SetMouse(p.x, Screen.height - p.y);
 		EngineHost.SetKey(KeyCode.Mouse0, true); TestHost.Frames(3);
 		EngineHost.SetKey(KeyCode.Mouse0, false); TestHost.Frames(2);
@@ -58,6 +59,22 @@ public class PaintTests : IDisposable
 		TestHost.Click("[paint]"); TestHost.Frames(100);
 		Dab();
 		Assert.Equal(81, Red(Wings()));
+		// undo takes back the stroke, then the fill; clicks on the tools window dragged over the wing paint nothing
+		TestHost.Click("[undo]"); TestHost.Frames(1);
+		Assert.Equal(0, Red(Wings()));
+		TestHost.Click("[fillall]"); TestHost.Frames(1); TestHost.Click("[undo]"); TestHost.Frames(1);
+		Assert.Equal(0, Red(Wings()));
+		Set(Paint3D.gThis, "pToolsRect", new Rect(250, 324, 300, 550));
+		Dab(-1.5f, -1.7f);
+		Assert.Equal(0, Red(Wings()));
+		// a turned brush keeps its turn when resized, and the brush it replaces is released
+		object vOld = Get(Paint3D.gThis, "pBrush");
+		Set(Paint3D.gThis, "pBrushRot", 45f); TestHost.Frames(2);
+		Assert.True((Texture2D)vOld == null);
+		Set(Paint3D.gThis, "pBrushSize", 0.31f);
+		Dab();
+		Assert.Equal(71, Red(Wings()));
+		Set(Paint3D.gThis, "pBrushRot", 0f); Set(Paint3D.gThis, "pBrushSize", 0.3f);
 		TestHost.Click("[close]"); TestHost.Frames(1);
 		Assert.Equal(0, Red(Wings()));
 
@@ -86,6 +103,11 @@ public class PaintTests : IDisposable
 		TestHost.Click("[photo]");
 		Assert.Contains("[eval] var url = 'data:image/png;base64,iVBORw0KGgo", vOut.ToString());
 		Assert.Contains("[eval] window.open(url);", vOut.ToString());
+		// as the camera swings back after painting, the frame reaches over the screen's top: only the screen is read
+		TestHost.Click("[paint]"); TestHost.Frames(100);
+		TestHost.Click("[close]"); TestHost.Frames(2);
+		TestHost.Click("[photo]");
+		Assert.DoesNotContain("out of bounds", vOut.ToString());
 	}
 
 	[Fact]
@@ -128,14 +150,14 @@ public class PaintTests : IDisposable
 		foreach (Color c in vSteps)
 		{
 			Set(vPaint, "pColorPicked", c);
-			Call(vPaint, "FillAll");
 			Call(vPaint, "SaveUndo");
+			Call(vPaint, "FillAll");
 		}
-		// the first undo gives back slot 0, which holds the picture as it is
+		// each step is saved before its fill, so the first undo gives back the fill before the last
 		for (int i = 5; i >= 0; i--)
 		{
 			Call(vPaint, "UndoPic");
-			Assert.Equal(vSteps[Math.Max(i, 1)], Wings().GetPixel(3, 3));
+			Assert.Equal(vSteps[Math.Max(i - 1, 0)], Wings().GetPixel(3, 3));
 		}
 	}
 

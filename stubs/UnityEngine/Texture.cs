@@ -71,6 +71,9 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 			RenderTexture rt = RenderTexture.active;
+			// as the engine does, a rect reaching past the screen (or the active target) is an error
+			if (source.xMin < 0 || source.yMin < 0 || source.xMax > (rt != null ? rt.width : Screen.width) || source.yMax > (rt != null ? rt.height : Screen.height))
+				EngineHost.Print("[error] Trying to read pixel out of bounds");
 			for (int j = 0; j < (int)source.height; j++)
 				for (int i = 0; i < (int)source.width; i++)
 				{
