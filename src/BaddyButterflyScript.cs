@@ -237,7 +237,9 @@ public class BaddyButterflyScript : BaddyScript
 						// contains "utterfly".
 						if(pType == "butterfly")
 						{
-							renderer.material = Instantiate(renderer.material) as Material;
+							Material vOld = renderer.material;
+							renderer.material = Instantiate(vOld) as Material;
+							Destroy(vOld);
 							renderer.material.SetTexture("_MainTex", 	nW.texture);
 		
 							foreach(Transform vTrans in this.transform)
@@ -277,7 +279,9 @@ public class BaddyButterflyScript : BaddyScript
 			// When the download fails, the pTexture set in the inspector is used.
 			if(this!= null)
 			{
-				renderer.material = Instantiate(renderer.material) as Material;
+				Material vOld = renderer.material;
+				renderer.material = Instantiate(vOld) as Material;
+				Destroy(vOld);
 				renderer.material.SetTexture("_MainTex", 	pTexture);
 
 				

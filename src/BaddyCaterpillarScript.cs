@@ -279,7 +279,9 @@ public class BaddyCaterpillarScript : BaddyScript
 			{
 				if(this != null)
 				{
-					renderer.material = Instantiate(renderer.material) as Material;
+					Material vOld = renderer.material;
+					renderer.material = Instantiate(vOld) as Material;
+					Destroy(vOld);
 					renderer.material.SetTexture("_MainTex", 	nW.texture);
 					
 					
@@ -311,7 +313,10 @@ public class BaddyCaterpillarScript : BaddyScript
 		else
 		{
 			// When the download fails, the pTexture set in the inspector is used.
-			renderer.material = Instantiate(renderer.material) as Material;
+			if(this == null) return;
+			Material vOld = renderer.material;
+			renderer.material = Instantiate(vOld) as Material;
+			Destroy(vOld);
 			renderer.material.SetTexture("_MainTex", 	pTexture);
 			
 			
@@ -326,6 +331,10 @@ public class BaddyCaterpillarScript : BaddyScript
 						
 					}
 				}
+			}
+			for(int i=0;i<pSegments.Length;i++)
+			{
+				pSegments[i].renderer.material = pTrans.renderer.material;
 			}
 			Debug.Log("baddy image load failed" + pName);
 		}

@@ -167,13 +167,16 @@ public class BaddyPupaScript : BaddyScript
     }
     public void ImageGetReply(WWW nW)
     {
+        if (this == null) return;
         if (nW.error == null)
         {
             if (nW.texture != null)
             {
                 // The material is copied before the texture is set, so this creature's picture
                 // does not show up on every other creature that shares the same material.
-                renderer.material = Instantiate(renderer.material) as Material;
+                Material vOld = renderer.material;
+                renderer.material = Instantiate(vOld) as Material;
+                Destroy(vOld);
                 renderer.material.SetTexture("_MainTex", nW.texture);
                 
                 // Hackish fix for cocoon
@@ -195,7 +198,9 @@ public class BaddyPupaScript : BaddyScript
             
             // If the download fails, the default pTexture is applied in the same way as a loaded
             // picture.
-            renderer.material = Instantiate(renderer.material) as Material;
+            Material vOld = renderer.material;
+            renderer.material = Instantiate(vOld) as Material;
+            Destroy(vOld);
             renderer.material.SetTexture("_MainTex", pTexture);
             // Hackish fix for cocoon
             foreach (Transform vChild in transform)

@@ -92,10 +92,9 @@ public class ButterflyScript : GoodyScript
         {
             if (pFlowerScript.pNectar > 0)
             {
-                pFlowerScript.pNectar -= gFrame;
-                
                 if (pNectar < pMaxNectar)
                 {
+                    pFlowerScript.pNectar -= gFrame;
                     pNectar += gFrame * 5;
                     // The palette is only rebuilt when the whole-number level changes, so rising
                     // from 12.3 to 12.8 triggers no call but reaching 13.0 does.
@@ -313,7 +312,7 @@ public class ButterflyScript : GoodyScript
             {
                 pFallThroughAlphaTimer -= gFrame;
                 gTrans.position -= new Vector3(0, 1, 0);
-                if (pFallThroughAlphaTimer > 0.1f)
+                if (pFallThroughAlphaTimer < 0.1f)
                 {
                     rigidbody.isKinematic = false;
                     pFallThroughAlphaTimer = 0;
@@ -513,7 +512,7 @@ public class ButterflyScript : GoodyScript
             if(pReadyToPaint == false)
             {
                 if (gTrans.up.y > 0.1f)
-                    pCamUp += (gTrans.right - pCamUp) * pDeltaTime;
+                    pCamUp += (gTrans.up - pCamUp) * pDeltaTime;
 
                 pOldCamTarPos = gTrans.position + gTrans.up * 12;
 

@@ -7,9 +7,9 @@ public partial class GoodyScript : MonoBehaviour
 		{
 				GameObject pSpawnContain = GameObject.Find("Spawns");
 				Transform[] pSpawns = pSpawnContain.GetComponentsInChildren<Transform>();
-				// GetComponentsInChildren includes the container's own transform, so the "Spawns"
-				// object itself can be picked as a spot.
-				Transform pSpot = pSpawns[Random.Range(0,pSpawns.Length)];
+				// GetComponentsInChildren lists the container's own transform first, so the pick
+				// starts at 1 to choose only the spots below it.
+				Transform pSpot = pSpawns[Random.Range(1,pSpawns.Length)];
 				if (pSpot != null)
 				{
 						transform.position = pSpot.position;

@@ -203,6 +203,14 @@ public class LevelTests
 		Place(new Vector3(320, 0.3f, 639.9f));
 		TestHost.Frames(2);
 		Assert.InRange(t.position.z, 0, 1);
+		// landing on a see-through texel of a tree drops the butterfly through it
+		EngineHost.SetKey(KeyCode.W, false);
+		GameObject tree = Prefabs.Shape("Tree", "bark", Color.clear);
+		tree.tag = "Tree"; tree.transform.position = new Vector3(320, 10, 300); tree.transform.localScale = new Vector3(20, 20, 20);
+		tree.AddComponent<BoxCollider>();
+		Place(new Vector3(320, 22, 300));
+		TestHost.Frames(10);
+		Assert.True(t.position.y < 15);
 	}
 
 	[Fact]
