@@ -140,10 +140,10 @@ public class BaddyScript : MonoBehaviour
 		if (string.Empty + nData ["type"] != pType) {
 			Hashtable vData = new Hashtable ();
 			vData.Add ("id", pID);
-			// The current smoothed position is used, not the new target, so the replacement
-			// appears where this one was last drawn.
+			// The current smoothed position and turn are used, not the new target, so the
+			// replacement appears where and as this one was last drawn.
 			vData = MUSScript.VecToHash (vData, pPos, "pos");
-			vData = MUSScript.QuatToHash (vData, pRot, "rot");
+			vData = MUSScript.QuatToHash (vData, pTrans.localRotation, "rot");
 			vData.Add ("name", pName);
 			vData.Add ("age", MUSScript.IntToString (pTime));
 			vData.Add ("upv", MUSScript.IntToString (pUpvotes));

@@ -142,9 +142,9 @@ public class FrontMenuScript : MonoBehaviour
 				}
 				else
 				{
-					// On Android, Escape quits from the top screens and elsewhere acts as a "Back"
-					// choice.
-					vButChosen = "Back";
+					// On Android, Escape quits from the top screens and elsewhere acts as the
+					// screen's back choice, labelled "Back" on Pre-lobby and "BACK" on the rest.
+					vButChosen = GameScript.gState == "Pre-lobby" ? "Back" : "BACK";
 				}
 			}
 						
@@ -313,7 +313,7 @@ public class FrontMenuScript : MonoBehaviour
 				{
 					if(LongEnough(pInputText))
 					{
-						if(!IsRude(pInputText))
+						if(!IsRude(pInputText) && pInputText != LimitTheString("rudeness is banned",15))
 						{
 							PlayerPrefs.SetString("ButterflyName", pInputText);
 							GameScript.SetName(pInputText);
@@ -323,8 +323,9 @@ public class FrontMenuScript : MonoBehaviour
 						}
 						else
 						{
-							// The warning replaces the typed name in the field. It contains
-							// spaces, so it is filtered further when edited.
+							// The warning replaces the typed name in the field; the check above
+							// refuses it as the field cuts it, so a held Return does not take it
+							// as the name.
 							pInputText = "rudeness is banned";
 						}
 					}

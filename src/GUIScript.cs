@@ -155,8 +155,8 @@ public class GUIScript : MonoBehaviour {
 	
 				if( vReturn ) {
 					GoodyScript.gTalkTog = false;
-					// Drops the trailing newline; this assumes the newline is the last character.
-					pInputText = pInputText.Substring( 0, pInputText.Length-1 );
+					// Drops every newline, wherever the cursor or a paste put it.
+					pInputText = pInputText.Replace( "\n", string.Empty );
 				}
 				
 				// Rude text is replaced, not dropped, so the replacement is still echoed and sent.

@@ -245,10 +245,11 @@ public class GameScript : MonoBehaviour {
 	
 	public static bool ContainsString( string nString, string nKey ){
 	
-		bool vContains = false;
+		// An empty key is found at once.
+		bool vContains = nKey.Length == 0;
 		int vProgress = 0;
 		
-		for( int i=0; i<nString.Length; i++ ){
+		for( int i=0; i<nString.Length && !vContains; i++ ){
 		
 			if( nKey[vProgress] == nString[i] ){
 				
@@ -257,8 +258,10 @@ public class GameScript : MonoBehaviour {
 				if( vProgress == nKey.Length ){
 					return true;
 				}
-			} else if( nKey[0] == nString[i] ){
-				vProgress = 1;
+			} else if( vProgress > 0 ){
+				// A broken match starts again one past where it began, so "aab" is found in "aaab".
+				i -= vProgress;
+				vProgress = 0;
 			} else {
 				vProgress = 0;
 			}

@@ -344,7 +344,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
                 else
                 {
                     BaddyScript lRecipient = BaddyScript.FindBaddy(lSender);
-                    if (GoodyScript.gThis != null && lRecipient != null) GoodyScript.Feedback(lBaddy.pName + " upvoted by " + lRecipient.pName, Color.white, -1);
+                    if (GoodyScript.gThis != null && lRecipient != null) GoodyScript.Feedback(lRecipient.pName + " upvoted by " + lBaddy.pName, Color.white, -1);
                 }
 
                 break;
@@ -473,6 +473,9 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
         switch (operationResponse.OperationCode)
         {
             case (JOINROOM):
+                // A refused join (e.g. a full room) holds no actor number and enters nothing, so
+                // the room list shows again.
+                if (operationResponse.ReturnCode != 0) { GameScript.gState = "Choose Room"; break; }
                 // Key 254 in the join response holds this client's actor number; the cast throws
                 // if the server omits it.
                 GameScript.gID = (int)operationResponse[(byte)254];
@@ -766,7 +769,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
 
             // Detection uses the runtime type or a DictionaryEntry first element; key/value pairs
             // print as "k=v" inside braces, other collections as a square-bracketed list.
-            bool isDictionary = (c is BitArray || c is Hashtable || c is IDictionary || c is NameValueCollection || (cc.Count > 0 && cc[0] is DictionaryEntry));
+            bool isDictionary = (c is Hashtable || c is IDictionary || c is NameValueCollection || (cc.Count > 0 && cc[0] is DictionaryEntry));
             for (int i = 0; i < cc.Count; i++)
             {
                 if (cc[i] == null)

@@ -53,7 +53,7 @@ public class PickUpScript : MonoBehaviour {
         ps.pTeam = nTeam;
         ps.pID = nID;
         ps.pISOnFloor = true;
-        // Start also adds every pickup, so one made here appears in the list twice.
+        // Registered here, so Start neither adds it again nor replaces its ID.
         gPickUps.Add(ps);
     }
 
@@ -99,10 +99,12 @@ public class PickUpScript : MonoBehaviour {
         pTrans.Rotate(new Vector3(0, 0, Random.Range(1, 180)), Space.Self);
         pStartPos = pTrans.position;
         pStartScale = pTrans.localScale;
-        gPickUps.Add(this);
-        // The ID is the list index at registration, e.g. the third pickup added gets "_2"; it
-        // overwrites any ID set by NewPickUp.
-        pID = "_" + (PickUpScript.gPickUps.Count - 1).ToString();
+        if (!gPickUps.Contains(this)) {
+            gPickUps.Add(this);
+            // The ID is the list index at registration, e.g. the third pickup added gets "_2";
+            // one made by NewPickUp is already listed and keeps the ID it was given.
+            pID = "_" + (PickUpScript.gPickUps.Count - 1).ToString();
+        }
     }
 
     public static void ResetPickUps() 
@@ -170,13 +172,13 @@ public class PickUpScript : MonoBehaviour {
         pActive = false;
     }
     public static void Die(string nID) {
-        // The loop continues after RemoveAt, so the element that shifted into slot i is skipped.
+        // Every pickup with the ID goes; i steps back after RemoveAt to check the one shifted in.
         for (int i = 0; i < gPickUps.Count; i++)
         {
             PickUpScript ps = (PickUpScript)gPickUps[i];
             if (ps.pID == nID)
             {
-                gPickUps.RemoveAt(i);
+                gPickUps.RemoveAt(i--);
                 Destroy(ps.gameObject);
             }
         }

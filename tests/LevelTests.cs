@@ -181,6 +181,18 @@ public class LevelTests
 		TestHost.Frames(160);
 		Assert.True(pick.pIcon.renderer.enabled);
 		Assert.Equal(Levels.gPickUp.x, pick.transform.position.x, 3);
+		// two pickups dropped under the server's ID "drop": another player takes them, then they go
+		Where(2, "Alice", new Vector3(330, 5, 100));
+		PickUpScript.NewPickUp(new Vector3(300, 20, 100), "mgun", Color.white, "drop");
+		PickUpScript.NewPickUp(new Vector3(340, 20, 100), "mgun", Color.white, "drop");
+		TestHost.Frames(1);
+		Assert.Equal(3, PickUpScript.gPickUps.Count);
+		TestHost.Event(13, 2, new Hashtable { { "id", "drop" } });
+		TestHost.Frames(150);
+		Assert.False(((PickUpScript)PickUpScript.gPickUps[2]).pIcon.renderer.enabled);
+		PickUpScript.Die("drop");
+		Assert.Equal(new object[] { pick }, PickUpScript.gPickUps.ToArray());
+		PickUpScript.ClassOpacity();
 	}
 
 	[Fact]

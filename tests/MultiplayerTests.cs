@@ -137,6 +137,6 @@ public class MultiplayerTests : IDisposable
 		TestHost.Event(26, 7, new Hashtable { { "id", 8 } });
 		TestHost.Event(26, 7, new Hashtable { { "id", "" + GameScript.gID } });
 		Assert.Equal(vUpvotes, GoodyScript.gUpvotes);
-		Assert.Equal("Ann upvoted by Bob", GoodyScript.gFeedback[0]);
+		Assert.Equal("Bob upvoted by Ann", GoodyScript.gFeedback[0]);
 	}
 }

@@ -35,6 +35,7 @@ namespace ExitGames.Client.Photon
 	public class OperationResponse
 	{
 		public byte OperationCode;
+		public short ReturnCode;
 		public Dictionary<byte, object> Parameters = new Dictionary<byte, object>();
 		public object this[byte key] { get { object v; return Parameters.TryGetValue(key, out v) ? v : null; } set { Parameters[key] = value; } }
 	}
