@@ -142,9 +142,9 @@ public class FrontMenuScript : MonoBehaviour
 				}
 				else
 				{
-					// On Android, Escape quits from the top screens and elsewhere acts as the
-					// screen's back choice, labelled "Back" on Pre-lobby and "BACK" on the rest.
-					vButChosen = GameScript.gState == "Pre-lobby" ? "Back" : "BACK";
+					// On Android, Escape quits from the top screens and elsewhere acts as a "Back"
+					// choice.
+					vButChosen = "Back";
 				}
 			}
 						

@@ -357,11 +357,10 @@ using UnityEngine;
 			
 			for(y = 0; y < tex.height; y++) {
 				
-				// Increment happens before sampling, so each column starts one step past (x1,y1).
+				rotImage.SetPixel ((int)Mathf.Floor (x), (int)Mathf.Floor (y), getPixel (tex, x2, y2));
+				
 				x2 += dy_x;
 				y2 += dy_y;
-				
-				rotImage.SetPixel ((int)Mathf.Floor (x), (int)Mathf.Floor (y), getPixel (tex, x2, y2));
 			}
 			
 			x1 += dx_x;

@@ -184,8 +184,8 @@ public class HostedTerrainTests
 		FieldInfo brush = typeof(TerrainEditRuntime).GetField("pBrush", BindingFlags.NonPublic | BindingFlags.Instance);
 		Texture2D old = (Texture2D)brush.GetValue(ed);
 		for (int i = 8; i < 15; i++) for (int j = 0; j < 15; j++) ed.pBrushes[0].SetPixel(i, j, Color.clear); // its left half only
-		Press(KeyCode.Mouse1); // raises under the brush turned by 5 degrees, at full size
-		Assert.True(old == null && d.GetHeights(12, 16, 1, 1)[0, 0] > 0 && d.GetHeights(20, 16, 1, 1)[0, 0] == 0);
+		Press(KeyCode.Mouse1); // raises under the brush turned by 5 degrees, at full size, whose turned lower corner (row 9) is clear
+		Assert.True(old == null && d.GetHeights(12, 16, 1, 1)[0, 0] > 0 && d.GetHeights(20, 16, 1, 1)[0, 0] == 0 && d.GetHeights(12, 9, 1, 1)[0, 0] == 0);
 		((BoxCollider)Object.FindObjectOfType(typeof(BoxCollider))).center = new Vector3(50, 9.5f, 50); // the ground 10 up
 		TestHost.Click("Trees");
 		Press(KeyCode.None, 50, 110); // the first prototype's button
