@@ -202,9 +202,9 @@ public class Paint3D : MonoBehaviour
                     pBrushRot += 5;
             }
 
-            // Size alone is rebuilt only when rotation is unchanged. If rotation also changed, the
-            // branch below rebuilds both, so no brush is built twice in one frame.
-            if (pBrushSize != pOldBrushSize && pBrushRot == pOldBrushRot)
+            // A size or rotation change rebuilds the brush once, always from the unscaled,
+            // unrotated pBrushChosen, so repeated rotations do not compound resampling blur.
+            if (pBrushSize != pOldBrushSize || pOldBrushRot != pBrushRot)
             {
                 // The replaced brush is released, unless it is the picked brush itself.
                 if (pBrush != pBrushChosen) Destroy(pBrush);
@@ -212,16 +212,6 @@ public class Paint3D : MonoBehaviour
                 pBrush = RotateTexture(vScaled, pBrushRot);
                 Destroy(vScaled);
                 pOldBrushSize = pBrushSize;
-            }
-
-            if (pOldBrushRot != pBrushRot)
-            {
-                // The brush is always rebuilt from the unscaled, unrotated pBrushChosen, so
-                // repeated rotations do not compound resampling blur.
-                if (pBrush != pBrushChosen) Destroy(pBrush);
-                Texture2D vScaled = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
-                pBrush = RotateTexture(vScaled, pBrushRot);
-                Destroy(vScaled);
                 pOldBrushRot = pBrushRot;
             }
 
