@@ -299,13 +299,13 @@ public class GUIScript : MonoBehaviour {
 			for( int i=0;i<vPlayers.Count; i++ ){
 				// Marks the local player's row by matching names, so another player with the same
 				// name is marked too.
-				if( ((Player)vPlayers[i]).pName == GameScript.gName ) {
+				if( vPlayers[i].pName == GameScript.gName ) {
 					GUI.DrawTexture(new Rect(10, 0 + (i*vOff), 30, 30), pTexUpvote );
 				}
 				
 					GUI.Label( new Rect(50, 10 + (i*vOff), 100, 30), ""+(i+1) +"." );
-					GUI.Label( new Rect(50+Screen.width*0.05f, 10 + (i*vOff), 200, 30), ""+((Player)vPlayers[i]).pName );
-					GUI.Label( new Rect(50+Screen.width*0.15f, 10 + (i*vOff), 100, 30), ""+((Player)vPlayers[i]).pUpvotes );
+					GUI.Label( new Rect(50+Screen.width*0.05f, 10 + (i*vOff), 200, 30), ""+vPlayers[i].pName );
+					GUI.Label( new Rect(50+Screen.width*0.15f, 10 + (i*vOff), 100, 30), ""+vPlayers[i].pUpvotes );
 			}
 			
 			GUI.EndScrollView();

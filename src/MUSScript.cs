@@ -240,17 +240,17 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
 
         // Key 254 carries the sender's actor number; events without it keep sender 0 and a null
         // lBaddy, so every per-player case below must tolerate lBaddy being null.
-        if (photonEvent.Parameters.ContainsKey((byte)254))
+        if (photonEvent.Parameters.ContainsKey(254))
         {
-            sender = (int)photonEvent[(byte)254];
+            sender = (int)photonEvent[254];
             lBaddy = BaddyScript.FindBaddy(sender);
         }
 
         // Key 245 carries the custom payload; if it is missing or not a Hashtable lData stays
         // empty, and lookups then return null instead of throwing.
-        if (photonEvent.Parameters.ContainsKey((byte)245))
+        if (photonEvent.Parameters.ContainsKey(245))
         {
-            Hashtable lEventData = photonEvent[(byte)245] as Hashtable;
+            Hashtable lEventData = photonEvent[245] as Hashtable;
             if (lEventData != null)
             {
                 lData = lEventData;
@@ -478,7 +478,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
                 if (operationResponse.ReturnCode != 0) { GameScript.gState = "Choose Room"; break; }
                 // Key 254 in the join response holds this client's actor number; the cast throws
                 // if the server omits it.
-                GameScript.gID = (int)operationResponse[(byte)254];
+                GameScript.gID = (int)operationResponse[254];
                 // The first join is the lobby, which leads to room choice; any later join response
                 // is treated as entering a game room.
                 if (STATE_CURRENT == "joininglobby")
@@ -487,7 +487,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
                 }
                 else
                 {
-                    GameScript.SetID((int)operationResponse[(byte)254]);
+                    GameScript.SetID((int)operationResponse[254]);
                     GameScript.gState = "Start game";
                     STATE_CURRENT = "joined";
                 }

@@ -145,7 +145,7 @@ public class MagicTerrainCells : MonoBehaviour {
 			if (kvp.Key == pCell){
 				for (var i = 0; i < pCellTrees.Count; i++){
 					
-					var temp = (TreeInstance)pCellTrees[i];
+					var temp = pCellTrees[i];
 					
 					// Spawn the game prefab!
 					var temp2 = (Vector3.Scale(temp.position, pTerrainData.size) + pTerrain.transform.position);

@@ -90,7 +90,7 @@ public class Paint3D : MonoBehaviour
         pBrush = pBrushChosen = pBrushes[0];
        
         pBrushSize = 0.3f;
-        pBrush = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
+        pBrush = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * pBrushSize), (int)(pBrushChosen.height * pBrushSize));
         pBrushRot = 0;
         pBrush = RotateTexture(pBrush, pBrushRot);
 
@@ -208,7 +208,7 @@ public class Paint3D : MonoBehaviour
             {
                 // The replaced brush is released, unless it is the picked brush itself.
                 if (pBrush != pBrushChosen) Destroy(pBrush);
-                Texture2D vScaled = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * (float)pBrushSize), (int)(pBrushChosen.height * (float)pBrushSize));
+                Texture2D vScaled = ScaleTexture(pBrushChosen, (int)(pBrushChosen.width * pBrushSize), (int)(pBrushChosen.height * pBrushSize));
                 pBrush = RotateTexture(vScaled, pBrushRot);
                 Destroy(vScaled);
                 pOldBrushSize = pBrushSize;
@@ -229,22 +229,22 @@ public class Paint3D : MonoBehaviour
                     {
                         case "paint":
 
-                            Paint(Mathf.RoundToInt(vHit.textureCoord.x * (float)pTexture.width), Mathf.RoundToInt(vHit.textureCoord.y * (float)pTexture.height));
+                            Paint(Mathf.RoundToInt(vHit.textureCoord.x * pTexture.width), Mathf.RoundToInt(vHit.textureCoord.y * pTexture.height));
 
                             break;
                         case "texture":
-                            PaintTexture((int)(vHit.textureCoord.x * (float)pTexture.width), (int)(vHit.textureCoord.y * (float)pTexture.height));
+                            PaintTexture((int)(vHit.textureCoord.x * pTexture.width), (int)(vHit.textureCoord.y * pTexture.height));
 
                             break;
                         case "fill":
                             // Fill saves undo just before it fills, because it fires only once per
                             // press. Paint strokes save theirs at their first dab.
                             SaveUndo();
-                            FloodFill(pTexture, Mathf.FloorToInt(vHit.textureCoord.x * (float)pTexture.width), Mathf.FloorToInt(vHit.textureCoord.y * (float)pTexture.height), pColorPicked);
+                            FloodFill(pTexture, Mathf.FloorToInt(vHit.textureCoord.x * pTexture.width), Mathf.FloorToInt(vHit.textureCoord.y * pTexture.height), pColorPicked);
                             pDoItOnce = false;
                             break;
                         case "pipette":
-                            Sample(Mathf.RoundToInt(vHit.textureCoord.x * (float)pTexture.width), Mathf.RoundToInt(vHit.textureCoord.y * (float)pTexture.height));
+                            Sample(Mathf.RoundToInt(vHit.textureCoord.x * pTexture.width), Mathf.RoundToInt(vHit.textureCoord.y * pTexture.height));
                             break;                            
                     }
                 }

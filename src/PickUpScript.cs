@@ -143,7 +143,7 @@ public class PickUpScript : MonoBehaviour {
                 if (pTrans.localScale.y >= 0.1f) {
                     // Shrinks during the first four of six seconds, e.g. at pTimer 4 the scale is
                     // halved that frame, compounding until below 0.1.
-                    pTrans.localScale *= ((float)pTimer - 2) / 4;
+                    pTrans.localScale *= (pTimer - 2) / 4;
                     if (pTarget != null)
                     {
                         // The 0.000001 factor makes the pull toward the collector practically

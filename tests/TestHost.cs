@@ -131,8 +131,8 @@ public static class TestHost
 	public static void Event(byte code, int sender, Hashtable data)
 	{
 		EventData e = new EventData { Code = code };
-		e[(byte)254] = sender;
-		e[(byte)245] = data;
+		e[254] = sender;
+		e[245] = data;
 		MUSScript.gMUS.OnEvent(e);
 	}
 
