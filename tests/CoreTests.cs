@@ -1,5 +1,5 @@
-// Jobs of the core: scripts a host attaches (21, 22, 24), the waypoint graph (29), GameScript (43),
-// the value conversions (44) and the name rules behind job 2; then the rules they rest on.
+// The core: scripts a host attaches (heart, munch hole, flower), the waypoint graph, GameScript,
+// the value conversions and the rules of the name entry; then the rules they rest on.
 using System.Collections;
 using System.Collections.Specialized;
 using System.Globalization;

@@ -1,5 +1,5 @@
-// Jobs of the front end: the title menu (1), the name entry up to the connect and STOP (2), the
-// intro butterfly (23), and HUDFPS with GUISpeedTestScript (42), through the player's own scenes.
+// The front end: the title menu, the name entry up to the connect and STOP, the intro butterfly,
+// and HUDFPS with GUISpeedTestScript, through the player's own scenes.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

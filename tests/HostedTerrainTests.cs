@@ -1,6 +1,5 @@
-// Jobs of the terrain tools a host attaches (issue 7): tree swapping near the player (31, 32),
-// per-tree colliders and objects (33, 34), runtime editing (35), terrain from textures (36) and
-// tiling (37, 38), with the tiling rules.
+// The terrain tools a host attaches: tree swapping near the player, per-tree colliders and
+// objects, runtime editing, terrain from textures and tiling, with the tiling rules.
 using System.Linq;
 using System.Reflection;
 using ButterflyPlayer;

@@ -1,4 +1,4 @@
-// Jobs of the levels (5-11, 14-18) through the game's scripts in the player's own level scenes
+// The levels through the game's scripts in the player's own level scenes
 // and prefabs, and the rules they rest on.
 using System;
 using System.Linq;

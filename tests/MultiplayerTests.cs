@@ -1,4 +1,4 @@
-// Jobs 3 (rooms) and 4 (connection states) through FrontMenuScript and MUSScript against the Photon
+// Rooms and connection states through FrontMenuScript and MUSScript against the Photon
 // server stand-in on a free loopback port, and the rules MUSScript.OnEvent rests on.
 using System;
 using System.IO;
@@ -34,7 +34,7 @@ public class MultiplayerTests : IDisposable
 	static string[] Rooms() { return EngineHost.ScreenItems().Where(i => i.text != null && i.text.Contains("_____")).Select(i => i.text).Distinct().ToArray(); }
 
 	[Fact]
-	public void Job3_RoomsListCountsPageBackAndJoin()
+	public void RoomsListCountsPageBackAndJoin()
 	{
 		OtherJoins("Golden Pond1");
 		TestHost.EnterName("Tester", pOther);
@@ -59,7 +59,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job4_ConnectionStatesLogsLeaveAndDisconnect()
+	public void ConnectionStatesLogsLeaveAndDisconnect()
 	{
 		OtherJoins(null);
 		TestHost.EnterName("Tester", pOther);

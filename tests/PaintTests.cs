@@ -1,5 +1,5 @@
-// Jobs of the painted wings against the web backend stand-in started here: painting and saving
-// through Paint3D (12), the photo (13), a remote butterfly without a stored picture (5), and the
+// The painted wings against the web backend stand-in started here: painting and saving
+// through Paint3D, the photo, a remote butterfly without a stored picture, and the
 // rules painting rests on (edge dabs, flood fill, undo, palette).
 using System;
 using System.IO;
@@ -52,7 +52,7 @@ public class PaintTests : IDisposable
 	}
 
 	[Fact]
-	public void Job12_PaintCloseSaveAndTheStoredWingsLoadAtTheNextStart()
+	public void PaintCloseSaveAndTheStoredWingsLoadAtTheNextStart()
 	{
 		StringWriter vOut = Join("Bob");
 		ButterflyScript vBody = GameObject.Find("GoodyButterfly").GetComponent<ButterflyScript>();
@@ -97,7 +97,7 @@ public class PaintTests : IDisposable
 	}
 
 	[Fact]
-	public void Job13_PhotoOpensAPngDataUrl()
+	public void PhotoOpensAPngDataUrl()
 	{
 		StringWriter vOut = Join("Bob");
 		TestHost.Click("[photo]");
@@ -111,7 +111,7 @@ public class PaintTests : IDisposable
 	}
 
 	[Fact]
-	public void Job5_RemoteButterflyWithoutStoredPictureKeepsItsDefault()
+	public void RemoteButterflyWithoutStoredPictureKeepsItsDefault()
 	{
 		StringWriter vOut = Fresh();
 		InLevel();
