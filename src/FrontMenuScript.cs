@@ -295,11 +295,11 @@ public class FrontMenuScript : MonoBehaviour
 
 				GUI.SetNextControlName ("MyTextField");
 
-				Rect vowneame = new Rect(x,y-1 * (buttonHeight-buttonSpacing),buttonWidth,30);
+				Rect vNameRect = new Rect(x,y-1 * (buttonHeight-buttonSpacing),buttonWidth,30);
 
 				// The text area can hold newlines, so LimitTheString trims them and caps the name
 				// at 15 characters on every GUI pass.
-				pInputText = LimitTheString(GUI.TextArea(vowneame,pInputText),15);
+				pInputText = LimitTheString(GUI.TextArea(vNameRect,pInputText),15);
 	
 				GUI.FocusControl("MyTextField");
 				pChoices = new string[]{"PLAY","BACK"};

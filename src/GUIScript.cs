@@ -196,7 +196,7 @@ public class GUIScript : MonoBehaviour {
 				
 				if( Testofdirection.magnitude < 0.9 ){
 					
-					Vector2 vScreenPos = (Vector2)(vBaddy.pScreenPos + new Vector3(0,0.2f,0) );
+					Vector2 vScreenPos = vBaddy.pScreenPos + new Vector3(0,0.2f,0);
 					
 					GUI.color = vBaddy.pTeam;
 					

@@ -332,10 +332,10 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
                 // check skips events whose id arrived as another type, which the cast below would
                 // otherwise throw on.
                 if (lBaddy == null || !(lData["id"] is int)) break;
-                int lSender = (int)lData["id"];
+                int lRecipientID = (int)lData["id"];
                 // Only the upvoted client increments its own count; other clients only show a
                 // message, so gUpvotes is never counted twice.
-                if (lSender == GameScript.gID)
+                if (lRecipientID == GameScript.gID)
                 {
                     GoodyScript.gUpvotes += 1;
                     GoodyScript.Feedback(lBaddy.pName + " just upvoted you :)", new Color(0.733f, 1.0f, 1.0f), -1);
@@ -343,7 +343,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
                 }
                 else
                 {
-                    BaddyScript lRecipient = BaddyScript.FindBaddy(lSender);
+                    BaddyScript lRecipient = BaddyScript.FindBaddy(lRecipientID);
                     if (GoodyScript.gThis != null && lRecipient != null) GoodyScript.Feedback(lRecipient.pName + " upvoted by " + lBaddy.pName, Color.white, -1);
                 }
 
@@ -351,14 +351,14 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
 
             case (LOVE):
                 if (lBaddy == null || !(lData["id"] is int)) break;
-                int lSenderL = (int)lData["id"];
-                BaddyScript lRecipientL = BaddyScript.FindBaddy(lSenderL);
+                int lRecipientIDL = (int)lData["id"];
+                BaddyScript lRecipientL = BaddyScript.FindBaddy(lRecipientIDL);
                 // "bb" is added with an empty value, so only its presence matters: absent means a
                 // cheeky wriggle, present means a caterpillar was made.
                 if (lData["bb"] == null)
                 {
                     //Just a regular Cheeky Wriggle
-                    if (lSenderL == GameScript.gID)
+                    if (lRecipientIDL == GameScript.gID)
                     {
                         GoodyScript.Feedback(lBaddy.pName + " gives you a cheeky wriggle", Color.red, -1);
                         lBaddy.pHotForYou = 30.0f;
@@ -376,7 +376,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
                 }
                 else
                 {
-                    if (lSenderL == GameScript.gID)
+                    if (lRecipientIDL == GameScript.gID)
                     {
                         // MakeLove runs only in butterfly mode with a live local player; otherwise
                         // the event is ignored on the recipient with no feedback.
@@ -571,17 +571,17 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
 
     // console logging helpers
 
-    public static string HashtableToConsole(Hashtable photonEvent)
+    public static string HashtableToConsole(Hashtable nHash)
     {
-        if (photonEvent == null)
+        if (nHash == null)
         {
             return "null";
         }
 
         string lString = string.Empty;
-        foreach (object key in photonEvent.Keys)
+        foreach (object key in nHash.Keys)
         {
-            lString = lString + "(" + key.GetType() + ")" + key + "=(" + photonEvent[key].GetType() + ")" + photonEvent[key] + "*";
+            lString = lString + "(" + key.GetType() + ")" + key + "=(" + nHash[key].GetType() + ")" + nHash[key] + "*";
         }
 
         return lString;
@@ -597,7 +597,7 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
         return lString;
     }
 
-    public static string[] ShowRooms1()
+    public static string[] ShowAllRooms()
     {
         string[] lStrings = new string[pRoomIDs.Length];
         for (int i = 0; i < pRoomIDs.Length; i++)
@@ -657,17 +657,17 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
     /// Keys are room names and values are player counts; names not in pRoomIDs are ignored, and
     /// Convert.ToInt32 throws on values that are not numeric.
     /// </summary>
-    public void RoomsToLists(Hashtable photonEvent)
+    public void RoomsToLists(Hashtable nData)
     {
         String lStr;
-        foreach (object key in photonEvent.Keys)
+        foreach (object key in nData.Keys)
         {
 
             lStr = String.Empty + key;
-            int lNum = Convert.ToInt32(photonEvent[key]);
+            int lNum = Convert.ToInt32(nData[key]);
             for (int i = 0; i < pRoomIDs.Length; i++)
             {
-                if (pRoomIDs[i] == String.Empty + lStr)
+                if (pRoomIDs[i] == lStr)
                 {
                     pRoomCounts[i] = lNum;
                 }
@@ -907,10 +907,8 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
         CultureInfo lC = new CultureInfo("en-US");
         // Throws on null, fewer than three parts or bad numbers; incoming network data goes
         // through TryStringToColor instead.
-        string[] idArray = nStr.Split(';');
-        Color lCol = new Color(float.Parse(idArray[0], lC), float.Parse(idArray[1], lC), float.Parse(idArray[2], lC), 1);
-
-        return lCol;
+        string[] lParts = nStr.Split(';');
+        return new Color(float.Parse(lParts[0], lC), float.Parse(lParts[1], lC), float.Parse(lParts[2], lC), 1);
     }
 
     private static bool TryParseFloat(object nValue, out float nResult)
@@ -928,11 +926,11 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
         nCol = Color.white;
         string lStr = nValue as string;
         if (lStr == null) return false;
-        string[] idArray = lStr.Split(';');
+        string[] lParts = lStr.Split(';');
         float lR, lG, lB;
         // Returns false when fewer than three parts or a part will not parse; extra parts after
         // the third are ignored, so "1;0.5;0;9" still yields an opaque colour.
-        if (idArray.Length < 3 || !TryParseFloat(idArray[0], out lR) || !TryParseFloat(idArray[1], out lG) || !TryParseFloat(idArray[2], out lB)) return false;
+        if (lParts.Length < 3 || !TryParseFloat(lParts[0], out lR) || !TryParseFloat(lParts[1], out lG) || !TryParseFloat(lParts[2], out lB)) return false;
         nCol = new Color(lR, lG, lB, 1);
         return true;
     }
@@ -941,8 +939,6 @@ public class MUSScript : MonoBehaviour, IPhotonPeerListener
     {
         CultureInfo lC = new CultureInfo("en-US");
         // Alpha is not sent; the receiver always rebuilds colours with alpha 1.
-        string idJoin = "" + nCol.r.ToString(lC) + ";" + nCol.g.ToString(lC) + ";" + nCol.b.ToString(lC);
-
-        return idJoin;
+        return "" + nCol.r.ToString(lC) + ";" + nCol.g.ToString(lC) + ";" + nCol.b.ToString(lC);
     }
 }

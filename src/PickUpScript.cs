@@ -119,7 +119,7 @@ public class PickUpScript : MonoBehaviour {
             // 360 / 4 is integer 90, so one full turn takes four seconds.
             pTrans.Rotate(new Vector3(0, 0, 360 / 4) * Time.deltaTime, Space.Self);
             if (GoodyScript.gThis != null && GoodyScript.IsCloser(pTrans.position, pDist)) {
-                DoMe();
+                Collect();
             }
             if (pTrans.localScale.y < pStartScale.y) {
                 float f = Mathf.Lerp(pTrans.localScale.y, pStartScale.y, Time.deltaTime * 5f);
@@ -159,7 +159,7 @@ public class PickUpScript : MonoBehaviour {
     }
 
     //Collects the pickup and reports it to MUS
-    void DoMe() {
+    void Collect() {
         bool changeModus = false;
         // The server is told first, then the local pop plays.
         MUSScript.SubmitPickUp(pID, changeModus);
