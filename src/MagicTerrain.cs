@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Swaps the solid trees near the camera for prefab models and leaves the rest as terrain trees.
+/// Swaps the solid trees near the player for prefab models and leaves the rest as terrain trees.
 /// OnApplicationQuit puts the original tree array back.
 /// </summary>
 public class MagicTerrain : MonoBehaviour {
@@ -19,7 +19,7 @@ public class MagicTerrain : MonoBehaviour {
 	public static MagicTerrain gMagicTerrain;
 	
 	public GameObject[] pReplacements;
-	private Transform gCam;
+	private Transform pPlayer;
 	
 	private GameObject[] pModels;
 	private int pFrameCount;
@@ -52,12 +52,12 @@ public class MagicTerrain : MonoBehaviour {
 				pTerrainTrees.Add(pTreeInstances[i]);
 			}
 		}
-		DoItMan();
+		BuildTreeDictionary();
 	}
 	
 	void PhysicsCheckTrees(){
 
-		Collider[] hits = Physics.OverlapSphere(gCam.position, 100.0f);
+		Collider[] hits = Physics.OverlapSphere(pPlayer.position, 100.0f);
 
 		for(var i = 0; i < hits.Length; i++){
 			Debug.Log(hits[i].gameObject.name);
@@ -72,7 +72,7 @@ public class MagicTerrain : MonoBehaviour {
 	 
 	private Dictionary<Vector2, List<TreeInstance>> _treeDictionary;
 	
-	void DoItMan(){
+	void BuildTreeDictionary(){
 		// Build cell/tree dictionary, there are 32 cells X/Z.
 		
 		_treeDictionary = new Dictionary<Vector2, List<TreeInstance>>();
@@ -103,10 +103,10 @@ public class MagicTerrain : MonoBehaviour {
 		pSolidTrees = new ArrayList();
 		
 		// Find the cell trees for the current cell.
-		for (var i = 0; i < _treeDictionary[PosToTerrainLoc(gCam.position)].Count; i++){
-			pSolidTrees.Add(_treeDictionary[PosToTerrainLoc(gCam.position)][i]);
+		for (var i = 0; i < _treeDictionary[PosToTerrainLoc(pPlayer.position)].Count; i++){
+			pSolidTrees.Add(_treeDictionary[PosToTerrainLoc(pPlayer.position)][i]);
 		}
-		pCell = PosToTerrainLoc(gCam.position);
+		pCell = PosToTerrainLoc(pPlayer.position);
 	}
 	
 	public Vector2 PosToTerrainLoc(Vector3 nPos){
@@ -143,7 +143,7 @@ public class MagicTerrain : MonoBehaviour {
 	}
 	
 	void Update () {
-		if (gCam != null){
+		if (pPlayer != null){
 			pFrameCount += 1;
 			
 			// Tree swapping runs only every third frame. Resetting the counter to 0 keeps it small
@@ -155,10 +155,10 @@ public class MagicTerrain : MonoBehaviour {
 				}
 			}
 		}else{
-			// The camera transform is picked up once GoodyScript.gTrans exists. Until then no
+			// The player's transform is picked up once GoodyScript.gTrans exists. Until then no
 			// swapping happens.
 			if (GoodyScript.gTrans != null){
-				gCam = GoodyScript.gTrans;
+				pPlayer = GoodyScript.gTrans;
 			}
 		}
 	}
@@ -174,17 +174,17 @@ public class MagicTerrain : MonoBehaviour {
 			
 		foreach (KeyValuePair<Vector2, List<TreeInstance>> kvp in _treeDictionary)
 		{
-			// Only the camera's cell becomes prefab models. Trees in every other cell are handed
+			// Only the player's cell becomes prefab models. Trees in every other cell are handed
 			// back to the terrain.
 			if (kvp.Key == pCell){
 				for (var i = 0; i < pSolidTrees.Count; i++){
 					
-					var temp = (TreeInstance)pSolidTrees[i];
+					TreeInstance treeInstance = (TreeInstance)pSolidTrees[i];
 					
 					// Spawn the game prefab!
-					var temp2 = (Vector3.Scale(temp.position, pTerrainData.size) + pTerrain.transform.position);
-					GameObject go = (GameObject) Instantiate(pReplacements[temp.prototypeIndex], temp2, Quaternion.identity);
-					go.transform.localScale = new Vector3( temp.widthScale, temp.heightScale, temp.widthScale );
+					Vector3 treePos = (Vector3.Scale(treeInstance.position, pTerrainData.size) + pTerrain.transform.position);
+					GameObject go = (GameObject) Instantiate(pReplacements[treeInstance.prototypeIndex], treePos, Quaternion.identity);
+					go.transform.localScale = new Vector3( treeInstance.widthScale, treeInstance.heightScale, treeInstance.widthScale );
 					
 					pCellModels.Add(go);
 				}
@@ -201,14 +201,13 @@ public class MagicTerrain : MonoBehaviour {
 		
 		float dsq;
 		
-		var _pos = pTerrain.transform.position;
 		var billboard	= pTerrain.treeBillboardDistance*pTerrain.treeBillboardDistance;
 		for (var i = 0; i < pSolidTrees.Count; i++){
 			
 			TreeInstance treeInstance = (TreeInstance)pSolidTrees[i];
 			Vector3 treePos = (Vector3.Scale(treeInstance.position, pTerrainData.size) + pTerrain.transform.position);
 
-			dsq = (treePos-gCam.position).sqrMagnitude;
+			dsq = (treePos-pPlayer.position).sqrMagnitude;
 			// Both sides are squared, so the cutoff is about 0.447 of the billboard distance. A
 			// billboard distance of 100 swaps trees within about 44.7 units.
 			if (dsq < billboard*0.2f){

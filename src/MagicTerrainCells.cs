@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// This is the cell-based variant. It rebuilds prefab models only when the camera crosses into a
+/// This is the cell-based variant. It rebuilds prefab models only when the player crosses into a
 /// new grid cell.
 /// </summary>
 public class MagicTerrainCells : MonoBehaviour {
@@ -15,7 +15,7 @@ public class MagicTerrainCells : MonoBehaviour {
 	public static MagicTerrainCells gMagicTerrain;
 	
 	public GameObject[] pReplacements;
-	private Transform gCam;
+	private Transform pPlayer;
 	
 	private int pFrameCount;
 	private TreeInstance[] pStartTrees;
@@ -56,11 +56,11 @@ public class MagicTerrainCells : MonoBehaviour {
 	}
 	
 	void Update () {
-		if (gCam != null){
+		if (pPlayer != null){
 			
 			pFrameCount += 1;
 			if (pFrameCount % 3 == 0){
-				pCell = PosToTerrainLoc(gCam.position);
+				pCell = PosToTerrainLoc(pPlayer.position);
 
 				// Regenerate if cell moved.
 				if (pOldCell != pCell){
@@ -75,7 +75,7 @@ public class MagicTerrainCells : MonoBehaviour {
 			}
 		}else{
 			if (GoodyScript.gTrans != null){
-				gCam = GoodyScript.gTrans;
+				pPlayer = GoodyScript.gTrans;
 			}
 		}
 	}
@@ -108,8 +108,8 @@ public class MagicTerrainCells : MonoBehaviour {
 		pCellTrees.Clear();
 		
 		// Find the cell trees for the current cell.
-		for (var i = 0; i < pTreeDictionary[PosToTerrainLoc(gCam.position)].Count; i++){
-			pCellTrees.Add(pTreeDictionary[PosToTerrainLoc(gCam.position)][i]);
+		for (var i = 0; i < pTreeDictionary[PosToTerrainLoc(pPlayer.position)].Count; i++){
+			pCellTrees.Add(pTreeDictionary[PosToTerrainLoc(pPlayer.position)][i]);
 		}
 	}
 	
@@ -145,15 +145,15 @@ public class MagicTerrainCells : MonoBehaviour {
 			if (kvp.Key == pCell){
 				for (var i = 0; i < pCellTrees.Count; i++){
 					
-					var temp = pCellTrees[i];
+					TreeInstance treeInstance = pCellTrees[i];
 					
 					// Spawn the game prefab!
-					var temp2 = (Vector3.Scale(temp.position, pTerrainData.size) + pTerrain.transform.position);
-					GameObject go = (GameObject) Instantiate(pReplacements[temp.prototypeIndex], temp2, Quaternion.identity);
-					go.transform.localScale = new Vector3( temp.widthScale, temp.heightScale, temp.widthScale );
+					Vector3 treePos = (Vector3.Scale(treeInstance.position, pTerrainData.size) + pTerrain.transform.position);
+					GameObject go = (GameObject) Instantiate(pReplacements[treeInstance.prototypeIndex], treePos, Quaternion.identity);
+					go.transform.localScale = new Vector3( treeInstance.widthScale, treeInstance.heightScale, treeInstance.widthScale );
 					// The tint uses the tree's lightmap colour so the model matches the terrain
 					// tree it replaces.
-					go.renderer.material.color = temp.lightmapColor;
+					go.renderer.material.color = treeInstance.lightmapColor;
 					
 					pCellModels.Add(go);
 				}

@@ -12,21 +12,21 @@ public class TerrainAddColliders : MonoBehaviour {
     void Start () {
         Init();
         GameObject go;
-        TreeInstance TreeGO;
+        TreeInstance tree;
         Vector3 vT = transform.position;
         for (int i = 0; i < pTreeInstances.Length; i++) {
             // Tree positions are normalised 0 to 1 and are scaled by the terrain size to get world
             // positions.
             if (GameTile.IsSolidTree(Vector3.Scale((pTerrain.terrainData.treeInstances[i].position), pTerrainData.size) + pTerrain.transform.position)) {
-                TreeGO = pTreeInstances[i];
+                tree = pTreeInstances[i];
                 go = new GameObject();
-                go.transform.position = Vector3.Scale(TreeGO.position, pTerrainData.size) + vT;
-                go.transform.localScale = new Vector3(TreeGO.widthScale, TreeGO.heightScale, TreeGO.widthScale);
+                go.transform.position = Vector3.Scale(tree.position, pTerrainData.size) + vT;
+                go.transform.localScale = new Vector3(tree.widthScale, tree.heightScale, tree.widthScale);
                 go.transform.parent = transform;
                 MeshCollider temp = go.AddComponent<MeshCollider>();
                 // The prototype index selects the mesh, so pMeshes must have one entry per tree
                 // prototype.
-                temp.sharedMesh = pMeshes[TreeGO.prototypeIndex];
+                temp.sharedMesh = pMeshes[tree.prototypeIndex];
             }
         }
     }

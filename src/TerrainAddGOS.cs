@@ -12,17 +12,17 @@ public class TerrainAddGOS : MonoBehaviour {
     void Start () {
         Init();
         GameObject go;
-        TreeInstance TreeGO;
+        TreeInstance tree;
         Vector3 vT = transform.position;
         for (int i = 0; i < pTreeInstances.Length; i++) {
             if (GameTile.IsSolidTree(Vector3.Scale((pTerrain.terrainData.treeInstances[i].position), pTerrainData.size) + pTerrain.transform.position)) {
-                TreeGO = pTreeInstances[i];
+                tree = pTreeInstances[i];
                 // pGOS must hold one prefab per tree prototype; the spawn position is overwritten
                 // right after with the world position.
-                go = (GameObject)Instantiate(pGOS[TreeGO.prototypeIndex], TreeGO.position, Quaternion.identity);
-                go.transform.position = Vector3.Scale(TreeGO.position, pTerrainData.size) + vT;
+                go = (GameObject)Instantiate(pGOS[tree.prototypeIndex], tree.position, Quaternion.identity);
+                go.transform.position = Vector3.Scale(tree.position, pTerrainData.size) + vT;
                 // Width scale is applied to both X and Z, so the object keeps a round footprint.
-                go.transform.localScale = new Vector3(TreeGO.widthScale, TreeGO.heightScale, TreeGO.widthScale);
+                go.transform.localScale = new Vector3(tree.widthScale, tree.heightScale, tree.widthScale);
                 go.transform.parent = transform;
             }
         }

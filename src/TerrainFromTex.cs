@@ -92,7 +92,7 @@ public class TerrainFromTex : MonoBehaviour {
 
     void AddDetailPrototypes()
     {
-        DetailPrototype[] lAlphas = new DetailPrototype[pDetailTextures.Length];
+        DetailPrototype[] lPrototypes = new DetailPrototype[pDetailTextures.Length];
         
          
         for (int i = 0; i < pDetailTextures.Length;i++)
@@ -125,11 +125,11 @@ public class TerrainFromTex : MonoBehaviour {
                 lTemp.bendFactor = 0.1f;
             }
 
-            lAlphas[i] = lTemp;
+            lPrototypes[i] = lTemp;
 
         }
 
-        pTerrainData.detailPrototypes = lAlphas;
+        pTerrainData.detailPrototypes = lPrototypes;
         
     }
 
@@ -172,10 +172,10 @@ public class TerrainFromTex : MonoBehaviour {
 
         for (int i = 0; i < pTreeFabs.Length; i++)
         {
-            TreePrototype lPrefab = new TreePrototype();
-            lPrefab.prefab = pTreeFabs[i];
-            lPrefab.bendFactor = 0;
-            lData[i] = lPrefab;
+            TreePrototype lPrototype = new TreePrototype();
+            lPrototype.prefab = pTreeFabs[i];
+            lPrototype.bendFactor = 0;
+            lData[i] = lPrototype;
         }
 
         pTerrainData.treePrototypes = lData;

@@ -60,16 +60,16 @@ void OnDrawGizmos ()
 
 void TileSplat()
 {
-	int lLength = pTerrainData.alphamapHeight;
-	int lHalfLength = pTerrainData.alphamapWidth;
+	int lYSize = pTerrainData.alphamapHeight;
+	int lXSize = pTerrainData.alphamapWidth;
 	// Source quarter is the lower-left corner. With odd sizes the integer halves leave the last
 	// row and column untouched.
-	float[,,] lMaps = pTerrainData.GetAlphamaps(0,0,lHalfLength/2,lLength/2);
+	float[,,] lMaps = pTerrainData.GetAlphamaps(0,0,lXSize/2,lYSize/2);
 
 	//Tile
-	pTerrainData.SetAlphamaps(lHalfLength/2,0,lMaps);
-	pTerrainData.SetAlphamaps(0,lLength/2,lMaps);
-	pTerrainData.SetAlphamaps(lHalfLength/2,lLength/2,lMaps);
+	pTerrainData.SetAlphamaps(lXSize/2,0,lMaps);
+	pTerrainData.SetAlphamaps(0,lYSize/2,lMaps);
+	pTerrainData.SetAlphamaps(lXSize/2,lYSize/2,lMaps);
 }
 
 void TileHeight()
