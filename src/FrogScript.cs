@@ -69,7 +69,7 @@ public class FrogScript : MonoBehaviour {
 		pSighted = 0;
 		pState = BadMoods.patrol;
 		pPatrolStep = 0;
-		pHead = base.transform.FindChild("GreenFrog_Root/GreenFrog");
+		pHead = transform.FindChild("GreenFrog_Root/GreenFrog");
 		pTimer = Random.Range(0, 1.0f);
 		pController = (CharacterController)GetComponent("CharacterController");
 		WayPoint.ResetWayPoints();
@@ -541,7 +541,6 @@ public class FrogScript : MonoBehaviour {
 		// the cone test is skipped.
 		if (aspect.magnitude < 0.5f || pSighted > 0) {
 			RaycastHit nHit;
-			nHit = new RaycastHit();
 			// The ray is only as long as the distance to the player, so hitting nothing means the
 			// view is clear.
 			Physics.Raycast(pHead.position, nForw, out nHit, nDelta.magnitude);

@@ -261,9 +261,6 @@ using UnityEngine;
 			lTreeInstance.heightScale = lScale;
 			lTreeInstance.color = Color.white;
 			lTreeInstance.lightmapColor = Color.white;
-            Vector3 lDiff = pHitPoint - Terrain.activeTerrain.transform.position;
-            // lNormPos is computed but unused; the position actually comes from GetNormalizedPos.
-            Vector3 lNormPos = new Vector3(Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.x, lDiff.x), pHitPoint.y, Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.z, lDiff.z));
 			lTreeInstance.position = GetNormalizedPos();
                 Terrain.activeTerrain.AddTreeInstance(lTreeInstance);
 			
@@ -299,8 +296,7 @@ using UnityEngine;
 	Vector3 GetNormalizedPos()
 	{
         Vector3 lDiff = pHitPoint - Terrain.activeTerrain.transform.position;
-        Vector3 lNormPos = new Vector3(Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.x, lDiff.x), Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.y, lDiff.y), Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.z, lDiff.z));
-        return lNormPos;
+        return new Vector3(Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.x, lDiff.x), Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.y, lDiff.y), Mathf.InverseLerp(0, Terrain.activeTerrain.terrainData.size.z, lDiff.z));
 	}
 	
 	//-----------------------
@@ -357,7 +353,7 @@ using UnityEngine;
 			
 			for(y = 0; y < tex.height; y++) {
 				
-				rotImage.SetPixel ((int)Mathf.Floor (x), (int)Mathf.Floor (y), getPixel (tex, x2, y2));
+				rotImage.SetPixel (x, y, getPixel (tex, x2, y2));
 				
 				x2 += dy_x;
 				y2 += dy_y;
@@ -381,7 +377,7 @@ using UnityEngine;
 		}
 		else
 		{
-			lSample=tex.GetPixel((int)Mathf.Floor(x),(int) Mathf.Floor(y));
+			lSample=tex.GetPixel(lI,lJ);
 		}
 		return lSample;
 	} 

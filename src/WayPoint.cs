@@ -164,8 +164,7 @@ public class WayPoint : MonoBehaviour {
 		for(int i = 0; i < pNodeWeights.Length; i += 1){
 			pNodeWeights[i] = gMaxDist;
 		}
-		float tWeight = 0f;
-		pNodeWeights = AddPointWeights(tWeight, pNodeWeights);
+		pNodeWeights = AddPointWeights(0f, pNodeWeights);
 		int tMyIndex = GetWayIndex(this, gWayPoints);
 		// Set after the walk, since a cycle back here would otherwise leave a positive weight.
 		pNodeWeights[tMyIndex] = 0f;
