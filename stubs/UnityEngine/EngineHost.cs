@@ -91,8 +91,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in FindAll<MonoBehaviour>()) if (!b.pStarted && b.enabled)
 				{
 					b.pStarted = true;
-					object r = Call(b, "Start");
-					if (r is IEnumerator e) StartCoroutine(b, e);
+					if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e);
 				}
 			Broadcast("FixedUpdate", false);
 			Physics.Step();

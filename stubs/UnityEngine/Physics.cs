@@ -38,7 +38,7 @@ namespace UnityEngine
 					Vector3 w = transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z));
 					lo = i == 0 ? w : Vector3.Min(lo, w); hi = i == 0 ? w : Vector3.Max(hi, w);
 				}
-				Bounds b = new Bounds(); b.center = (lo + hi) * 0.5f; b.extents = (hi - lo) * 0.5f; return b;
+				return new Bounds((lo + hi) * 0.5f, hi - lo);
 			}
 		}
 		internal bool Live { get { return enabled && !pDestroyed && gameObject.activeInHierarchy; } }
@@ -162,7 +162,7 @@ namespace UnityEngine
 					if (overlap && gInside.Add(pair)) EngineHost.Send(r.gameObject, "OnTriggerEnter", c);
 					else if (!overlap && gInside.Remove(pair)) EngineHost.Send(r.gameObject, "OnTriggerExit", c);
 				}
-			Mouse();
+			SendMouseUp();
 		}
 
 		// boxes touching (or, with strictY, overlapping in height)
@@ -174,7 +174,7 @@ namespace UnityEngine
 
 		// the object under the mouse when Mouse0 went down (its body's, if it has one) gets
 		// OnMouseUp when the button is released
-		static void Mouse()
+		static void SendMouseUp()
 		{
 			RaycastHit hit;
 			if (Input.GetMouseButtonDown(0))
