@@ -84,7 +84,6 @@ public class BaddyButterflyScript : BaddyScript
 	{
 		pMUSTime -= Time.deltaTime;
 		
-		Vector3 vDif = pTarPos - pPos;
 
 		// This is the fraction of the remaining gap closed this frame. At 60 fps with gMUSSteps 10
 		// it is about 0.167, so motion eases in and slows near the target. It is capped at 1 so a
@@ -213,7 +212,6 @@ public class BaddyButterflyScript : BaddyScript
 	/// </summary>
 	void GetImage()
     {
-		WWWForm vForm = new WWWForm();
 
 		PHP.RequestTexture("http://www.wings-host.example/butterfly/upload/" + pName + ".png?t=" + (UnityEngine.Random.Range(0,10000)), new PHPScript.CallbackTexture(ImageGetReply));
 	}

@@ -119,7 +119,6 @@ public class BaddyCaterpillarScript : BaddyScript
 	{
 		pMUSTime -= Time.deltaTime;
 		
-		Vector3 vDif = pTarPos - pPos;
 		
 		float vSpeed = Time.deltaTime*MUSScript.gMUSSteps;
 		if(vSpeed > 1)
@@ -171,9 +170,9 @@ public class BaddyCaterpillarScript : BaddyScript
 		
 		
 		// The head bobs along up by 0 to 0.125, which is half of pSegDist.
-		float dist = Mathf.Abs(Mathf.Sin(pWavePos*0.8f)*pSegDist*0.5f);
+		float vWaveHeight = Mathf.Abs(Mathf.Sin(pWavePos*0.8f)*pSegDist*0.5f);
 		
-		Vector3 vCurWay = pTrans.position + pTrans.up*dist - pSegPosList[0]; // get movement since last update
+		Vector3 vCurWay = pTrans.position + pTrans.up*vWaveHeight - pSegPosList[0]; // get movement since last update
 		float vNewDist = vCurWay.magnitude; // movement in distance
 		
 		// Once the head is a full segment length from the newest point, a point is pushed and the
@@ -181,7 +180,7 @@ public class BaddyCaterpillarScript : BaddyScript
 		if(vNewDist >= pSegDist)
 		{
 			pSegPosList.RemoveAt(pSegPosList.Count-1);
-			pSegPosList.Insert(0, pTrans.position + pTrans.up*dist);
+			pSegPosList.Insert(0, pTrans.position + pTrans.up*vWaveHeight);
 			
 			
 			vNewDist %= pSegDist;
@@ -266,7 +265,6 @@ public class BaddyCaterpillarScript : BaddyScript
 	
 	void GetImage()
 	{
-		WWWForm vForm = new WWWForm();
 		
 		PHP.RequestTexture("http://www.wings-host.example/butterfly/upload/" + pName + ".png?t=" + (UnityEngine.Random.Range(0,10000)), new PHPScript.CallbackTexture(ImageGetReply));
 	}

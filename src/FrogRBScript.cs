@@ -59,7 +59,7 @@ public class FrogRBScript : MonoBehaviour {
 	         
 	        // Vertical part is dy/t + g·t/2. For example, dy 0, t 1 and g 9.81 give 4.905.
 	        float yVelocity = fDelta_y/fTime+0.5f*Physics.gravity.magnitude*fTime;
-	        float xzVelocity = (float)(fDelta_xz/fTime);
+	        float xzVelocity = fDelta_xz/fTime;
 	         
 	        // If the target is straight above, the ground direction is zero and there is no
 	        // horizontal part.

@@ -19,8 +19,7 @@ public class SeaScript : MonoBehaviour {
         pFogDensity = RenderSettings.fogDensity;
         pColAmb = RenderSettings.ambientLight;
         // Needs an object named "Directional light" with a Light, otherwise Start fails.
-        GameObject pTemp = GameObject.Find("Directional light");
-        pLight = pTemp.light;
+        pLight = GameObject.Find("Directional light").light;
         pColLight = pLight.color;
         pCamTrans = Camera.main.transform;
     }
