@@ -151,8 +151,8 @@ public class Paint3D : MonoBehaviour
             // The range is eased along a cosine curve, so small inputs give very small palettes.
             // For nRange 63: 63/127 ≈ 0.496, times 0.3π ≈ 0.467 rad, cos ≈ 0.893, 1 − 0.893 =
             // 0.107, times 127 ≈ 13.6, which gives a 13×13 palette.
-            float newHeartRate = (1 - Mathf.Cos((nRange / 127f) * Mathf.PI * 0.3f));
-            nRange = (int)(newHeartRate * 127f);
+            float vEased = (1 - Mathf.Cos((nRange / 127f) * Mathf.PI * 0.3f));
+            nRange = (int)(vEased * 127f);
 
             // For nRange 1 the eased value truncates to 0, and ScaleTexture then clamps the
             // palette to 1×1.
@@ -517,7 +517,7 @@ public class Paint3D : MonoBehaviour
             // Flat index px maps to column px % w and row px / w, normalised to 0..1 for bilinear
             // sampling. For a width of 4, px 6 is column 2, row 1, sampled at (0.5, 0.25).
             rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth),
-            incY * ((float)Mathf.Floor(px / targetWidth)));
+            incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();
@@ -690,11 +690,11 @@ public class Paint3D : MonoBehaviour
         pTexture.Apply();
     }
 
-    void ObjectExplore(bool nRot)
+    void ObjectExplore(bool nZoom)
     {
         if (!pToolsRect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
         {
-            if (nRot)
+            if (nZoom)
                 Camera.main.transform.position += Camera.main.transform.forward * 0.5f * Input.GetAxis("Mouse Y");
             else
             {
@@ -746,7 +746,7 @@ public class Paint3D : MonoBehaviour
         {
             if (gPainting)
             {
-                pToolsRect = GUI.Window(0, pToolsRect, DragWindow, "FLOWER NECTAR=MORE COLOUR");
+                pToolsRect = GUI.Window(0, pToolsRect, ToolsWindow, "FLOWER NECTAR=MORE COLOUR");
             }
             else
             {
@@ -928,7 +928,7 @@ public class Paint3D : MonoBehaviour
 
     #endregion
 
-    void DragWindow(int windowID)
+    void ToolsWindow(int windowID)
     {
         // Only the top 20 px title strip drags the window.
         GUI.DragWindow(new Rect(0, 0, pToolsRect.width, 20));
@@ -1102,9 +1102,7 @@ public class Paint3D : MonoBehaviour
         string[] vSplit = nStr.Split(';');
         // The input must have four ';'-separated parts. Fewer throws an index error, and
         // non-numbers throw a format error.
-        Color vCol = new Color(float.Parse(vSplit[0], vCulture), float.Parse(vSplit[1], vCulture), float.Parse(vSplit[2], vCulture), float.Parse(vSplit[3], vCulture));
-
-        return vCol;
+        return new Color(float.Parse(vSplit[0], vCulture), float.Parse(vSplit[1], vCulture), float.Parse(vSplit[2], vCulture), float.Parse(vSplit[3], vCulture));
     }
 
     public static string ColorToString(Color nCol)
@@ -1113,9 +1111,7 @@ public class Paint3D : MonoBehaviour
 
         // Two decimals per channel, and alpha is always written as 1. For example, (0.5, 0.25, 1)
         // becomes "0.50;0.25;1.00;1".
-        string vOutput = string.Empty + nCol.r.ToString("F2", vCulture) + ";" + nCol.g.ToString("F2", vCulture) + ";" + nCol.b.ToString("F2", vCulture) + ";1";
-
-        return vOutput;
+        return string.Empty + nCol.r.ToString("F2", vCulture) + ";" + nCol.g.ToString("F2", vCulture) + ";" + nCol.b.ToString("F2", vCulture) + ";1";
     }
 
     string ColorToAlphabet(Color color)
@@ -1123,23 +1119,20 @@ public class Paint3D : MonoBehaviour
         char[] c = "ABCDEFGHIJKLMNOPQRSTUVWXYZ".ToCharArray();
         // A channel × 255 / 10 gives a letter index from 0 to 25. For example, r = 1 gives 25.5,
         // which truncates to 25 ('Z'), and r = 0.5 gives 12 ('M').
-        string vSave = c[(int)(color.r * 255 / 10)] + string.Empty + c[(int)(color.g * 255 / 10)] + string.Empty + c[(int)(color.b * 255 / 10)];
-
-        return vSave;
+        return c[(int)(color.r * 255 / 10)] + string.Empty + c[(int)(color.g * 255 / 10)] + string.Empty + c[(int)(color.b * 255 / 10)];
     }
 
     Color AlphabetToColor(string nColorStr)
     {
         string vString = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-        string vInput = nColorStr;
-        Debug.Log(vInput + ">");
+        Debug.Log(nColorStr + ">");
         Color vCol = Color.white;
-        for (int j = 0; j < vInput.Length; j++)
+        for (int j = 0; j < nColorStr.Length; j++)
         {
-            Debug.Log(vInput[j] + ":");
+            Debug.Log(nColorStr[j] + ":");
             for (int i = 0; i < vString.Length; i++)
             {
-                if (vInput[j] == vString[i])
+                if (nColorStr[j] == vString[i])
                 {
                     // The letter's index times 10, out of 255, is written into channel j, in order
                     // r, g, b, a. Characters that match no letter leave that channel white.
