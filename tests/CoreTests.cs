@@ -1,5 +1,5 @@
-// The core: scripts a host attaches (heart, munch hole, flower), the waypoint graph, GameScript,
-// the value conversions and the rules of the name entry; then the rules they rest on.
+// Scripts a host attaches (heart, munch hole, flower), the waypoint graph, GameScript, the
+// value conversions and the rules of the name entry; then the rules they rest on.
 using System.Collections;
 using System.Collections.Specialized;
 using System.Globalization;

@@ -1,5 +1,5 @@
-// The start: the engine's player stand-in. It registers the scenes, prefabs and skins, loads the
-// splash scene, paces frames to the clock and takes typed commands on standard input.
+// The engine's player stand-in. It registers the scenes, prefabs and skins, loads the splash
+// scene, paces frames to the clock and takes typed commands on standard input.
 using System;
 using System.Diagnostics;
 using System.Threading;

@@ -49,8 +49,7 @@ namespace ButterflyServers
 			{
 				try
 				{
-					string vLine = ReadLine(vStream);
-					string[] vRequest = vLine.Split(' ');
+					string[] vRequest = ReadLine(vStream).Split(' ');
 					Dictionary<string, string> vHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 					for (string h = ReadLine(vStream); h != ""; h = ReadLine(vStream))
 					{
